@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+
+public class ClanInvite : ChatMessage
+{
+    public int ID;
+	
+}

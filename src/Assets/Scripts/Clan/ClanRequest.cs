@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class ClanRequest:ChatMessage
+{
+    public int ID;
+	
+
+	
+}

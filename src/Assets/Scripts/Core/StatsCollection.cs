@@ -1,0 +1,8 @@
+public class StatsCollection
+{
+	public StatsCollection()
+	{
+	}
+
+	
+}

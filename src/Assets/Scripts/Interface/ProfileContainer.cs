@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class ProfileContainer : MonoBehaviour {
+
+	public int BasicClassID;
+	public int ClassID;
+
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HexObject : MonoBehaviour
+{
+	public int TypeID;
+}
