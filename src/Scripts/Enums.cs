@@ -247,6 +247,10 @@ public class Enums {
 	
 	}
 	
+	public enum Rarity { Legendary = 5 }
+
+	public enum Windows { NextIsland = 6 }
+
 	public enum ServerStatus {Connected, Disconnected, Registered,Logined  }
 
 	

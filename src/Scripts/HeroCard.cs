@@ -89,6 +89,8 @@ public class HeroCard : MonoBehaviour
 		Interface.Instance.OpenClassWindow();		
 	}
 
+	public static class CardState { public const int Locked = 0, Choosen = 1, Unlocked = 2; }
+
 	public void SetState(int state)
 	{
 		if(state == 1)

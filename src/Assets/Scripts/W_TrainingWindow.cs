@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using BalanceSettings;
 using UnityEngine;
 using UnityEngine.UI;
-using Enums;
+using static Enums;
 
 public class TrainingWindow : MonoBehaviour 
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using BalanceSettings;
 using UnityEngine.UI;
-using Enums;
+using static Enums;
 
 public class TrainingButton : MonoBehaviour 
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Enums = SharedData.Enums;
 
 public class AchievementCard : ListMember
 {
@@ -48,6 +47,12 @@ public class AchievementCard : ListMember
 		}
 		
 	}
+	public void SetData(int index)
+	{
+		Index = index;
+		UpdateInfo();
+	}
+
 	public override void SetType(int i)
 	{
 	

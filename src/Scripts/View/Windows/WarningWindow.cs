@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Enums = SharedData.Enums;
 
 public class WarningWindow : MonoBehaviour
 {

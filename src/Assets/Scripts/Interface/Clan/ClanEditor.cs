@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Enums;
+using static Enums;
 
 public class ClanEditor : MonoBehaviour {
 

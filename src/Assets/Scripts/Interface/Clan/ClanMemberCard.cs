@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Enums;
+using static Enums;
 
 public class ClanMemberCard : ListMember {
 

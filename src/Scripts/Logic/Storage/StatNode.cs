@@ -1,0 +1,5 @@
+// A value of one hero stat
+public class StatNode {
+	public int ID;
+	public float Value;
+}

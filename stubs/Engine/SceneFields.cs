@@ -1,0 +1,113 @@
+// The stand-in's way of playing the unwritten scenes and prefabs (Unity reads them from files that
+// are not here). In one place, as DESIGN.md says:
+// - When a component wakes, each serialized field (public, or [SerializeField]) that is still null
+//   gets what a scene would have given it: a field of one of the game's MonoBehaviour types gets the
+//   scene's existing instance of that type if there is one; any other Component field gets a fresh
+//   child object carrying that component; a GameObject field gets a bare child, inactive (windows
+//   and panels start hidden); art (Sprite, Material, ...) a blank placeholder; a string "", a list
+//   or array an empty one, a [Serializable] class a new instance (as Unity's deserializer does).
+// - Objects made this way act as prefabs: GetComponent<T> on them or their copies adds T.
+// - Instantiate copies the serialized fields, pointing references inside the copy into the copy.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine {
+
+	internal static class SceneFields {
+		static Dictionary<Type, FieldInfo[]> cache = new Dictionary<Type, FieldInfo[]>();
+		static Assembly engine = typeof(Object).Assembly;
+
+		// The serialized fields of the game's own classes (the engine's own types hold no such fields).
+		static FieldInfo[] Serialized(Type type) {
+			if (cache.TryGetValue(type, out FieldInfo[] fields))
+				return fields;
+			List<FieldInfo> list = new List<FieldInfo>();
+			for (Type t = type; t != null && t.Assembly != engine; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly
+						&& !typeof(Delegate).IsAssignableFrom(f.FieldType))
+						list.Add(f);
+			return cache[type] = list.ToArray();
+		}
+
+		internal static void Fill(Component c) {
+			foreach (FieldInfo f in Serialized(c.GetType())) {
+				object value = f.GetValue(c);
+				if (value is Object o ? o : value != null)
+					continue;
+				object made = Make(f.FieldType, f.Name, c);
+				if (made != null)
+					f.SetValue(c, made);
+			}
+		}
+
+		static object Make(Type type, string name, Component owner) {
+			if (type == typeof(string))
+				return string.Empty;
+			if (type == typeof(GameObject)) {
+				GameObject g = new GameObject(name, false) { prefab = true };
+				g.transform.SetParent(owner.transform, false);
+				return g;
+			}
+			if (typeof(Component).IsAssignableFrom(type)) {
+				if (type.IsAbstract)
+					return null;
+				if (type.Assembly != engine && Engine.FindLive(type) is Component existing)
+					return existing;
+				if (type == typeof(Transform) || type == typeof(RectTransform)) {
+					GameObject holder = new GameObject(name, true) { prefab = true };
+					holder.transform.SetParent(owner.transform, false);
+					return holder.transform;
+				}
+				GameObject child = new GameObject(name, false) { prefab = true };
+				child.transform.SetParent(owner.transform, false);
+				Component made = child.AddComponent(type);
+				child.SetActive(true);
+				return made;
+			}
+			if (typeof(Object).IsAssignableFrom(type))
+				return type.IsAbstract ? null : Activator.CreateInstance(type, true);
+			if (type.IsArray)
+				return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				return Activator.CreateInstance(type);
+			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+				return Activator.CreateInstance(type);
+			return null;
+		}
+
+		// Instantiate: copies what Unity would serialize, remapping references into the copy.
+		internal static void CopyFields(Component from, Component to, Dictionary<Object, Object> map) {
+			if (from.GetType().Assembly == engine) {
+				for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsNotSerialized && !f.IsInitOnly)
+							f.SetValue(to, Remap(f.GetValue(from), map));
+				return;
+			}
+			foreach (FieldInfo f in Serialized(from.GetType()))
+				f.SetValue(to, Remap(f.GetValue(from), map));
+		}
+
+		static object Remap(object value, Dictionary<Object, Object> map) {
+			if (value is Object o)
+				return map.TryGetValue(o, out Object mapped) ? mapped : o;
+			if (value is Array array) {
+				Array copy = (Array)array.Clone();
+				for (int i = 0; i < copy.Length; i++)
+					copy.SetValue(Remap(copy.GetValue(i), map), i);
+				return copy;
+			}
+			if (value is IList list && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>)) {
+				IList copy = (IList)Activator.CreateInstance(value.GetType());
+				foreach (object item in list)
+					copy.Add(Remap(item, map));
+				return copy;
+			}
+			return value;
+		}
+	}
+}
