@@ -349,7 +349,7 @@ namespace UnityEngine {
 	}
 
 	// The stand-in's own API: the host (the example, the tests) runs the engine through it.
-	public static class Engine {
+	public static partial class Engine {
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Component> components = new List<Component>();
 		internal static Dictionary<Type, List<Component>> byType = new Dictionary<Type, List<Component>>();
@@ -389,6 +389,7 @@ namespace UnityEngine {
 			byType.Clear();
 			pendingDestroy.Clear();
 			sceneBuilders.Clear();
+			SceneFields.values.Clear();
 			Go.tweens.Clear();
 			Time.time = 0;
 			Time.timeScale = 1f;
@@ -534,7 +535,7 @@ namespace UnityEngine {
 
 		internal static Component FindLive(Type type) {
 			if (byType.TryGetValue(type, out List<Component> list))
-				return list.FirstOrDefault(c => !c.destroyed);
+				return list.FirstOrDefault(c => !c.destroyed && c.transform.root.gameObject.scene != "prefabs");
 			return null;
 		}
 

@@ -8,6 +8,8 @@
 //   or array an empty one, a [Serializable] class a new instance (as Unity's deserializer does).
 // - Objects made this way act as prefabs: GetComponent<T> on them or their copies adds T.
 // - Instantiate copies the serialized fields, pointing references inside the copy into the copy.
+// - The start gives what the scene files would: Engine.Prefab makes a prefab, Engine.SceneValues
+//   gives the values that a scene sets on each component of a type, before it wakes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,7 +35,13 @@ namespace UnityEngine {
 			return cache[type] = list.ToArray();
 		}
 
+		internal static Dictionary<Type, List<Action<Component>>> values = new Dictionary<Type, List<Action<Component>>>();
+
 		internal static void Fill(Component c) {
+			for (Type t = c.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
+				if (values.TryGetValue(t, out List<Action<Component>> list))
+					foreach (Action<Component> set in list)
+						set(c);
 			foreach (FieldInfo f in Serialized(c.GetType())) {
 				object value = f.GetValue(c);
 				if (value is Object o ? o : value != null)
@@ -108,6 +116,23 @@ namespace UnityEngine {
 				return copy;
 			}
 			return value;
+		}
+	}
+
+	public static partial class Engine {
+		// A prefab (an asset, not in any scene): an inactive object carrying the given components
+		public static GameObject Prefab(string name, params Type[] components) {
+			GameObject g = new GameObject(name, false) { prefab = true, scene = "prefabs" };
+			foreach (Type t in components)
+				g.AddComponent(t);
+			return g;
+		}
+
+		// The values a scene sets on every component of type T: given to each T before it wakes
+		public static void SceneValues<T>(Action<T> set) where T : Component {
+			if (!SceneFields.values.TryGetValue(typeof(T), out List<Action<Component>> list))
+				SceneFields.values[typeof(T)] = list = new List<Action<Component>>();
+			list.Add(c => set((T)c));
 		}
 	}
 }

@@ -1,0 +1,150 @@
+// The example: plays the Unity player's part for the game. It points the game at a server
+// (--server), keeps its saved data in a folder (--data), starts the game, runs frames in real time
+// and takes lines from standard input:
+//   Type.Method args        calls a public method of the active component of that type, as a
+//   Type#N.Method args      button or card press would (N picks the N-th active one, from 1)
+//   screen                  prints every active window with the texts of its active labels
+//   wait SECONDS            lets the game run before the next line is read
+//   quit                    ends
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program {
+	static readonly Assembly Game = typeof(GameStart).Assembly;
+	static readonly Stopwatch Clock = Stopwatch.StartNew();
+	static double last;
+
+	public static int Main(string[] args) {
+		string server = "http://127.0.0.1:8080", data = "data";
+		for (int i = 0; i < args.Length - 1; i++) {
+			if (args[i] == "--server") server = args[i + 1];
+			if (args[i] == "--data") data = args[i + 1];
+		}
+		ServerController.ServerURL = server.TrimEnd('/');
+		Application.persistentDataPath = System.IO.Path.GetFullPath(data);
+		GameStart.Start();
+
+		BlockingCollection<string> lines = new BlockingCollection<string>();
+		new Thread(() => {
+			string line;
+			while ((line = Console.ReadLine()) != null)
+				lines.Add(line);
+			lines.CompleteAdding();
+		}) { IsBackground = true }.Start();
+
+		while (true) {
+			Frame();
+			if (lines.IsCompleted)
+				return 0;
+			if (!lines.TryTake(out string input, 33))
+				continue;
+			string[] words = input.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+				continue;
+			if (words[0] == "quit")
+				return 0;
+			if (words[0] == "screen")
+				Console.Write(Screen());
+			else if (words[0] == "wait")
+				Run(double.Parse(words[1], CultureInfo.InvariantCulture));
+			else
+				Console.WriteLine(Press(words[0], words.Skip(1).ToArray()));
+		}
+	}
+
+	static void Frame() {
+		double now = Clock.Elapsed.TotalSeconds;
+		Engine.Step((float)(now - last));
+		last = now;
+	}
+
+	static void Run(double seconds) {
+		double end = Clock.Elapsed.TotalSeconds + seconds;
+		while (Clock.Elapsed.TotalSeconds < end) {
+			Frame();
+			Thread.Sleep(20);
+		}
+	}
+
+	// "Type.Method" or "Type#N.Method": calls the method of the N-th active component of that type
+	public static string Press(string target, string[] args) {
+		int dot = target.LastIndexOf('.');
+		if (dot < 0)
+			return "unknown line: " + target;
+		string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
+		int index = 1;
+		int hash = typeName.IndexOf('#');
+		if (hash >= 0) {
+			index = int.Parse(typeName.Substring(hash + 1));
+			typeName = typeName.Substring(0, hash);
+		}
+		List<MonoBehaviour> found = Engine.FindAll<MonoBehaviour>()
+			.Where(c => c.GetType().Name == typeName && c.gameObject.activeInHierarchy).ToList();
+		if (index < 1 || index > found.Count)
+			return "no active " + typeName + (hash >= 0 ? " #" + index : "") + " (" + found.Count + " active)";
+		MonoBehaviour target_component = found[index - 1];
+		MethodInfo m = target_component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+			.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+		if (m == null)
+			return "no method " + typeName + "." + method + " with " + args.Length + " arguments";
+		object[] values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+		try {
+			object result = m.Invoke(target_component, values);
+			return "ok " + target + (result != null ? " -> " + result : "");
+		}
+		catch (TargetInvocationException e) {
+			return "failed " + target + ": " + e.InnerException;
+		}
+	}
+
+	static object Convert(string text, Type type) {
+		if (type.IsEnum)
+			return Enum.Parse(type, text);
+		if (type == typeof(string))
+			return text.Replace('_', ' ');
+		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	// Every active window (an active object carrying one of the game's scripts) with the texts of its
+	// active labels
+	public static string Screen() {
+		StringBuilder sb = new StringBuilder();
+		foreach (GameObject root in Engine.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
+			Describe(root, sb);
+		return sb.ToString();
+	}
+
+	static void Describe(GameObject window, StringBuilder sb) {
+		List<string> texts = new List<string>();
+		List<GameObject> inner = new List<GameObject>();
+		Collect(window, texts, inner, true);
+		string[] scripts = window.GetComponents<MonoBehaviour>().Where(c => c.GetType().Assembly == Game).Select(c => c.GetType().Name).ToArray();
+		if (texts.Count > 0)
+			sb.AppendLine("[" + window.name + (scripts.Length > 0 ? " (" + string.Join(", ", scripts) + ")" : "") + "] " + string.Join(" | ", texts));
+		foreach (GameObject g in inner)
+			Describe(g, sb);
+	}
+
+	static void Collect(GameObject g, List<string> texts, List<GameObject> inner, bool top) {
+		if (!g.activeInHierarchy)
+			return;
+		if (!top && g.GetComponents<MonoBehaviour>().Any(c => c.GetType().Assembly == Game)) {
+			inner.Add(g);
+			return;
+		}
+		foreach (Text t in g.GetComponents<Text>())
+			if (t.enabled && t.text.Length > 0)
+				texts.Add(t.name + ": " + t.text.Replace("\n", " "));
+		foreach (Transform child in g.transform)
+			Collect(child.gameObject, texts, inner, false);
+	}
+}

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+// The game's start. The scene files are not here: this builds the main scene's objects with the
+// scripts on them and the values the scene sets (windows, prefabs, list sizes), and registers the
+// builder of the "battle" scene. Fields the scene would fill and that are not set here are filled by
+// the engine as it wakes each script.
+public static class GameStart {
+
+	// Each window of the interface and the script on it
+	static readonly Dictionary<string, Type> Windows = new Dictionary<string, Type> {
+		{ "StartQuestWindow", typeof(QuestStartWindow) }, { "TrainingWindow", typeof(TrainingWindow) },
+		{ "QuestWindow", typeof(QuestWindow) }, { "HireWindow", typeof(HireWindow) },
+		{ "HireResultWindow", typeof(HireResultWindow) }, { "ClassWindow", typeof(ClassWindow) },
+		{ "HeroShopWindow", typeof(HeroShop) }, { "ResultWindow", typeof(VictoryWindow) },
+		{ "FlagWindow", typeof(FlagWindow) }, { "LeagueStartWindow", typeof(LeagueStartPanel) },
+		{ "BattlePanel", typeof(BattlePanel) }, { "LeagueListWindow", typeof(LeagueList) },
+		{ "LeagueInfoWindow", typeof(LeagueInfoWindow) }, { "LeagueAllWindow", typeof(AllLeaguesWindow) },
+		{ "LeagueRewardWindow", typeof(LeagueRewardWindow) }, { "ClanWarListWindow", typeof(ClanWarList) },
+		{ "ClanWindow", typeof(ClanWindow) }, { "ScienceSkillWindow", typeof(ScienceSkillList) },
+		{ "ScienceSelectWindow", typeof(ScienceSelect) }, { "ScienceGeneralWindow", typeof(ScienceGeneral) },
+		{ "ClanSearchWindow", typeof(ClanSearchWindow) }, { "ClanStatsWindow", typeof(ClanStatistics) },
+		{ "TaxesWindow", typeof(TaxesWindow) }, { "BuildingsWindow", typeof(BuildingsWindow) },
+		{ "CityCaptureWindow", typeof(CityBattleWindow) }, { "StatScienceWindow", typeof(StatScienceWindow) },
+		{ "SpellScienceWindow", typeof(BattleScienceWindow) }, { "LevelUpWindow", typeof(LevelWindow) },
+		{ "PlayerWindow", typeof(ProfileWindow) }, { "ResorceShopWindow", typeof(ResourceShop) },
+		{ "PackageShopWindow", typeof(PackageShop) }, { "StatusPanelMain", typeof(MainStatusPanel) },
+		{ "StatusPanel", typeof(StatusPanel) }, { "HeroWindow", typeof(HeroWindow) },
+		{ "TeamWindow", typeof(TeamManager) }, { "ClanEditWindow", typeof(ClanEditor) },
+		{ "CityResultWindow", typeof(CityResultWindow) }, { "SettingWindow", typeof(SettingWindow) },
+		{ "SlotWindow", typeof(SlotWindow) }, { "TrainingShopWindow", typeof(TrainingPointShop) },
+		{ "QuestShopWindow", typeof(QuestShop) }, { "ReportWindow", typeof(ReportWindow) },
+		{ "TaskWindow", typeof(TaskWindow) }, { "TradingWindow", typeof(TradingWindow) },
+	};
+
+	// The message windows by their code
+	static readonly Type[] MessageWindows = {
+		typeof(WarningWindow), typeof(PurchaseConfirm), typeof(PurchaseConfirm), typeof(UseConfirm),
+		typeof(NeedResourceWindow), typeof(NextIslandMessage), typeof(UpRarityMessage), typeof(BuildingConfirm)
+	};
+
+	// The card each list shows
+	static void SetListCards() {
+		Engine.SceneValues<TaskWindow>(l => l.CardPrefab = Engine.Prefab("TaskCard", typeof(TaskCard)));
+		Engine.SceneValues<HireWindow>(l => l.CardPrefab = Engine.Prefab("HireCard", typeof(HireCard)));
+		Engine.SceneValues<IslandList>(l => l.CardPrefab = Engine.Prefab("IslandCard", typeof(IslandCard)));
+		Engine.SceneValues<LanguageList>(l => l.CardPrefab = Engine.Prefab("LanguageCard", typeof(LanguageCard)));
+		Engine.SceneValues<QuestWindow>(l => l.CardPrefab = Engine.Prefab("FractionCard", typeof(FractionCard)));
+		Engine.SceneValues<ClanWindow>(l => l.CardPrefab = Engine.Prefab("ClanMemberCard", typeof(ClanMemberCard)));
+		Engine.SceneValues<ClanSearchWindow>(l => l.CardPrefab = Engine.Prefab("ClanSearchCard", typeof(ClanSearchCard)));
+		Engine.SceneValues<ClanStatistics>(l => l.CardPrefab = Engine.Prefab("ClanStatisticsCard", typeof(ClanStatisticsCard)));
+		Engine.SceneValues<ClanWarList>(l => l.CardPrefab = Engine.Prefab("ClanWarMember", typeof(ClanWarMember)));
+		Engine.SceneValues<LeagueList>(l => l.CardPrefab = Engine.Prefab("MemberCard", typeof(MemberCard)));
+		Engine.SceneValues<LeagueInfoWindow>(l => l.CardPrefab = Engine.Prefab("LeagueRewardInfo", typeof(LeagueRewardInfo)));
+		Engine.SceneValues<PackageShop>(l => l.CardPrefab = Engine.Prefab("PackageCard", typeof(PackageCard)));
+		Engine.SceneValues<ResourceShop>(l => l.CardPrefab = Engine.Prefab("ResourceCard", typeof(ResourceCard)));
+		Engine.SceneValues<ScienceSkillList>(l => l.CardPrefab = Engine.Prefab("SkillCard", typeof(SkillCard)));
+		Engine.SceneValues<ChatList>(l => l.CardPrefab = Engine.Prefab("ChatCard", typeof(ChatCard)));
+		Engine.SceneValues<TextList>(l => l.CardPrefab = Engine.Prefab("TypeCard", typeof(TypeCard)));
+		Engine.SceneValues<ProfileWindow>(w => w.CardPrefab = Engine.Prefab("AchievementCard", typeof(AchievementCard)));
+		Engine.SceneValues<HeroPanel>(p => p.CardPrefab = Engine.Prefab("HeroCard", typeof(HeroCard)));
+	}
+
+	public static void Start() {
+		Engine.RegisterScene("battle", BuildBattleScene);
+		SetListCards();
+		SetHeroes();
+		SetWorld();
+		SetQuests();
+		SetSciences();
+		SetClans();
+
+		new GameObject("Main Camera").AddComponent<Camera>();
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+
+		GameObject canvas = new GameObject("Canvas");
+		canvas.SetActive(false);
+		canvas.AddComponent<Canvas>();
+		Interface ui = canvas.AddComponent<Interface>();
+		StaticContent content = canvas.AddComponent<StaticContent>();
+		Child(canvas, "HeroPanel").AddComponent<HeroPanel>();
+		Child(canvas, "ManagePanel").AddComponent<ManagePanel>();
+		Child(canvas, "Chat").AddComponent<ChatMover>();
+		canvas.SetActive(true);
+
+		foreach (KeyValuePair<string, Type> window in Windows) {
+			GameObject obj = (GameObject)typeof(Interface).GetField(window.Key).GetValue(ui);
+			obj.AddComponent(window.Value);
+		}
+		for (int code = 1; code <= MessageWindows.Length; code++) {
+			GameObject obj = Child(canvas, "MessageWindow" + code);
+			obj.SetActive(false);
+			WarningWindow window = (WarningWindow)obj.AddComponent(MessageWindows[code - 1]);
+			window.Code = code;
+			ui.MessageWindows.Add(window);
+		}
+		ui.StatusPanelMain.SetActive(true);
+		ui.BottomPanel.SetActive(true);
+
+		GameObject map = new GameObject("Map");
+		map.SetActive(false);
+		map.AddComponent<gs.PinchZoom>();
+		MapController mapController = map.AddComponent<MapController>();
+		map.SetActive(true);
+		mapController.MapImage.SetActive(true);
+		mapController.ScrollObject.SetActive(true);
+		for (int hex = 0; hex < 20; hex++) {
+			mapController.HexesList.Add(Engine.Prefab("" + hex, typeof(SpriteRenderer)));
+		}
+		content.Content.Add(map);
+		content.Content.Add(ui.StatusPanelMain);
+		content.Content.Add(ui.BottomPanel);
+		content.Content.Add(HeroPanel.Instance.gameObject);
+
+		GameObject controllers = new GameObject("Controllers");
+		controllers.SetActive(false);
+		foreach (Type type in new[] {
+			typeof(Storage), typeof(TextController), typeof(BalanceController), typeof(OnlineBuffer), typeof(WorldController),
+			typeof(SoundController), typeof(ShopController), typeof(Player), typeof(ScienceController), typeof(TrainingController),
+			typeof(QuestController), typeof(LeagueController), typeof(ClanController), typeof(ClanWarController),
+			typeof(ChatController), typeof(MagicController), typeof(BattleController), typeof(TutorialController),
+			typeof(MainController), typeof(ServerController) }) {
+			controllers.AddComponent(type);
+		}
+		controllers.SetActive(true);
+		ServerController.Instance.RandomNames = new[] { "Arvel", "Brenna", "Corwin", "Dalia", "Edric", "Fenna" };
+
+		TutorialController tutorial = TutorialController.Instance;
+		for (int code = 1; code <= 23; code++) {
+			tutorial.TutorialWindows.Add(Window<TutorialWindow>(tutorial.AllTutorial, "Tutorial" + code, w => w.Code = code));
+			tutorial.TutorialBack.Add(Window<TutorialWindow>(tutorial.AllTutorial, "TutorialBack" + code, w => w.Code = code));
+		}
+	}
+
+	static GameObject Child(GameObject parent, string name) {
+		GameObject obj = new GameObject(name);
+		obj.transform.SetParent(parent.transform, false);
+		return obj;
+	}
+
+	// An inactive child window carrying T, with its scene values
+	static T Window<T>(GameObject parent, string name, Action<T> set) where T : Component {
+		GameObject obj = Child(parent, name);
+		obj.SetActive(false);
+		T window = obj.AddComponent<T>();
+		set(window);
+		return window;
+	}
+
+	#region Heroes
+	static void SetHeroes() {
+	}
+	#endregion
+
+	#region World
+	static void SetWorld() {
+	}
+	#endregion
+
+	#region Battle
+	static void BuildBattleScene() {
+	}
+	#endregion
+
+	#region Quests and league
+	static void SetQuests() {
+	}
+	#endregion
+
+	#region Sciences
+	static void SetSciences() {
+	}
+	#endregion
+
+	#region Clans and chat
+	static void SetClans() {
+	}
+	#endregion
+}
