@@ -402,8 +402,19 @@ namespace UnityEngine {
 					foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 						if (!f.IsLiteral && !f.IsInitOnly)
 							f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-					type.TypeInitializer?.Invoke(null, null);
+					if (type.TypeInitializer != null)
+						RunInitializer(type.TypeInitializer);
 				}
+		}
+
+		// Runs a static constructor again, restoring the static field initializers (the runtime runs a
+		// type initializer once only: invoking it through reflection does nothing after the first time).
+		static void RunInitializer(ConstructorInfo initializer) {
+			System.Reflection.Emit.DynamicMethod run = new System.Reflection.Emit.DynamicMethod("Reinitialize", null, Type.EmptyTypes, initializer.Module, true);
+			System.Reflection.Emit.ILGenerator il = run.GetILGenerator();
+			il.Emit(System.Reflection.Emit.OpCodes.Call, initializer);
+			il.Emit(System.Reflection.Emit.OpCodes.Ret);
+			run.Invoke(null, null);
 		}
 
 		// Runs one frame of `seconds` of game time.
