@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 // The game's start. The scene files are not here: this builds the main scene's objects with the
 // scripts on them and the values the scene sets (windows, prefabs, list sizes), and registers the
@@ -59,13 +60,44 @@ public static class GameStart {
 		Engine.SceneValues<ScienceSkillList>(l => l.CardPrefab = Engine.Prefab("SkillCard", typeof(SkillCard)));
 		Engine.SceneValues<ChatList>(l => l.CardPrefab = Engine.Prefab("ChatCard", typeof(ChatCard)));
 		Engine.SceneValues<TextList>(l => l.CardPrefab = Engine.Prefab("TypeCard", typeof(TypeCard)));
-		Engine.SceneValues<ProfileWindow>(w => w.CardPrefab = Engine.Prefab("AchievementCard", typeof(AchievementCard)));
-		Engine.SceneValues<HeroPanel>(p => p.CardPrefab = Engine.Prefab("HeroCard", typeof(HeroCard)));
+		Engine.SceneValues<ProfileWindow>(w => {
+			w.CardPrefab = Engine.Prefab("AchievementCard", typeof(AchievementCard));
+			w.SlideObject.SetActive(true);
+		});
+		Engine.SceneValues<HeroPanel>(p => {
+			p.CardPrefab = Engine.Prefab("HeroCard", typeof(HeroCard));
+			p.ScrollGroup.SetActive(true);
+		});
+		Engine.SceneValues<MemberList>(l => l.SlideObject.SetActive(true));
+	}
+
+	// Values the main scene sets on its scripts
+	static void SetMainScene() {
+		Engine.SceneValues<ServerController>(s => {
+			s.ConsoleWindow = Child(s.gameObject, "ConsoleWindow");
+			s.ConsoleWindow.SetActive(false);
+			s.DebugText = Child(s.ConsoleWindow, "DebugText").AddComponent<Text>();
+			s.RandomNames = new[] { "Arvel", "Brenna", "Corwin", "Dalia", "Edric", "Fenna" };
+		});
+		Engine.SceneValues<FlagWindow>(w => {
+			for (int flag = 1; flag <= 10; flag++) {
+				w.ButtonList.Add(Child(w.gameObject, "Flag" + flag).AddComponent<Button>());
+			}
+		});
+		Engine.SceneValues<MapController>(m => {
+			for (int hex = 0; hex < 20; hex++) {
+				m.HexesList.Add(Engine.Prefab("" + hex, typeof(SpriteRenderer)));
+			}
+			m.CloudList.Add(Engine.Prefab("Cloud", typeof(SpriteRenderer)));
+			m.MapImage.SetActive(true);
+			m.ScrollObject.SetActive(true);
+		});
 	}
 
 	public static void Start() {
 		Engine.RegisterScene("battle", BuildBattleScene);
 		SetListCards();
+		SetMainScene();
 		SetHeroes();
 		SetWorld();
 		SetQuests();
@@ -102,13 +134,8 @@ public static class GameStart {
 		GameObject map = new GameObject("Map");
 		map.SetActive(false);
 		map.AddComponent<gs.PinchZoom>();
-		MapController mapController = map.AddComponent<MapController>();
+		map.AddComponent<MapController>();
 		map.SetActive(true);
-		mapController.MapImage.SetActive(true);
-		mapController.ScrollObject.SetActive(true);
-		for (int hex = 0; hex < 20; hex++) {
-			mapController.HexesList.Add(Engine.Prefab("" + hex, typeof(SpriteRenderer)));
-		}
 		content.Content.Add(map);
 		content.Content.Add(ui.StatusPanelMain);
 		content.Content.Add(ui.BottomPanel);
@@ -125,7 +152,6 @@ public static class GameStart {
 			controllers.AddComponent(type);
 		}
 		controllers.SetActive(true);
-		ServerController.Instance.RandomNames = new[] { "Arvel", "Brenna", "Corwin", "Dalia", "Edric", "Fenna" };
 
 		TutorialController tutorial = TutorialController.Instance;
 		for (int code = 1; code <= 23; code++) {

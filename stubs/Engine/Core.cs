@@ -480,7 +480,16 @@ namespace UnityEngine {
 			c.waitFor = null;
 			while (c.stack.Count > 0) {
 				IEnumerator top = c.stack.Peek();
-				if (!top.MoveNext()) {
+				bool more;
+				try {
+					more = top.MoveNext();
+				}
+				catch (Exception e) {
+					Debug.LogException(e);
+					c.stack.Clear();
+					break;
+				}
+				if (!more) {
 					c.stack.Pop();
 					continue;
 				}

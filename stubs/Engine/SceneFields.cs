@@ -9,7 +9,8 @@
 // - Objects made this way act as prefabs: GetComponent<T> on them or their copies adds T.
 // - Instantiate copies the serialized fields, pointing references inside the copy into the copy.
 // - The start gives what the scene files would: Engine.Prefab makes a prefab, Engine.SceneValues
-//   gives the values that a scene sets on each component of a type, before it wakes.
+//   gives the values that a scene sets on each component of a type, after the filling and before
+//   it wakes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,10 +39,6 @@ namespace UnityEngine {
 		internal static Dictionary<Type, List<Action<Component>>> values = new Dictionary<Type, List<Action<Component>>>();
 
 		internal static void Fill(Component c) {
-			for (Type t = c.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
-				if (values.TryGetValue(t, out List<Action<Component>> list))
-					foreach (Action<Component> set in list)
-						set(c);
 			foreach (FieldInfo f in Serialized(c.GetType())) {
 				object value = f.GetValue(c);
 				if (value is Object o ? o : value != null)
@@ -50,6 +47,10 @@ namespace UnityEngine {
 				if (made != null)
 					f.SetValue(c, made);
 			}
+			for (Type t = c.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
+				if (values.TryGetValue(t, out List<Action<Component>> list))
+					foreach (Action<Component> set in list)
+						set(c);
 		}
 
 		static object Make(Type type, string name, Component owner) {

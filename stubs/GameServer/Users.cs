@@ -73,6 +73,12 @@ namespace GameServer {
 		partial void NewQuests(User u);
 		partial void NewSciences(User u);
 
+		// A registered user, or null
+		public User FindUser(int id) {
+			lock (sync)
+				return users.TryGetValue(id, out User u) ? u : null;
+		}
+
 		public int Constant(string name) {
 			return (int)Static["constants"].First(c => (string)c["name"] == name)["value"];
 		}

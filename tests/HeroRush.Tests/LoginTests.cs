@@ -1,0 +1,51 @@
+using System;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+public class LoginTests {
+	[Fact]
+	public void NewPlayerRegistersLogsInAndSeesTheMainScreen() {
+		using (Game game = new Game()) {
+			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			Assert.NotNull(user);
+			Assert.Equal(user.gold.ToString(), MainStatusPanel.Instance.GoldLabel.text);
+			Assert.Equal(user.gems.ToString(), MainStatusPanel.Instance.CrystalLabel.text);
+			Assert.Equal(user.units.Count, Player.Instance.getHeroesCount());
+			Assert.True(Interface.Instance.FlagWindow.activeSelf);
+			Assert.True(MapController.MapLoaded);
+
+			FlagWindow flags = Interface.Instance.FlagWindow.GetComponent<FlagWindow>();
+			flags.SetFlag(3);
+			flags.Next();
+			game.Until(() => user.name.Length > 0, "name set");
+			Assert.Equal(3, user.faction_id);
+			Assert.Contains(user.name, ServerController.Instance.RandomNames);
+			Assert.True(TutorialController.InProgress);
+		}
+	}
+
+	[Fact]
+	public void SecondStartLogsInAsTheSavedPlayer() {
+		using (Game game = new Game()) {
+			int id = ServerController.UserID;
+			game.Start();
+			Assert.Equal(id, ServerController.UserID);
+			Assert.Equal(Game.Server.FindUser(id).gold.ToString(), MainStatusPanel.Instance.GoldLabel.text);
+		}
+	}
+
+	[Fact]
+	public void UnknownSavedPlayerIsRegisteredAnewAndUnreachableServerShowsMaintenance() {
+		using (Game game = new Game()) {
+			PlayerPrefs.SetString("user_id", Convert.ToBase64String(Encoding.UTF8.GetBytes("987654")));
+			game.Start();
+			Assert.NotEqual(987654, ServerController.UserID);
+			Assert.NotNull(Game.Server.FindUser(ServerController.UserID));
+
+			ServerController.ServerURL = "http://127.0.0.1:9";
+			ServerController.Instance.Ping();
+			game.Until(() => Interface.Instance.MaintanceWindow.activeSelf, "maintenance window");
+		}
+	}
+}
