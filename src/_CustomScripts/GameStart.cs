@@ -192,6 +192,40 @@ public static class GameStart {
 
 	#region Quests and league
 	static void SetQuests() {
+		Engine.SceneValues<QuestShop>(s => {
+			for (int pack = 1; pack <= 3; pack++) {
+				s.CardList.Add(Child(s.gameObject, "QuestPointCard" + pack).AddComponent<QuestPointCard>());
+			}
+		});
+		// The reward panels are filled before they are shown
+		Engine.SceneValues<VictoryWindow>(w => {
+			foreach (GameObject panel in new[] { w.QuestRewardPanel, w.PVPRewardPanel, w.PVPLoosePanel }) {
+				panel.SetActive(true);
+				panel.AddComponent<RewardPanel>();
+				panel.SetActive(false);
+			}
+		});
+		Engine.SceneValues<LeagueController>(c => {
+			for (int rank = 1; rank <= 4; rank++) {
+				if (rank <= 3) {
+					c.RankIcons.Add(new Sprite());
+				}
+				c.RankIconsBig.Add(new Sprite());
+			}
+		});
+		Engine.SceneValues<BattlePanel>(p => {
+			for (int mark = 1; mark <= 5; mark++) {
+				p.MarkList.Add(Child(p.gameObject, "Mark" + mark).AddComponent<ImageSwitcher>());
+			}
+		});
+		// A mark for each league type (three divisions), showing its lowest league
+		Engine.SceneValues<AllLeaguesWindow>(w => {
+			for (int type = 1; type <= (BalanceController.Instance.GetLeaguesCount() + 2) / 3; type++) {
+				LeagueMark mark = Child(w.gameObject, "LeagueMark" + type).AddComponent<LeagueMark>();
+				mark.Type = 3 * type - 2;
+				w.MarkList.Add(mark);
+			}
+		});
 	}
 	#endregion
 
