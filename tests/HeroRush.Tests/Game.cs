@@ -6,6 +6,9 @@ using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 
+// The engine is one per process: the test classes run one after another
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 // The game as the example runs it: the server stand-in in-process on a free port, and the game
 // started through GameStart with its own data folder, run frame by frame.
 public class Game : IDisposable {
@@ -31,6 +34,8 @@ public class Game : IDisposable {
 		Application.persistentDataPath = Data;
 		GameStart.Start();
 		Until(() => !Interface.Instance.OnlineLoadingScreen.activeSelf, "login");
+		// the tournament update the login sends brings a user model: a press before it comes is undone by it
+		Until(() => ServerController.Instance.IsCommandReady("tournament_update"), "the login's tournament update");
 	}
 
 	// Runs frames of 50 ms until the condition holds

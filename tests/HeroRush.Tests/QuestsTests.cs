@@ -84,6 +84,7 @@ public class QuestsTests {
 			Assert.Equal(TextController.Instance.getText(quest.Name).ToUpper(), QuestStartWindow.Instance.QuestName.text);
 
 			Answered(game, "quest_start");
+			int id = quest.DynamicID;
 			Assert.Equal(BattleType.Quest, MainController.CurrentBattle);
 			Assert.Equal(points - quest.QuestPoints, Player.Instance.QuestPoints);
 			Assert.Equal(user.quest_points, Player.Instance.QuestPoints);
@@ -97,7 +98,7 @@ public class QuestsTests {
 			Assert.Equal(quest.ExpReward.ToString(), reward.ExpReward.text);
 			Assert.Equal(gold + quest.GoldReward, Player.Instance.Gold);
 			Assert.Equal(quest.ReputationReward, BalanceController.Instance.GetQuestGroup(quest.QuestGroupID).Reputation);
-			Assert.DoesNotContain(user.quests, q => q.id == quest.DynamicID);
+			Assert.DoesNotContain(user.quests, q => q.id == id);
 		}
 	}
 
