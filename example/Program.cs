@@ -2,7 +2,9 @@
 // (--server), keeps its saved data in a folder (--data), starts the game, runs frames in real time
 // and takes lines from standard input:
 //   Type.Method args        calls a public method of the active component of that type, as a
-//   Type#N.Method args      button or card press would (N picks the N-th active one, from 1)
+//   Type#N.Method args      button or card press would (N picks the N-th active one, from 1); an
+//                           argument of a component type is given the same way
+//   point Type#N            the next press is made with the pointer over that component's object
 //   screen                  prints every active window with the texts of its active labels
 //   wait SECONDS            lets the game run before the next line is read
 //   quit                    ends
@@ -56,8 +58,12 @@ public static class Program {
 				Console.Write(Screen());
 			else if (words[0] == "wait")
 				Run(double.Parse(words[1], CultureInfo.InvariantCulture));
-			else
+			else if (words[0] == "point")
+				Engine.Pointed = Find(words[1])?.gameObject;
+			else {
 				Console.WriteLine(Press(words[0], words.Skip(1).ToArray()));
+				Engine.Pointed = null;
+			}
 		}
 	}
 
@@ -80,22 +86,14 @@ public static class Program {
 		int dot = target.LastIndexOf('.');
 		if (dot < 0)
 			return "unknown line: " + target;
-		string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
-		int index = 1;
-		int hash = typeName.IndexOf('#');
-		if (hash >= 0) {
-			index = int.Parse(typeName.Substring(hash + 1));
-			typeName = typeName.Substring(0, hash);
-		}
-		List<MonoBehaviour> found = Engine.FindAll<MonoBehaviour>()
-			.Where(c => c.GetType().Name == typeName && c.gameObject.activeInHierarchy).ToList();
-		if (index < 1 || index > found.Count)
-			return "no active " + typeName + (hash >= 0 ? " #" + index : "") + " (" + found.Count + " active)";
-		MonoBehaviour target_component = found[index - 1];
+		string method = target.Substring(dot + 1);
+		MonoBehaviour target_component = Find(target.Substring(0, dot));
+		if (target_component == null)
+			return "no active " + target.Substring(0, dot);
 		MethodInfo m = target_component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 			.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
 		if (m == null)
-			return "no method " + typeName + "." + method + " with " + args.Length + " arguments";
+			return "no method " + target + " with " + args.Length + " arguments";
 		object[] values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
 		try {
 			object result = m.Invoke(target_component, values);
@@ -106,7 +104,16 @@ public static class Program {
 		}
 	}
 
+	// "Type" or "Type#N": the N-th active component of that type, or null
+	static MonoBehaviour Find(string target) {
+		string[] parts = target.Split('#');
+		int index = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+		return Engine.FindAll<MonoBehaviour>().Where(c => c.GetType().Name == parts[0] && c.gameObject.activeInHierarchy).ElementAtOrDefault(index - 1);
+	}
+
 	static object Convert(string text, Type type) {
+		if (typeof(Component).IsAssignableFrom(type))
+			return Find(text);
 		if (type.IsEnum)
 			return Enum.Parse(type, text);
 		if (type == typeof(string))

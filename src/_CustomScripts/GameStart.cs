@@ -197,6 +197,72 @@ public static class GameStart {
 
 	#region Sciences
 	static void SetSciences() {
+		Engine.SceneValues<ScienceController>(s => {
+			GameObject card = Engine.Prefab("UpgradeCard", typeof(UpgradeCard));
+			card.GetComponent<UpgradeCard>().UpgradeIconID = 1;
+			s.UpgradeCards.Add(card);
+		});
+		Engine.SceneValues<ScienceSelect>(w => {
+			foreach (ScienceType science in new[] { ScienceType.General, ScienceType.Stats, ScienceType.Heroes, ScienceType.Battle }) {
+				Window<ScienceTypeCard>(w.gameObject, science + "Card", c => c.Science = science).gameObject.SetActive(true);
+			}
+		});
+		Engine.SceneValues<ScienceTypeCard>(c => {
+			c.LevelLabel.transform.SetParent(c.LockedState.transform, false);
+			c.NameLabel.transform.SetParent(c.UnlockedState.transform, false);
+		});
+		Engine.SceneValues<ScienceGeneral>(w => {
+			UnityEngine.Object.Destroy(w.SelectedCard.gameObject);
+			w.SelectedCard = null;
+			w.LevelLabel.transform.SetParent(w.LevelSection.transform, false);
+			for (int branch = 1; branch <= 4; branch++) {
+				w.TabNames.Add(Child(w.gameObject, "Tab" + branch).AddComponent<Text>());
+				w.BranchObjects.Add(Child(w.gameObject, "Branch" + branch).AddComponent<ScienceBranch>().gameObject);
+			}
+		});
+		Engine.SceneValues<ScienceBranch>(b => b.ScrollObject.SetActive(true));
+		Engine.SceneValues<StatScienceWindow>(w => {
+			w.StrSkill.StatID = (int)HeroParameterTypes.Strength;
+			w.AgilSkill = Child(w.gameObject, "AgilSkill").AddComponent<StatCard>();
+			w.AgilSkill.StatID = (int)HeroParameterTypes.Agility;
+			w.WisdomSkill = Child(w.gameObject, "WisdomSkill").AddComponent<StatCard>();
+			w.WisdomSkill.StatID = (int)HeroParameterTypes.Intelect;
+		});
+		Engine.SceneValues<ScienceSkillList>(l => {
+			UnityEngine.Object.Destroy(l.CurrentSkills.gameObject);
+			l.CurrentSkills = null;
+			l.SkillBut2 = Part<SkillButton>(l, "SkillBut2");
+			l.CheckBox2 = Part<Checkbox>(l, "CheckBox2");
+			foreach (ScienceSkillList.UpgradeType type in Enum.GetValues(typeof(ScienceSkillList.UpgradeType))) {
+				SkillTab tab = Part<SkillTab>(l, type + "Tab");
+				tab.ClassType = type;
+				l.TabList.Add(tab);
+			}
+			SkillCard card = l.CardPrefab.GetComponent<SkillCard>();
+			card.ButtonUP = Part<SkillButton>(card, "ButtonUP");
+			card.ButtonDown = Part<SkillButton>(card, "ButtonDown");
+			card.UnlockButton = Child(card.gameObject, "UnlockButton");
+			card.UnlockButton.AddComponent<UnlockButton>();
+			card.UnlockPrice = Child(card.UnlockButton, "UnlockPrice").AddComponent<Text>();
+		});
+		Engine.SceneValues<BattleScienceWindow>(w => {
+			for (int spell = 1; spell <= 4; spell++) {
+				BattleSciencePanel panel = Window<BattleSciencePanel>(w.gameObject, "Spell" + spell, p => {
+					p.SpellID = spell;
+					p.StateControl = Part<ArrowState>(p, "StateControl");
+				});
+				panel.gameObject.SetActive(true);
+				w.ScienceList.Add(panel);
+			}
+		});
+		Engine.SceneValues<HireCard>(c => c.NeedScienceLabel.transform.SetParent(c.LockedState.transform, false));
+	}
+
+	// A part of a window or card with its own look: a child carrying an Image and T
+	static T Part<T>(Component owner, string name) where T : Component {
+		GameObject obj = Child(owner.gameObject, name);
+		obj.AddComponent<Image>();
+		return obj.AddComponent<T>();
 	}
 	#endregion
 

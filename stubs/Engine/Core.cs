@@ -360,6 +360,9 @@ namespace UnityEngine {
 
 		public static int Frame { get; private set; }
 
+		// The object under the pointer for the next press (no screen here: the host points at it).
+		public static GameObject Pointed;
+
 		// Objects that were made and are not destroyed, in order of creation.
 		public static IEnumerable<GameObject> Objects { get { return objects.Where(g => !g.destroyed); } }
 
@@ -396,6 +399,7 @@ namespace UnityEngine {
 			Frame = 0;
 			PlayerPrefs.Forget();
 			Physics2D.contacts.Clear();
+			Pointed = null;
 			foreach (Assembly a in assemblies)
 				foreach (Type type in a.GetTypes()) {
 					if (type.IsGenericTypeDefinition)
@@ -651,6 +655,8 @@ namespace UnityEngine {
 				if (pair.Key is Component from && !(from is Transform))
 					SceneFields.CopyFields(from, (Component)pair.Value, map);
 			copy.name = source.name + "(Clone)";
+			if (source.scene == "prefabs")
+				copy.active = true; // Unity's prefab assets are saved active: only the stand-in keeps its own asleep
 			if (copy.activeInHierarchy)
 				Activate(copy);
 			return (T)map[original];

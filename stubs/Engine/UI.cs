@@ -162,8 +162,12 @@ namespace UnityEngine.EventSystems {
 			get { return Engine.FindAll<EventSystem>().FirstOrDefault() ?? (none ??= new EventSystem()); }
 		}
 
-		// No pointer here: a ray finds nothing (presses reach the scripts through the host).
-		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
+		// No screen here: a ray finds only the object the host points at (Engine.Pointed), if any.
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) {
+			raycastResults.Clear();
+			if (Engine.Pointed != null && Engine.Pointed.activeInHierarchy)
+				raycastResults.Add(new RaycastResult { gameObject = Engine.Pointed, screenPosition = eventData.position });
+		}
 	}
 }
 

@@ -5,6 +5,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
+using Xunit;
+
+// Every test drives the one engine and game: none runs beside another
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // The game as the example runs it: the server stand-in in-process on a free port, and the game
 // started through GameStart with its own data folder, run frame by frame.

@@ -34,7 +34,7 @@ public class ScienceSkillList : MemberList {
 
 	public List<SkillTab> TabList  = new List<SkillTab>();
 
-	private int CurrentTree;
+	private int CurrentTree = 1;
 
 	private Vector3 Left = new Vector3(-220f, 0, 0);
 	private float CardOffset = 110;
