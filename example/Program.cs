@@ -58,8 +58,10 @@ public static class Program {
 				Console.Write(Screen());
 			else if (words[0] == "wait")
 				Run(double.Parse(words[1], CultureInfo.InvariantCulture));
-			else if (words[0] == "point")
+			else if (words[0] == "point") {
 				Engine.Pointed = Find(words[1])?.gameObject;
+				Console.WriteLine((Engine.Pointed != null ? "ok point " : "no active ") + words[1]);
+			}
 			else {
 				Console.WriteLine(Press(words[0], words.Skip(1).ToArray()));
 				Engine.Pointed = null;

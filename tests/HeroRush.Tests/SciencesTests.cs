@@ -77,6 +77,7 @@ public class SciencesTests {
 			Assert.True(pair.UnlockButton.activeSelf);
 			Engine.Pointed = pair.UnlockButton;
 			pair.Press();
+			Engine.Pointed = null;
 			Answer(game, "science_unit_upgrade");
 			Assert.True(pair.Opened);
 			Assert.False(pair.UnlockButton.activeSelf);
