@@ -5,6 +5,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
+using Xunit;
+
+// Every test drives the one engine and game: none runs beside another
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // The engine is one per process: the test classes run one after another
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
