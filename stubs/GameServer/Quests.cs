@@ -1,6 +1,8 @@
 // Game server stand-in: quests (the player's standing with each quest group, the quests drawn for the open groups,
 // quest points regenerated over time and bought) and the league (tournaments of a league: waiting for players, fights
 // between the members, rewards by rank).
+// Refusals: 220 no such quest, 221 not enough quest points, 222 quest not started, 223 no such quest point pack;
+// 240 not in a tournament, 241 in one already, 242 no fights in this phase, 243 no such opponent, 244 not ended yet.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -190,7 +192,7 @@ namespace GameServer {
 
 		Tournament Joined(User u) {
 			if (u.tournament == null)
-				throw new Refusal("230", "not in a tournament");
+				throw new Refusal("240", "not in a tournament");
 			return u.tournament;
 		}
 
@@ -236,7 +238,7 @@ namespace GameServer {
 		[Command("tournament_join")]
 		JObject JoinTournament(User u, Dictionary<string, string> form) {
 			if (u.tournament != null)
-				throw new Refusal("231", "already in a tournament");
+				throw new Refusal("241", "already in a tournament");
 			Tournament t = tournaments.FirstOrDefault(x => x.league_id == u.league_id && x.members.Count < TournamentSize && State(x) < 3);
 			if (t == null)
 				tournaments.Add(t = new Tournament { league_id = u.league_id, created = Now, start = Now + Constant("TOURNAMENT_FIRST_PHASE_COOLDOWN") });
@@ -258,13 +260,14 @@ namespace GameServer {
 		JObject SearchLeagueFight(User u, Dictionary<string, string> form) {
 			Tournament t = Joined(u);
 			if (State(t) != 2)
-				throw new Refusal("232", "no fights in this phase of the tournament");
+				throw new Refusal("242", "no fights in this phase of the tournament");
 			List<int> free = t.members.Where(id => id != u.id && !Fought(t, u.id, id)).ToList();
 			JObject opponent;
 			if (free.Count > 0) {
 				User o = users[free[random.Next(free.Count)]];
 				opponent = new JObject { ["id"] = o.id, ["name"] = o.name, ["faction_id"] = o.faction_id, ["level"] = o.level, ["exp"] = o.exp,
-					["trophies"] = o.trophies, ["league_id"] = o.league_id, ["units"] = new JArray(o.units.Where(x => x.in_team == 1).Select(x => x.Json())) };
+					["trophies"] = o.trophies, ["league_id"] = o.league_id, ["units"] = new JArray(o.units.Where(x => x.in_team == 1).Select(x => x.Json())),
+					["fight_sciences"] = o.FightSciences() };
 			}
 			else {
 				JObject stats = Row("unit_generation_search", 1);
@@ -273,7 +276,7 @@ namespace GameServer {
 						Unit npc = NewUnit(null, random.Next(1, 6), 1, (int)stats["stat_min"], (int)stats["stat_max"]);
 						npc.in_team = 1;
 						return npc.Json();
-					})) };
+					})), ["fight_sciences"] = new JArray() };
 			}
 			u.league_opponent = (int)opponent["id"];
 			return new JObject { ["user_model"] = u.Model(), ["opponent_model"] = opponent };
@@ -286,7 +289,7 @@ namespace GameServer {
 			Tournament t = Joined(u);
 			int opponent = Int(form, "opponent_id");
 			if (opponent == 0 || opponent != u.league_opponent)
-				throw new Refusal("233", "no fight with " + opponent);
+				throw new Refusal("243", "no fight with " + opponent);
 			u.league_opponent = 0;
 			bool win = Int(form, "is_win") == 1;
 			t.fights.Add(new LeagueFight { attacker_id = u.id, defender_id = opponent, timestamp = Now, is_win = win ? 1 : 0 });
@@ -310,7 +313,7 @@ namespace GameServer {
 		JObject TournamentReward(User u, Dictionary<string, string> form) {
 			Tournament t = Joined(u);
 			if (State(t) != 3)
-				throw new Refusal("234", "the tournament has not ended");
+				throw new Refusal("244", "the tournament has not ended");
 			int place = Standings(t).IndexOf(u.id) + 1;
 			JObject league = Row("leagues", t.league_id);
 			string reward = place <= 3 ? "place_" + place : "place_other";

@@ -10,9 +10,6 @@ using Xunit;
 // Every test drives the one engine and game: none runs beside another
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The engine is one per process: the test classes run one after another
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 // The game as the example runs it: the server stand-in in-process on a free port, and the game
 // started through GameStart with its own data folder, run frame by frame.
 public class Game : IDisposable {

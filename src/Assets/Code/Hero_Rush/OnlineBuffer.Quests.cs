@@ -83,7 +83,8 @@ public partial class OnlineBuffer {
 		LeagueController.Instance.SortFights();
 	}
 
-	// The league opponent: {id, name, faction_id, level, exp, trophies, league_id, units [heroes]}
+	// The league opponent: {id, name, faction_id, level, exp, trophies, league_id, units [heroes], fight_sciences [{id,
+	// branch_id, level, choice}] (the spells it has learnt; the others at their first level and side)}
 	public void ParseEnemyModel(JSONNode node) {
 		CurrentEnemy = new PublicUser();
 		CurrentEnemy.UserID = node["id"].AsInt;
@@ -100,9 +101,16 @@ public partial class OnlineBuffer {
 			EnemyTeam.Add(ParseHero(units[i]));
 		}
 		BalanceController.Instance.ResetEnemyScience();
+		JSONNode sciences = node["fight_sciences"];
+		for (int i = 0; i < sciences.Count; i++) {
+			BattleScienceInfo info = GetEnemyBattleBranch(sciences[i]["branch_id"].AsInt);
+			info.DynamicID = sciences[i]["id"].AsInt;
+			info.Level = sciences[i]["level"].AsInt;
+			info.Choose = sciences[i]["choice"].AsInt;
+		}
 	}
 
-	// The opponent's battle science of a branch (the first level and choice unless the opponent has more)
+	// The opponent's spell of a battle science branch
 	public BattleScienceInfo GetEnemyBattleBranch(int id) {
 		if (!EnemyBattleScience.ContainsKey(id)) {
 			BattleScienceInfo info = new BattleScienceInfo();
