@@ -3,6 +3,7 @@
 // and takes lines from standard input:
 //   Type.Method args        calls a public method of the active component of that type, as a
 //   Type#N.Method args      button or card press would (N picks the N-th active one, from 1)
+//   type NAME TEXT          types the text into the active input field NAME, as the player would
 //   screen                  prints every active window with the texts of its active labels
 //   wait SECONDS            lets the game run before the next line is read
 //   quit                    ends
@@ -54,6 +55,8 @@ public static class Program {
 				return 0;
 			if (words[0] == "screen")
 				Console.Write(Screen());
+			else if (words[0] == "type" && words.Length > 1)
+				Console.WriteLine(TypeText(words[1], string.Join(" ", words.Skip(2)).Replace('_', ' ')));
 			else if (words[0] == "wait")
 				Run(double.Parse(words[1], CultureInfo.InvariantCulture));
 			else
@@ -104,6 +107,15 @@ public static class Program {
 		catch (TargetInvocationException e) {
 			return "failed " + target + ": " + e.InnerException;
 		}
+	}
+
+	// "type NAME TEXT": the player types into the active input field NAME (the field's object)
+	static string TypeText(string name, string text) {
+		InputField field = Engine.FindAll<InputField>().FirstOrDefault(f => f.name == name && f.gameObject.activeInHierarchy);
+		if (field == null)
+			return "no active input field " + name;
+		field.text = text;
+		return "ok type " + name;
 	}
 
 	static object Convert(string text, Type type) {

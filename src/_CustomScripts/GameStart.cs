@@ -124,8 +124,10 @@ public static class GameStart {
 		for (int code = 1; code <= MessageWindows.Length; code++) {
 			GameObject obj = Child(canvas, "MessageWindow" + code);
 			obj.SetActive(false);
+			obj.AddComponent<CanvasGroup>();
 			WarningWindow window = (WarningWindow)obj.AddComponent(MessageWindows[code - 1]);
 			window.Code = code;
+			Engine.Fill(window);
 			ui.MessageWindows.Add(window);
 		}
 		ui.StatusPanelMain.SetActive(true);

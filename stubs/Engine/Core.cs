@@ -144,8 +144,11 @@ namespace UnityEngine {
 			foreach (Component c in components)
 				if (type.IsInstanceOfType(c) && !c.destroyed)
 					return c;
-			if (prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface)
-				return AddComponent(type);
+			if (prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface) {
+				Component added = AddComponent(type);
+				SceneFields.Fill(added);    // a scene object's fields are there before it is shown
+				return added;
+			}
 			return null;
 		}
 
@@ -258,6 +261,7 @@ namespace UnityEngine {
 
 		[NonSerialized] internal bool awoken;
 		[NonSerialized] internal bool started;
+		[NonSerialized] internal bool filled;
 	}
 
 	public class YieldInstruction { }

@@ -6,7 +6,8 @@
 //   child object carrying that component; a GameObject field gets a bare child, inactive (windows
 //   and panels start hidden); art (Sprite, Material, ...) a blank placeholder; a string "", a list
 //   or array an empty one, a [Serializable] class a new instance (as Unity's deserializer does).
-// - Objects made this way act as prefabs: GetComponent<T> on them or their copies adds T.
+// - Objects made this way act as prefabs: GetComponent<T> on them or their copies adds T, its fields
+//   filled at once (a scene object has them before it is shown).
 // - Instantiate copies the serialized fields, pointing references inside the copy into the copy.
 // - The start gives what the scene files would: Engine.Prefab makes a prefab, Engine.SceneValues
 //   gives the values that a scene sets on each component of a type, after the filling and before
@@ -39,6 +40,11 @@ namespace UnityEngine {
 		internal static Dictionary<Type, List<Action<Component>>> values = new Dictionary<Type, List<Action<Component>>>();
 
 		internal static void Fill(Component c) {
+			if (c is Behaviour b) {
+				if (b.filled)
+					return;
+				b.filled = true;
+			}
 			foreach (FieldInfo f in Serialized(c.GetType())) {
 				object value = f.GetValue(c);
 				if (value is Object o ? o : value != null)
@@ -127,6 +133,11 @@ namespace UnityEngine {
 			foreach (Type t in components)
 				g.AddComponent(t);
 			return g;
+		}
+
+		// Gives a component its scene fields now, before it is shown (a hidden window the game fills first)
+		public static void Fill(Component c) {
+			SceneFields.Fill(c);
 		}
 
 		// The values a scene sets on every component of type T: given to each T before it wakes
