@@ -204,6 +204,32 @@ public static class GameStart {
 
 	#region Clans and chat
 	static void SetClans() {
+		// The top three's icons in the clan war list
+		Engine.SceneValues<LeagueController>(l => l.RankIcons.AddRange(new[] { new Sprite(), new Sprite(), new Sprite() }));
+		// The search's type list drops down when pressed
+		Engine.SceneValues<ClanSearchWindow>(w => w.TypesList.gameObject.SetActive(false));
+		// Fields the filling would give one shared object: the editor's country field, the chat's general list
+		Engine.SceneValues<ClanEditor>(e => e.CountryField = Child(e.gameObject, "CountryField").AddComponent<SelectField>());
+		Engine.SceneValues<ChatWindow>(w => {
+			w.clanList.isGeneral = false;
+			w.clanList.CardPrefab = ChatCardPrefab(false);
+			w.generalList = Child(w.gameObject, "generalList").AddComponent<ChatList>();
+			w.generalList.CardPrefab = ChatCardPrefab(true);
+		});
+	}
+
+	// A chat card with its labels and panel (the chat's lists fill cards while the chat is hidden)
+	static GameObject ChatCardPrefab(bool general) {
+		GameObject prefab = Engine.Prefab("ChatCard", typeof(ChatCard));
+		ChatCard card = prefab.GetComponent<ChatCard>();
+		card.isGeneral = general;
+		card.leagueIcon = Child(prefab, "leagueIcon").AddComponent<Image>();
+		card.clanPosition = Child(prefab, "clanPosition").AddComponent<Text>();
+		card.message = Child(prefab, "message").AddComponent<Text>();
+		card.time = Child(prefab, "time").AddComponent<Text>();
+		card.userName = Child(prefab, "userName").AddComponent<Text>();
+		card.additionalPanel = Child(prefab, "additionalPanel").AddComponent<ChatAdditionalPanel>();
+		return prefab;
 	}
 	#endregion
 }
