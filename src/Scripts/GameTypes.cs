@@ -21,7 +21,7 @@ public enum TypeOfEvent { Hire = 1, Exchange = 2, Siege = 3, Revolt = 4 }
 
 // Message window kinds
 public static class MessageType {
-	public const int Information = 0;
+	public const int Information = 1;
 }
 
 // Actions a player takes, for logs

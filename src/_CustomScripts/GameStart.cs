@@ -56,7 +56,7 @@ public static class GameStart {
 		Engine.SceneValues<LeagueList>(l => l.CardPrefab = Engine.Prefab("MemberCard", typeof(MemberCard)));
 		Engine.SceneValues<LeagueInfoWindow>(l => l.CardPrefab = Engine.Prefab("LeagueRewardInfo", typeof(LeagueRewardInfo)));
 		Engine.SceneValues<PackageShop>(l => l.CardPrefab = Engine.Prefab("PackageCard", typeof(PackageCard)));
-		Engine.SceneValues<ResourceShop>(l => l.CardPrefab = Engine.Prefab("ResourceCard", typeof(ResourceCard)));
+		Engine.SceneValues<ResourceShop>(l => l.CardPrefab = ResourcePanelPrefab());
 		Engine.SceneValues<ScienceSkillList>(l => l.CardPrefab = Engine.Prefab("SkillCard", typeof(SkillCard)));
 		Engine.SceneValues<ChatList>(l => l.CardPrefab = Engine.Prefab("ChatCard", typeof(ChatCard)));
 		Engine.SceneValues<TextList>(l => l.CardPrefab = Engine.Prefab("TypeCard", typeof(TypeCard)));
@@ -124,6 +124,7 @@ public static class GameStart {
 		for (int code = 1; code <= MessageWindows.Length; code++) {
 			GameObject obj = Child(canvas, "MessageWindow" + code);
 			obj.SetActive(false);
+			obj.AddComponent<CanvasGroup>();
 			WarningWindow window = (WarningWindow)obj.AddComponent(MessageWindows[code - 1]);
 			window.Code = code;
 			ui.MessageWindows.Add(window);
@@ -177,6 +178,89 @@ public static class GameStart {
 
 	#region Heroes
 	static void SetHeroes() {
+		Engine.SceneValues<HeroPanel>(p => {
+			p.ScrollGroup.transform.SetParent(p.ScrollArea.transform, false);
+			p.ButtonPanel.transform.SetParent(p.ScrollArea.transform, false);
+		});
+		// A hero card's labels sit in the state they belong to
+		Engine.SceneValues<HeroCard>(c => {
+			c.NameLabel.transform.SetParent(c.ActiveState.transform, false);
+			c.LevelLabel.transform.SetParent(c.ActiveState.transform, false);
+			c.CenterLabel.transform.SetParent(c.EmptyState.transform, false);
+			c.NeedLevelLabel.transform.SetParent(c.LockedState.transform, false);
+			c.NeedLevelText.transform.SetParent(c.LockedState.transform, false);
+			c.SlotPrice.transform.SetParent(c.BuySlotState.transform, false);
+			c.BuySlotText.transform.SetParent(c.BuySlotState.transform, false);
+		});
+		Engine.SceneValues<ManagePanel>(p => {
+			p.Buttons = Child(p.gameObject, "Buttons");
+			p.Buttons.SetActive(false);
+			p.Layer = p.Buttons.AddComponent<Canvas>();
+			p.LevelButton = LabelButton(p.Buttons, "LevelButton", "Level up");
+			p.ClassButton = LabelButton(p.Buttons, "ClassButton", "Class up");
+			p.RarityButton = LabelButton(p.Buttons, "RarityButton", "Raise rarity");
+			p.MaxLevelButton = LabelButton(p.Buttons, "MaxLevelButton", "Max level");
+			p.TrainButton = LabelButton(p.Buttons, "TrainButton", "Train");
+			p.FromTeamButton = LabelButton(p.Buttons, "FromTeamButton", "From team");
+			p.ToTeamButton = LabelButton(p.Buttons, "ToTeamButton", "To team");
+		});
+		Engine.SceneValues<TeamManager>(t => {
+			t.ManageButtons = Child(t.gameObject, "ManageButtons");
+			t.ToTeamButton = LabelButton(t.ManageButtons, "ToTeamButton", "To team").gameObject;
+			t.FromTeamButton = LabelButton(t.ManageButtons, "FromTeamButton", "From team").gameObject;
+			LabelButton(t.ManageButtons, "SellButton", "Sell");
+			LabelButton(t.ManageButtons, "UseButton", "Use");
+			LabelButton(t.ManageButtons, "ProfileButton", "Profile");
+			for (int card = 1; card <= 6; card++) {
+				t.TeamList.Add(Child(t.gameObject, "Card" + card).AddComponent<CardHeroTeam>());
+			}
+		});
+		Engine.SceneValues<HeroWindow>(w => {
+			Child(w.LevelButton, "Label").AddComponent<Text>().text = "Level up";
+			Child(w.ClassButton, "Label").AddComponent<Text>().text = "Class up";
+			Child(w.RarityButton, "Label").AddComponent<Text>().text = "Raise rarity";
+		});
+		Engine.SceneValues<CardHeroTeam>(c => Child(c.TeamMark, "Label").AddComponent<Text>().text = "In team");
+		Engine.SceneValues<HireResultWindow>(w => {
+			for (int card = 0; card < w.CardArray.Length; card++) {
+				w.CardArray[card] = Child(w.gameObject, "HeroCard" + (card + 1)).AddComponent<HireHeroCard>();
+			}
+		});
+		Engine.SceneValues<ClassWindow>(w => {
+			w.CardList.Add(Child(w.gameObject, "ClassCard1").AddComponent<ClassCard>());
+			w.CardList.Add(Child(w.gameObject, "ClassCard2").AddComponent<ClassCard>());
+		});
+		// The trainings of the first two tabs (static.json has ids 1-12)
+		Engine.SceneValues<TrainingWindow>(w => {
+			for (int id = 1; id <= 12; id++) {
+				GameObject button = Child(id <= 6 ? w.EasyTrainings : w.MediumTrainings, "Training" + id);
+				button.AddComponent<Button>();
+				TrainingButton training = button.AddComponent<TrainingButton>();
+				training.TrainingID = id;
+				w.ButtonList.Add(training);
+			}
+		});
+		Engine.SceneValues<TrainingPointShop>(s => {
+			for (int card = 1; card <= 3; card++) {
+				s.CardList.Add(Child(s.gameObject, "PointCard" + card).AddComponent<TrainingPointCard>());
+			}
+		});
+	}
+
+	// The resource shop's card: a gold offer and a crystal offer
+	static GameObject ResourcePanelPrefab() {
+		GameObject prefab = Engine.Prefab("ResourcePanel", typeof(ResourcePanel));
+		ResourcePanel panel = prefab.GetComponent<ResourcePanel>();
+		panel.GoldCard = Child(prefab, "GoldCard").AddComponent<ResourceCard>();
+		panel.CrystalCard = Child(prefab, "CrystalCard").AddComponent<ResourceCard>();
+		return prefab;
+	}
+
+	// A button with its label
+	static Button LabelButton(GameObject parent, string name, string label) {
+		GameObject obj = Child(parent, name);
+		Child(obj, "Label").AddComponent<Text>().text = label;
+		return obj.AddComponent<Button>();
 	}
 	#endregion
 

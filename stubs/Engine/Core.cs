@@ -257,6 +257,7 @@ namespace UnityEngine {
 		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
 
 		[NonSerialized] internal bool awoken;
+		[NonSerialized] internal bool filled;
 		[NonSerialized] internal bool started;
 	}
 
@@ -388,6 +389,7 @@ namespace UnityEngine {
 			components.Clear();
 			byType.Clear();
 			pendingDestroy.Clear();
+			unfilled.Clear();
 			sceneBuilders.Clear();
 			SceneFields.values.Clear();
 			Go.tweens.Clear();
@@ -421,6 +423,13 @@ namespace UnityEngine {
 		// Runs one frame of `seconds` of game time.
 		public static void Step(float seconds) {
 			Frame++;
+			while (unfilled.Count > 0) {
+				Component[] fill = unfilled.ToArray();
+				unfilled.Clear();
+				foreach (Behaviour b in fill)
+					if (!b.destroyed && b.transform.root.gameObject.scene != "prefabs")
+						Fill(b);
+			}
 			Time.unscaledDeltaTime = seconds;
 			Time.realtimeSinceStartup += seconds;
 			Time.deltaTime = seconds * Time.timeScale;
@@ -546,6 +555,8 @@ namespace UnityEngine {
 
 		internal static void Register(Component c) {
 			components.Add(c);
+			if (c is Behaviour)
+				unfilled.Add(c);
 			for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType) {
 				if (!byType.TryGetValue(t, out List<Component> list))
 					byType[t] = list = new List<Component>();
@@ -581,11 +592,22 @@ namespace UnityEngine {
 			if (c is Behaviour b) {
 				if (!b.awoken) {
 					b.awoken = true;
-					SceneFields.Fill(c);
+					Fill(b);
 					Call(c, "Awake");
 				}
 				if (b.isEnabled && !c.destroyed && c.gameObject.activeInHierarchy)
 					Call(c, "OnEnable");
+			}
+		}
+
+		// A scene's fields are there once it is loaded, on inactive objects too (Unity reads them from the
+		// scene file): what did not wake is filled at the next frame
+		static List<Component> unfilled = new List<Component>();
+
+		static void Fill(Behaviour b) {
+			if (!b.filled) {
+				b.filled = true;
+				SceneFields.Fill(b);
 			}
 		}
 

@@ -6,6 +6,8 @@ using UnityEngine;
 public class Storage : MonoBehaviour {
 	public static Storage Instance;
 	public Dictionary<int, string> CountryDictionary = new Dictionary<int, string>();
+	// The hero animation the windows show (the art is blank: one for every class)
+	public GameObject HeroAnimation;
 
 	private Dictionary<int, Island> IslandList = new Dictionary<int, Island>();
 	private Dictionary<int, JSONNode> IslandMaps = new Dictionary<int, JSONNode>();
@@ -726,7 +728,7 @@ public class Storage : MonoBehaviour {
 
 	#region Art
 	public GameObject GetBattleAnimation(int basic_class, int sub_class) { return null; }
-	public GameObject GetHeroAnimation(int basic_class, int sub_class) { return null; }
+	public GameObject GetHeroAnimation(int basic_class, int sub_class) { return HeroAnimation; }
 	public GameObject GetHeroImage(int basic_class, int sub_class) { return null; }
 	public GameObject GetBuilding(int id) { return null; }
 	public GameObject GetEventObject(int id) { return null; }
