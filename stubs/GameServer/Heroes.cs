@@ -17,14 +17,9 @@ namespace GameServer {
 		// Refusals the client has no id for
 		const string NoFreeSlot = "220", LastHero = "221", ClassFirst = "222", Locked = "223", StatLimit = "224", NoOffer = "225", NoTrainingPoints = "226";
 
-		// Whether the user has learnt a general science upgrade: the sciences' state answers it
-		partial void HasScience(User u, int upgradeId, ref bool learnt);
-
+		// A general science upgrade the offer needs (0: none)
 		void RequireScience(User u, int upgradeId) {
-			bool learnt = upgradeId == 0;
-			if (!learnt)
-				HasScience(u, upgradeId, ref learnt);
-			if (!learnt)
+			if (upgradeId != 0 && !u.science_common.Contains(upgradeId))
 				throw new Refusal(Locked, "science " + upgradeId + " not learnt");
 		}
 
@@ -258,18 +253,6 @@ namespace GameServer {
 		[Command("inapp_android")]
 		JObject InApp(User u, Dictionary<string, string> form) {
 			throw new Refusal("269", "no payment can be verified here");
-		}
-
-		// The debug console's resources (ServerController.SetResources)
-		[Command("user_set_cheat")]
-		JObject SetResources(User u, Dictionary<string, string> form) {
-			u.level = Int(form, "level");
-			u.gold = Int(form, "gold");
-			u.gems = Int(form, "gems");
-			u.magic_dust = Int(form, "magic_dust");
-			u.training_points = Int(form, "training_points");
-			u.quest_points = Int(form, "quest_points");
-			return new JObject { ["user_model"] = u.Model() };
 		}
 		#endregion
 	}

@@ -255,7 +255,7 @@ public class HeroesTests {
 		}
 	}
 
-	// Not enough gold or crystals, no free slot, the last hero
+	// Not enough gold or crystals, no free slot, the last hero, a science not learnt
 	[Fact]
 	public void HeroRulesAreKeptByTheGameAndTheServer() {
 		using (Game game = Play()) {
@@ -263,6 +263,10 @@ public class HeroesTests {
 			Interface.Instance.OpenHeroShop();
 			Send(game, "unit_create_donate", Window<HeroShop>(Interface.Instance.HeroShopWindow).GoldRecruit);
 			Hero third = Player.Instance.getHero(user.units[2].id), first = Player.Instance.getHero(user.units[0].id);
+			int gold = user.gold;
+			Send(game, "unit_create_scout_search", () => ServerController.Instance.HireStart(BalanceController.Instance.GetHireByIndex(1).ID));
+			Assert.Equal(gold, user.gold);
+			Assert.Empty(user.candidates);
 
 			Player.Instance.AddToTeam(third);
 			Assert.Contains("Need more slots", ServerController.Instance.DebugText.text);
