@@ -260,7 +260,6 @@ namespace UnityEngine {
 		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
 
 		[NonSerialized] internal bool awoken;
-		[NonSerialized] internal bool filled;
 		[NonSerialized] internal bool started;
 		[NonSerialized] internal bool filled;
 	}
@@ -611,13 +610,6 @@ namespace UnityEngine {
 		// A scene's fields are there once it is loaded, on inactive objects too (Unity reads them from the
 		// scene file): what did not wake is filled at the next frame
 		static List<Component> unfilled = new List<Component>();
-
-		static void Fill(Behaviour b) {
-			if (!b.filled) {
-				b.filled = true;
-				SceneFields.Fill(b);
-			}
-		}
 
 		internal static void Deactivate(GameObject g) {
 			foreach (Transform child in g.transform.children.ToArray())
