@@ -3,7 +3,7 @@
 // and takes lines from standard input:
 //   Type.Method args        calls a public method of the active component of that type, as a
 //   Type#N.Method args      button or card press would (N picks the N-th active one, from 1)
-//   screen                  prints every active window with the texts of its active labels
+//   screen                  prints every active window with the texts of its active labels and input fields
 //   wait SECONDS            lets the game run before the next line is read
 //   quit                    ends
 using System;
@@ -87,11 +87,11 @@ public static class Program {
 			index = int.Parse(typeName.Substring(hash + 1));
 			typeName = typeName.Substring(0, hash);
 		}
-		List<MonoBehaviour> found = Engine.FindAll<MonoBehaviour>()
+		List<Behaviour> found = Engine.FindAll<Behaviour>()
 			.Where(c => c.GetType().Name == typeName && c.gameObject.activeInHierarchy).ToList();
 		if (index < 1 || index > found.Count)
 			return "no active " + typeName + (hash >= 0 ? " #" + index : "") + " (" + found.Count + " active)";
-		MonoBehaviour target_component = found[index - 1];
+		Behaviour target_component = found[index - 1];
 		MethodInfo m = target_component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 			.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
 		if (m == null)
@@ -144,6 +144,9 @@ public static class Program {
 		foreach (Text t in g.GetComponents<Text>())
 			if (t.enabled && t.text.Length > 0)
 				texts.Add(t.name + ": " + t.text.Replace("\n", " "));
+		foreach (InputField f in g.GetComponents<InputField>())
+			if (f.enabled && !string.IsNullOrEmpty(f.text))
+				texts.Add(f.name + ": " + f.text);
 		foreach (Transform child in g.transform)
 			Collect(child.gameObject, texts, inner, false);
 	}

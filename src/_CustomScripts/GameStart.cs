@@ -124,6 +124,7 @@ public static class GameStart {
 		for (int code = 1; code <= MessageWindows.Length; code++) {
 			GameObject obj = Child(canvas, "MessageWindow" + code);
 			obj.SetActive(false);
+			obj.AddComponent<CanvasGroup>();
 			WarningWindow window = (WarningWindow)obj.AddComponent(MessageWindows[code - 1]);
 			window.Code = code;
 			ui.MessageWindows.Add(window);
@@ -182,6 +183,41 @@ public static class GameStart {
 
 	#region World
 	static void SetWorld() {
+		Engine.SceneValues<Storage>(s => {
+			GameObject templates = Engine.Prefab("MapObjects");
+			for (int type = 1; type <= 6; type++) {
+				s.CityObjects.Add(Template(templates, "City" + type, typeof(Building)));
+			}
+			foreach (TypeOfEvent type in new[] { TypeOfEvent.Hire, TypeOfEvent.Exchange, TypeOfEvent.Siege }) {
+				GameObject obj = Template(templates, "Event" + type, typeof(EventObject), typeof(SpriteRenderer));
+				obj.GetComponent<EventObject>().Type = type;
+				s.EventObjects.Add(obj);
+			}
+		});
+		Engine.SceneValues<TaxesWindow>(w => Child(w.gameObject, "IslandList").AddComponent<IslandList>());
+		Engine.SceneValues<BuildingsPanel>(p => {
+			for (int id = 1; id <= 6; id++) {
+				BuildingCard card = Child(p.gameObject, "Building" + id).AddComponent<BuildingCard>();
+				card.TypeID = id;
+				p.cardList.Add(card);
+			}
+		});
+		Engine.SceneValues<TradingWindow>(w => w.ExchangeSlider.onValueChanged.AddListener(value => w.OnSliderChange()));
+		Engine.SceneValues<SettingWindow>(w => w.LanguageList.AddComponent<LanguageList>());
+		Engine.SceneValues<ProfileWindow>(w => {
+			for (int i = 0; i < 5; i++) {
+				w.HeroesList.Add(Child(w.gameObject, "Hero" + i).AddComponent<HeroProfileCard>());
+			}
+		});
+	}
+
+	// An object kept as a prefab: active under an inactive holder, so that its copies wake
+	static GameObject Template(GameObject holder, string name, params Type[] types) {
+		GameObject obj = Child(holder, name);
+		foreach (Type type in types) {
+			obj.AddComponent(type);
+		}
+		return obj;
 	}
 	#endregion
 

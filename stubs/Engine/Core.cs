@@ -141,12 +141,15 @@ namespace UnityEngine {
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
 		public Component GetComponent(Type type) {
-			foreach (Component c in components)
-				if (type.IsInstanceOfType(c) && !c.destroyed)
-					return c;
-			if (prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface)
-				return AddComponent(type);
-			return null;
+			Component found = components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+			if (found == null && prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface)
+				found = AddComponent(type);
+			// A script got before its object was ever active has its serialized fields all the same, as in Unity
+			if (!everActive && found is Behaviour b && !b.filled) {
+				b.filled = true;
+				SceneFields.Fill(found);
+			}
+			return found;
 		}
 
 		internal Component FindComponent(Type type, bool includeInactive) {
@@ -258,6 +261,7 @@ namespace UnityEngine {
 
 		[NonSerialized] internal bool awoken;
 		[NonSerialized] internal bool started;
+		[NonSerialized] internal bool filled;
 	}
 
 	public class YieldInstruction { }
@@ -581,7 +585,10 @@ namespace UnityEngine {
 			if (c is Behaviour b) {
 				if (!b.awoken) {
 					b.awoken = true;
-					SceneFields.Fill(c);
+					if (!b.filled) {
+						b.filled = true;
+						SceneFields.Fill(c);
+					}
 					Call(c, "Awake");
 				}
 				if (b.isEnabled && !c.destroyed && c.gameObject.activeInHierarchy)

@@ -40,7 +40,9 @@ namespace UnityEngine.UI {
 	public class MaskableGraphic : Graphic { }
 
 	public class Text : MaskableGraphic {
-		public string text = string.Empty;
+		string content = string.Empty;
+		public string text { get { return content; } set { content = value ?? string.Empty; } }   // as Unity's: null is kept as ""
+
 		public int fontSize = 14;
 
 		// A line of about 40 characters, 20 units high.
@@ -118,7 +120,7 @@ namespace UnityEngine.UI {
 		public class SubmitEvent : UnityEvent<string> { }
 
 		public SubmitEvent onEndEdit = new SubmitEvent();
-		public string text = string.Empty;
+		public string text { get; set; } = string.Empty;
 		public int characterLimit;
 	}
 

@@ -3944,7 +3944,7 @@ public class ServerController : MonoBehaviour {
         OnlineBuffer.ProfileInfo p = new OnlineBuffer.ProfileInfo();
         p.level = user_model["level"].AsInt;
         p.league_id = user_model["league_id"].AsInt;
-        p.exp = user_model["league_id"].AsInt;
+        p.exp = user_model["exp"].AsInt;
         Player.PublicData pubD = new Player.PublicData();
         pubD.Name = (string)user_model["name"];
         pubD.Rating = user_model["trophies"].AsInt;

@@ -13,6 +13,10 @@ public class Storage : MonoBehaviour {
 	private Dictionary<int, ClanLevelInfo> ClanLevels = new Dictionary<int, ClanLevelInfo>();
 	private gs.HexInfo[,] MapHexes = new gs.HexInfo[0, 0];
 
+	// The map's objects, set in the scene: a city's by its type (1-6), an event's by its type (1 hire, 2 exchange, 3 siege)
+	public List<GameObject> CityObjects = new List<GameObject>();
+	public List<GameObject> EventObjects = new List<GameObject>();
+
 	void Awake() {
 		if (Instance == null) {
 			Instance = this;
@@ -728,8 +732,8 @@ public class Storage : MonoBehaviour {
 	public GameObject GetBattleAnimation(int basic_class, int sub_class) { return null; }
 	public GameObject GetHeroAnimation(int basic_class, int sub_class) { return null; }
 	public GameObject GetHeroImage(int basic_class, int sub_class) { return null; }
-	public GameObject GetBuilding(int id) { return null; }
-	public GameObject GetEventObject(int id) { return null; }
+	public GameObject GetBuilding(int id) { return id > 0 && id <= CityObjects.Count ? CityObjects[id - 1] : null; }
+	public GameObject GetEventObject(int id) { return id > 0 && id <= EventObjects.Count ? EventObjects[id - 1] : null; }
 	public BattleIcon GetHeroMiniIcon(int basic_class) { return null; }
 
 	// Missing art is a blank placeholder

@@ -15,6 +15,7 @@ public partial class WorldController : MonoBehaviour {
 
 	void Start() {
 		ServerController.OnStaticLoaded += UpdateIslandID;
+		ServerController.OnEventsUpdate += ShowEvents;
 	}
 
 	public void SetCurrentCity(City city) {

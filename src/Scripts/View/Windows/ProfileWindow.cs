@@ -172,8 +172,8 @@ public class ProfileWindow : MonoBehaviour
                     FactionIcon.SetNativeSize ();
                 }
 
-                LoadHeroes ();
             }
+            LoadHeroes ();
 
         }
     }
