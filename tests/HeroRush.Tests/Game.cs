@@ -6,7 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 
-// One game at a time: the engine stand-in is static
+// The engine is one per process: the test classes run one after another
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 // The game as the example runs it: the server stand-in in-process on a free port, and the game
