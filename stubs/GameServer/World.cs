@@ -131,8 +131,9 @@ namespace GameServer {
 
 		#region Taxes and islands
 		// The gold collected now: MainController.UpdateTaxes' rule (hours since the last collection, capped at 240, times
-		// the income of the owned cities not in revolt and of the buildings, times the band's constant)
-		public int Taxes(User u) {
+		// the income of the owned cities not in revolt and of the buildings, times the band's constant, times 1 + the reward
+		// of the last upgrade learnt in general science branch 2)
+		int Taxes(User u) {
 			float pastTime = Now - u.last_tax_timestamp;
 			float hours = Math.Min(pastTime / 3600, 240);
 			string band = hours < 5 ? null : hours <= 8 ? "TAX_5_8_HOURS" : hours <= 16 ? "TAX_9_16_HOURS" : hours <= 24 ? "TAX_17_24_HOURS"
@@ -140,7 +141,11 @@ namespace GameServer {
 			float coof = band == null ? 1 : (float)Static["constants"].First(c => (string)c["name"] == band)["value"];
 			float income = StaticCities().Where(c => u.cities.Any(x => x.city_id == (int)c["id"] && x.owned == 1 && x.under_revolt == 0))
 				.Sum(c => (int)c["gold_income"]) + u.buildings.Sum(b => (int)Row("buildings", b.building_id)["gold"]);
-			return (int)(hours * (income * coof));
+			float perHour = income * coof;
+			JToken science = Row("science", 2)["upgrades"].LastOrDefault(up => u.science_common.Contains((int)up["id"]));
+			if (science != null)
+				perHour *= 1 + (float)science["reward_value"];
+			return (int)(hours * perHour);
 		}
 
 		[Command("city_tax")]
@@ -248,22 +253,6 @@ namespace GameServer {
 			if (!users.TryGetValue(Int(form, "profile_user_id"), out User other))
 				throw new Refusal("227", "no such player");
 			return new JObject { ["user_model"] = other.Model(), ["units_team"] = new JArray(other.units.Where(x => x.in_team == 1).Select(x => x.Json())) };
-		}
-
-		// Sets the player's level (at its first exp) and resources
-		[Command("user_set_cheat")]
-		JObject SetCheat(User u, Dictionary<string, string> form) {
-			int level = Int(form, "level");
-			if (Row("exp_level", level, "level") == null)
-				throw new Refusal("228", "no such level");
-			u.exp = level > 1 ? (int)Row("exp_level", level - 1, "level")["exp"] : 0;
-			u.level = level;
-			u.gold = Int(form, "gold");
-			u.gems = Int(form, "gems");
-			u.magic_dust = Int(form, "magic_dust");
-			u.training_points = Int(form, "training_points");
-			u.quest_points = Int(form, "quest_points");
-			return new JObject { ["user_model"] = u.Model() };
 		}
 
 		[Command("user_set_cheatquestreset")]

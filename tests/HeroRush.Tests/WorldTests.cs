@@ -47,10 +47,14 @@ public class WorldTests {
 			try {
 				GameServer.Server.Clock += 30 * 3600;
 				Own(game, 1);
+				JToken science = Row("science", 2)["upgrades"][0];
+				ServerController.Instance.UpgradeGeneralScience((int)science["id"]);
+				Answered(game, "science_common_upgrade");
 				Interface.Instance.OpenTaxesWindow();
 				TaxesWindow window = TaxesWindow.Instance;
-				game.Until(() => window.GoldTotal.text != "0", "taxes shown");
-				Assert.Equal("+ " + (int)((int)Row("islands", 1)["cities"][0]["gold_income"] * Constant("TAX_25_48_HOURS")), window.GoldPerHour.text);
+				window.UpdateTaxes();
+				float perHour = (int)Row("islands", 1)["cities"][0]["gold_income"] * Constant("TAX_25_48_HOURS") * (1 + (float)science["reward_value"]);
+				Assert.Equal("+ " + (int)perHour, window.GoldPerHour.text);
 
 				int gold = User().gold, shown = int.Parse(window.GoldTotal.text);
 				window.Collect();
