@@ -142,13 +142,13 @@ namespace UnityEngine {
 
 		public Component GetComponent(Type type) {
 			Component found = components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-			if (found == null && prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface)
+			bool added = found == null && prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface;
+			if (added)
 				found = AddComponent(type);
-			// A script got before its object was ever active has its serialized fields all the same, as in Unity
-			if (!everActive && found is Behaviour b && !b.filled) {
-				b.filled = true;
+			// A scene object's fields are there before it is shown: an added component's, and those of a script got
+			// before its object was ever active
+			if (added || found != null && !everActive)
 				SceneFields.Fill(found);
-			}
 			return found;
 		}
 
@@ -589,10 +589,7 @@ namespace UnityEngine {
 			if (c is Behaviour b) {
 				if (!b.awoken) {
 					b.awoken = true;
-					if (!b.filled) {
-						b.filled = true;
-						SceneFields.Fill(c);
-					}
+					SceneFields.Fill(c);
 					Call(c, "Awake");
 				}
 				if (b.isEnabled && !c.destroyed && c.gameObject.activeInHierarchy)
