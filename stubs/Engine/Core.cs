@@ -141,15 +141,15 @@ namespace UnityEngine {
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
 		public Component GetComponent(Type type) {
-			Component found = components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-			bool added = found == null && prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface;
-			if (added)
-				found = AddComponent(type);
-			// A scene object's fields are there before it is shown: an added component's, and those of a script got
-			// before its object was ever active
-			if (added || found != null && !everActive)
-				SceneFields.Fill(found);
-			return found;
+			foreach (Component c in components)
+				if (type.IsInstanceOfType(c) && !c.destroyed)
+					return c;
+			if (prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface) {
+				Component added = AddComponent(type);
+				SceneFields.Fill(added);    // a scene object's fields are there before it is shown
+				return added;
+			}
+			return null;
 		}
 
 		internal Component FindComponent(Type type, bool includeInactive) {

@@ -231,7 +231,9 @@ public class WorldTests {
 			ProfileWindow window = Interface.Instance.PlayerWindow.GetComponent<ProfileWindow>();
 			Assert.Equal(rival.name, window.NameInput.text);
 			Assert.Equal(rival.level.ToString(), window.LvlLabel.text);
-			Assert.Equal(rival.units.Where(u => u.in_team == 1).Select(u => u.id), OnlineBuffer.Instance.OnlineProfile.HeroesList.Select(h => h.ID));
+			List<Hero> team = OnlineBuffer.Instance.OnlineProfile.HeroesList;
+			Assert.Equal(rival.units.Where(u => u.in_team == 1).Select(u => u.id), team.Select(h => h.ID));
+			Assert.Equal(team.Select(h => h.FullName + " " + h.Level), window.HeroesList.Take(team.Count).Select(c => c.ClassLabel.text + " " + c.LevelLabel.text));
 		}
 	}
 
