@@ -286,6 +286,7 @@ public static class GameStart {
 				p.cardList.Add(card);
 			}
 		});
+		Engine.SceneValues<BuildingCard>(c => c.priceCoinsText.transform.SetParent(c.bottom.transform, false));
 		Engine.SceneValues<TradingWindow>(w => w.ExchangeSlider.onValueChanged.AddListener(value => w.OnSliderChange()));
 		Engine.SceneValues<SettingWindow>(w => w.LanguageList.AddComponent<LanguageList>());
 		Engine.SceneValues<ProfileWindow>(w => {

@@ -170,6 +170,10 @@ namespace GameServer {
 			Server server = new Server(FindData(AppContext.BaseDirectory));
 			server.Start(port);
 			Console.WriteLine("Game server stand-in on http://127.0.0.1:" + port + "/");
+			// A line "clock SECONDS" on the standard input moves the clock forward (taxes and cooldowns without waiting)
+			for (string line; (line = Console.ReadLine()) != null; )
+				if (line.StartsWith("clock ") && int.TryParse(line.Substring(6), out int seconds))
+					Clock += seconds;
 			Thread.Sleep(Timeout.Infinite);
 		}
 	}

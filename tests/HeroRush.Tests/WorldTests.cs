@@ -109,6 +109,7 @@ public class WorldTests {
 			Assert.Equal(gold - price, User().gold);
 			Assert.Equal((int)Row("buildings", 1)["prices"][0]["gold"], price);
 			Assert.True(market.bottomConstructed.activeSelf);
+			Assert.False(market.priceCoinsText.gameObject.activeInHierarchy);
 			Assert.Equal("1/" + (int)Constant("BUILDING_COUNT_LIMIT_TYPE_1_3"), window.collectedText.text);
 		}
 	}
