@@ -268,12 +268,11 @@ public static class GameStart {
 	#region World
 	static void SetWorld() {
 		Engine.SceneValues<Storage>(s => {
-			GameObject templates = Engine.Prefab("MapObjects");
 			for (int type = 1; type <= 6; type++) {
-				s.CityObjects.Add(Template(templates, "City" + type, typeof(Building)));
+				s.CityObjects.Add(Engine.Prefab("City" + type, typeof(Building)));
 			}
 			foreach (TypeOfEvent type in new[] { TypeOfEvent.Hire, TypeOfEvent.Exchange, TypeOfEvent.Siege }) {
-				GameObject obj = Template(templates, "Event" + type, typeof(EventObject), typeof(SpriteRenderer));
+				GameObject obj = Engine.Prefab("Event" + type, typeof(EventObject), typeof(SpriteRenderer));
 				obj.GetComponent<EventObject>().Type = type;
 				s.EventObjects.Add(obj);
 			}
@@ -294,15 +293,6 @@ public static class GameStart {
 				w.HeroesList.Add(Child(w.gameObject, "Hero" + i).AddComponent<HeroProfileCard>());
 			}
 		});
-	}
-
-	// An object kept as a prefab: active under an inactive holder, so that its copies wake
-	static GameObject Template(GameObject holder, string name, params Type[] types) {
-		GameObject obj = Child(holder, name);
-		foreach (Type type in types) {
-			obj.AddComponent(type);
-		}
-		return obj;
 	}
 	#endregion
 

@@ -154,11 +154,11 @@ public class WorldTests {
 			TradingWindow window = Active<TradingWindow>().Single();
 			window.SelectCrystals();
 			window.ExchangeSlider.value = 5;
-			int gold = User().gold, gems = User().gems;
+			int gold = User().gold, gems = User().gems, sold = int.Parse(window.CurrentValue.text), got = int.Parse(window.ResultLabel.text);
 			window.PressExchange();
-			game.Until(() => User().gems != gems, "exchange");
-			Assert.Equal(gems - int.Parse(window.CurrentValue.text), User().gems);
-			Assert.Equal(gold + int.Parse(window.ResultLabel.text), User().gold);
+			Answered(game, "event_exchange_gemstogold");
+			Assert.Equal(gems - sold, User().gems);
+			Assert.Equal(gold + got, User().gold);
 			game.Until(() => !window.gameObject.activeSelf && !Active<EventObject>().Any(e => e.Type == TypeOfEvent.Exchange), "event done");
 		}
 	}
@@ -211,7 +211,7 @@ public class WorldTests {
 			Assert.Equal(4, (int)task["type_id"]);
 			int gold = user.gold, gems = user.gems, exp = user.exp;
 			card.Collect();
-			game.Until(() => user.gold != gold, "reward");
+			Answered(game, "task_reward");
 			Assert.Equal(gold + (int)task["gold"], user.gold);
 			Assert.Equal(gems + (int)task["crystals"], user.gems);
 			Assert.Equal(exp + (int)task["exp"], user.exp);
@@ -278,7 +278,7 @@ public class WorldTests {
 			Interface.Instance.PressConsole();
 			Assert.True(ServerController.Instance.ConsoleWindow.activeSelf);
 			ServerController.Instance.SetResources(2, 5000, 70, 30, 40, 20);
-			game.Until(() => User().level == 2, "cheat");
+			Answered(game, "user_set_cheat");
 			Assert.Equal(new[] { 5000, 70, 30, 40, 20 }, new[] { User().gold, User().gems, User().magic_dust, User().quest_points, User().training_points });
 			game.Until(() => MainStatusPanel.Instance.GoldLabel.text == "5000" && MainStatusPanel.Instance.CrystalLabel.text == "70", "resources shown");
 
