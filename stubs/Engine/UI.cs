@@ -42,7 +42,6 @@ namespace UnityEngine.UI {
 	public class Text : MaskableGraphic {
 		string content = string.Empty;
 		public string text { get { return content; } set { content = value ?? string.Empty; } }   // as Unity's: null is kept as ""
-
 		public int fontSize = 14;
 
 		// A line of about 40 characters, 20 units high.
@@ -120,7 +119,7 @@ namespace UnityEngine.UI {
 		public class SubmitEvent : UnityEvent<string> { }
 
 		public SubmitEvent onEndEdit = new SubmitEvent();
-		public string text { get; set; } = string.Empty;
+		public string text = string.Empty;
 		public int characterLimit;
 	}
 
