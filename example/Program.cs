@@ -6,7 +6,7 @@
 //                           argument of a component type is given the same way
 //   point Type#N            the next press is made with the pointer over that component's object
 //   type NAME TEXT          types the text into the active input field NAME, as the player would
-//   screen                  prints every active window with the texts of its active labels
+//   screen                  prints every active window with the texts of its active labels and input fields
 //   wait SECONDS            lets the game run before the next line is read
 //   quit                    ends
 using System;
@@ -92,7 +92,7 @@ public static class Program {
 		if (dot < 0)
 			return "unknown line: " + target;
 		string method = target.Substring(dot + 1);
-		MonoBehaviour target_component = Find(target.Substring(0, dot));
+		Behaviour target_component = Find(target.Substring(0, dot));
 		if (target_component == null)
 			return "no active " + target.Substring(0, dot);
 		MethodInfo m = target_component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
@@ -119,10 +119,10 @@ public static class Program {
 	}
 
 	// "Type" or "Type#N": the N-th active component of that type, or null
-	static MonoBehaviour Find(string target) {
+	static Behaviour Find(string target) {
 		string[] parts = target.Split('#');
 		int index = parts.Length > 1 ? int.Parse(parts[1]) : 1;
-		return Engine.FindAll<MonoBehaviour>().Where(c => c.GetType().Name == parts[0] && c.gameObject.activeInHierarchy).ElementAtOrDefault(index - 1);
+		return Engine.FindAll<Behaviour>().Where(c => c.GetType().Name == parts[0] && c.gameObject.activeInHierarchy).ElementAtOrDefault(index - 1);
 	}
 
 	static object Convert(string text, Type type) {
@@ -165,6 +165,9 @@ public static class Program {
 		foreach (Text t in g.GetComponents<Text>())
 			if (t.enabled && t.text.Length > 0)
 				texts.Add(t.name + ": " + t.text.Replace("\n", " "));
+		foreach (InputField f in g.GetComponents<InputField>())
+			if (f.enabled && !string.IsNullOrEmpty(f.text))
+				texts.Add(f.name + ": " + f.text);
 		foreach (Transform child in g.transform)
 			Collect(child.gameObject, texts, inner, false);
 	}

@@ -267,6 +267,32 @@ public static class GameStart {
 
 	#region World
 	static void SetWorld() {
+		Engine.SceneValues<Storage>(s => {
+			for (int type = 1; type <= 6; type++) {
+				s.CityObjects.Add(Engine.Prefab("City" + type, typeof(Building)));
+			}
+			foreach (TypeOfEvent type in new[] { TypeOfEvent.Hire, TypeOfEvent.Exchange, TypeOfEvent.Siege }) {
+				GameObject obj = Engine.Prefab("Event" + type, typeof(EventObject), typeof(SpriteRenderer));
+				obj.GetComponent<EventObject>().Type = type;
+				s.EventObjects.Add(obj);
+			}
+		});
+		Engine.SceneValues<TaxesWindow>(w => Child(w.gameObject, "IslandList").AddComponent<IslandList>());
+		Engine.SceneValues<BuildingsPanel>(p => {
+			for (int id = 1; id <= 6; id++) {
+				BuildingCard card = Child(p.gameObject, "Building" + id).AddComponent<BuildingCard>();
+				card.TypeID = id;
+				p.cardList.Add(card);
+			}
+		});
+		Engine.SceneValues<BuildingCard>(c => c.priceCoinsText.transform.SetParent(c.bottom.transform, false));
+		Engine.SceneValues<TradingWindow>(w => w.ExchangeSlider.onValueChanged.AddListener(value => w.OnSliderChange()));
+		Engine.SceneValues<SettingWindow>(w => w.LanguageList.AddComponent<LanguageList>());
+		Engine.SceneValues<ProfileWindow>(w => {
+			for (int i = 0; i < 5; i++) {
+				w.HeroesList.Add(Child(w.gameObject, "Hero" + i).AddComponent<HeroProfileCard>());
+			}
+		});
 	}
 	#endregion
 
