@@ -109,21 +109,10 @@ namespace GameServer {
 			u.last_quest_points_timestamp += points * period;
 		}
 
-		// Experience, and the levels it passes (exp_level: the total exp of each level) with their gold and crystals
-		void AddExp(User u, int exp) {
-			u.exp += exp;
-			for (JObject next = Row("exp_level", u.level + 1, "level"); next != null && u.exp >= (int)Row("exp_level", u.level, "level")["exp"];
-				next = Row("exp_level", u.level + 1, "level")) {
-				u.level++;
-				u.gold += (int)next["gold"];
-				u.gems += (int)next["crystals"];
-			}
-		}
-
 		JObject QuestAnswer(User u) {
 			return new JObject {
 				["user_model"] = u.Model(), ["quests"] = new JArray(u.quests.Select(q => q.Json())),
-				["quest_groups"] = new JArray(u.quest_groups.Select(g => g.Json()))
+				["quest_groups"] = new JArray(u.quest_groups.Select(g => g.Json())), ["user_tasks"] = Tasks(u)
 			};
 		}
 
@@ -166,6 +155,7 @@ namespace GameServer {
 				u.gold += (int)row["gold"];
 				u.gems += (int)row["crystals"];
 				AddExp(u, (int)row["exp"]);
+				Progress(u, 5, 1);
 				OpenQuestGroups(u);
 			}
 			RegenerateQuestPoints(u);
@@ -230,7 +220,7 @@ namespace GameServer {
 		}
 
 		JObject TournamentAnswer(User u) {
-			return new JObject { ["user_model"] = u.Model(), ["tournament"] = TournamentJson(u) };
+			return new JObject { ["user_model"] = u.Model(), ["tournament"] = TournamentJson(u), ["user_tasks"] = Tasks(u) };
 		}
 
 		// Joins the open tournament of the player's league, or a new one that waits TOURNAMENT_FIRST_PHASE_COOLDOWN for
@@ -302,8 +292,10 @@ namespace GameServer {
 				winner.trophies += Constant("TOURNAMENT_FIGHT_WIN_GLORY");
 			if (loser != null)
 				loser.trophies = Math.Max(0, loser.trophies - Constant("TOURNAMENT_FIGHT_LOSS_GLORY"));
-			if (win)
+			if (win) {
 				AddExp(u, Constant("TOURNAMENT_FIGHT_WIN_EXP_REWARD"));
+				Progress(u, 6, 1);
+			}
 			return TournamentAnswer(u);
 		}
 
@@ -324,7 +316,7 @@ namespace GameServer {
 			if (Row("leagues", next) != null)
 				u.league_id = next;
 			u.tournament = null;
-			return new JObject { ["user_model"] = u.Model() };
+			return new JObject { ["user_model"] = u.Model(), ["user_tasks"] = Tasks(u) };
 		}
 		#endregion
 	}
