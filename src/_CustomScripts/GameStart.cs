@@ -158,6 +158,7 @@ public static class GameStart {
 			tutorial.TutorialWindows.Add(Window<TutorialWindow>(tutorial.AllTutorial, "Tutorial" + code, w => w.Code = code));
 			tutorial.TutorialBack.Add(Window<TutorialWindow>(tutorial.AllTutorial, "TutorialBack" + code, w => w.Code = code));
 		}
+		Engine.FillScene();
 	}
 
 	static GameObject Child(GameObject parent, string name) {
@@ -186,7 +187,83 @@ public static class GameStart {
 	#endregion
 
 	#region Battle
+	// The weapons and spells of battles (prefabs, made once)
+	static GameObject[] BattleWeapons;
+	static GameObject[] BattleSpells;
+
+	// The "battle" scene: the store of weapons and spells, the fight with the six places of each team (back
+	// places 1-3, front places 4-6, each on a line), and the interface with its bars, hero icons and spell buttons
 	static void BuildBattleScene() {
+		if (BattleWeapons == null) {
+			BattleWeapons = new[] { Missile<Arrow>(AttackType.Range, 0.2f), Missile<MagicBall>(AttackType.Magic, 0.5f) };
+			BattleSpells = new GameObject[4];
+			for (int id = 1; id <= 4; id++) {
+				BattleSpells[id - 1] = Engine.Prefab("Spell" + id, typeof(MagicSpell));
+				BattleSpells[id - 1].GetComponent<MagicSpell>().SpellID = id;
+				BattleSpells[id - 1].SetActive(true);
+			}
+		}
+		SceneRoot<BattleStorage>(s => {
+			s.WeaponList.AddRange(BattleWeapons);
+			s.SpellList.AddRange(BattleSpells);
+			foreach (List<Sprite> icons in new[] { s.SkillIcons1, s.SkillIcons2, s.SkillIcons3, s.SkillIcons4 }) {
+				icons.Add(new Sprite());
+				icons.Add(new Sprite());
+			}
+		});
+		SceneRoot<FightController>(f => {
+			float[] lines = { -3f, -1.5f, 0f };
+			for (int place = 0; place < 6; place++) {
+				foreach (List<BattlePosition> team in new[] { f.LeftPositions, f.RightPositions }) {
+					BattlePosition position = Child(f.gameObject, "Position" + (place + 1)).AddComponent<BattlePosition>();
+					position.Line = place % 3;
+					position.transform.localPosition = new Vector3((team == f.LeftPositions ? -1f : 1f) * (place < 3 ? 6f : 4f), lines[place % 3], 0f);
+					team.Add(position);
+				}
+			}
+		});
+		BattleInterface ui = SceneRoot<BattleInterface>(b => {
+			for (int basic = 1; basic <= 5; basic++) {
+				GameObject icon = Child(b.gameObject, "HeroIcon" + basic);
+				icon.AddComponent<Image>();
+				icon.AddComponent<BattleIcon>().BasicClass = basic;
+				b.HeroIcons.Add(icon.GetComponent<BattleIcon>());
+			}
+			for (int id = 1; id <= 4; id++) {
+				GameObject button = Child(b.gameObject, "Skill" + id);
+				button.AddComponent<Image>();
+				button.AddComponent<Stores.MagicSkill>().ID = id;
+				b.SkillList.Add(button.GetComponent<Stores.MagicSkill>());
+			}
+			b.FriendProfilePrefab = Engine.Prefab("FriendProfile", typeof(BattleProfile));
+			b.EnemyProfilePrefab = Engine.Prefab("EnemyProfile", typeof(BattleProfile));
+			b.FriendProfilePrefab.SetActive(true);
+			b.EnemyProfilePrefab.SetActive(true);
+		});
+		ui.CharacterPanel.SetActive(true);
+		// The scene leaves the selected enemy unset
+		UnityEngine.Object.DestroyImmediate(ui.SelectedEnemy.gameObject);
+		ui.SelectedEnemy = null;
+	}
+
+	// An arrow or a magic ball: a trigger flying from the hero to its enemy
+	static GameObject Missile<T>(AttackType type, float size) where T : Missile {
+		GameObject missile = Engine.Prefab(typeof(T).Name, typeof(T), typeof(BoxCollider2D));
+		missile.GetComponent<T>().Type = (int)type;
+		missile.GetComponent<BoxCollider2D>().isTrigger = true;
+		missile.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, size);
+		missile.SetActive(true);
+		return missile;
+	}
+
+	// A root object of the scene carrying T, with its scene values, woken once they are set
+	static T SceneRoot<T>(Action<T> set) where T : Component {
+		GameObject obj = new GameObject(typeof(T).Name);
+		obj.SetActive(false);
+		T script = obj.AddComponent<T>();
+		set(script);
+		obj.SetActive(true);
+		return script;
 	}
 	#endregion
 

@@ -108,7 +108,9 @@ namespace UnityEngine {
 
 		public bool activeSelf { get { return active; } }
 
-		public bool activeInHierarchy { get { return !destroyed && active && (t.parent == null || t.parent.gameObject.activeInHierarchy); } }
+		// A prefab asset (a root of the "prefabs" scene) is never active in a hierarchy: its scripts do
+		// not run, while an active prefab gives active copies.
+		public bool activeInHierarchy { get { return !destroyed && active && (t.parent == null ? scene != "prefabs" : t.parent.gameObject.activeInHierarchy); } }
 
 		public void SetActive(bool value) {
 			if (active == value || destroyed)
@@ -257,6 +259,7 @@ namespace UnityEngine {
 		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
 
 		[NonSerialized] internal bool awoken;
+		[NonSerialized] internal bool filled;
 		[NonSerialized] internal bool started;
 	}
 
@@ -581,7 +584,10 @@ namespace UnityEngine {
 			if (c is Behaviour b) {
 				if (!b.awoken) {
 					b.awoken = true;
-					SceneFields.Fill(c);
+					if (!b.filled) {
+						b.filled = true;
+						SceneFields.Fill(c);
+					}
 					Call(c, "Awake");
 				}
 				if (b.isEnabled && !c.destroyed && c.gameObject.activeInHierarchy)

@@ -335,7 +335,7 @@ namespace Spine.Unity {
 			{ "Idle", 1f }, { "Run", 0.6f }, { "Shoot", 0.8f }, { "Shoot2", 0.8f }, { "Prepare", 0.5f }, { "Dead", 1f }
 		};
 
-		public Spine.AnimationState state = new Spine.AnimationState();
+		[NonSerialized] public Spine.AnimationState state = new Spine.AnimationState();   // each instance its own
 		public bool loop;
 		public float timeScale = 1f;
 		string clip;

@@ -6,6 +6,9 @@ using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 
+// One engine and one game per process: the tests run one after the other
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 // The game as the example runs it: the server stand-in in-process on a free port, and the game
 // started through GameStart with its own data folder, run frame by frame.
 public class Game : IDisposable {

@@ -578,7 +578,7 @@ public class HeroAI : MonoBehaviour {
             
             if (PreviousState == HeroState.Pause)
                 PreviousState = HeroState.Wait;
-            if (CurrentState != HeroState.Dying || CurrentState != HeroState.Disappear)
+            if (PreviousState != HeroState.Dying && PreviousState != HeroState.Disappear)
             {
                 CurrentState = HeroState.Wait;
             }

@@ -81,7 +81,7 @@ public class FightController : MonoBehaviour {
 	{
 		try
 		{
-			if (MainController.CurrentBattle == BattleType.City) 
+			if (MainController.CurrentBattle == BattleType.City || MainController.CurrentBattle == BattleType.Riot) 
 			{
 				City city_under_siege = OnlineBuffer.GetCityUnderSiege ();
 				Debug.Log ("Fight for City: " + city_under_siege.ID);

@@ -725,12 +725,98 @@ public class Storage : MonoBehaviour {
 	#endregion
 
 	#region Art
-	public GameObject GetBattleAnimation(int basic_class, int sub_class) { return null; }
-	public GameObject GetHeroAnimation(int basic_class, int sub_class) { return null; }
-	public GameObject GetHeroImage(int basic_class, int sub_class) { return null; }
-	public GameObject GetBuilding(int id) { return null; }
+	// The prefabs of the art, made once each: placeholders carrying what the scripts need
+	private Dictionary<string, GameObject> ArtPrefabs = new Dictionary<string, GameObject>();
+
+	private GameObject ArtPrefab(string key, params System.Type[] components) {
+		GameObject prefab;
+		if (!ArtPrefabs.TryGetValue(key, out prefab)) {
+			prefab = Engine.Prefab(key, components);
+			prefab.SetActive(true);
+			ArtPrefabs.Add(key, prefab);
+		}
+		return prefab;
+	}
+
+	private static GameObject ArtChild(GameObject parent, string name, float y) {
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		child.transform.localPosition = new Vector3(0f, y, 0f);
+		return child;
+	}
+
+	// A hero in battle: the hero's animation, its body, and its blade (classes 1-3) or the place its arrows
+	// (class 4) or magic balls (class 5) start from
+	public GameObject GetBattleAnimation(int basic_class, int sub_class) {
+		string key = "BattleHero" + basic_class;
+		if (!ArtPrefabs.ContainsKey(key)) {
+			GameObject hero = ArtPrefab(key, typeof(HeroAI), typeof(BoxCollider2D));
+			AnimateHero(hero, basic_class);
+			BoxCollider2D body = hero.GetComponent<BoxCollider2D>();
+			body.size = new Vector2(1f, 2f);
+			body.offset = new Vector2(0f, 1f);
+			HeroAI ai = hero.GetComponent<HeroAI>();
+			if (basic_class == 4 || basic_class == 5) {
+				ai.TypeOfAttack = basic_class == 4 ? AttackType.Range : AttackType.Magic;
+				ArtChild(hero, "WeaponPlace", 1f).AddComponent<WeaponPlace>();
+			}
+			else {
+				ai.TypeOfAttack = AttackType.Meele;
+				GameObject blade = ArtChild(hero, "Weapon", 1f);
+				AttachedWeapon weapon = blade.AddComponent<AttachedWeapon>();
+				weapon.Blade = blade.AddComponent<BoxCollider2D>();
+				weapon.Blade.isTrigger = true;
+				weapon.Blade.enabled = false;
+				weapon.Blade.size = new Vector2(4.4f, 0.4f);
+			}
+		}
+		return ArtPrefabs[key];
+	}
+
+	// The hero's Spine animation: an AnimationContainer playing its child SkeletonAnimation
+	private void AnimateHero(GameObject hero, int basic_class) {
+		AnimationContainer container = hero.AddComponent<AnimationContainer>();
+		container.SetClassID(basic_class);
+		GameObject skeleton = ArtChild(hero, "Skeleton", 0f);
+		skeleton.AddComponent<MeshRenderer>();
+		container.HeroAnimation = skeleton.AddComponent<Spine.Unity.SkeletonAnimation>();
+	}
+
+	public GameObject GetHeroAnimation(int basic_class, int sub_class) {
+		string key = "HeroAnimation" + basic_class;
+		if (!ArtPrefabs.ContainsKey(key)) {
+			AnimateHero(ArtPrefab(key), basic_class);
+		}
+		return ArtPrefabs[key];
+	}
+
+	public GameObject GetHeroImage(int basic_class, int sub_class) {
+		return ArtPrefab("HeroImage" + basic_class, typeof(SpriteRenderer));
+	}
+
+	// A city on the map: its circle (Building.RootObject) and its bag of taxes
+	public GameObject GetBuilding(int id) {
+		string key = "Building" + id;
+		if (!ArtPrefabs.ContainsKey(key)) {
+			Building building = ArtPrefab(key, typeof(SpriteRenderer), typeof(Building)).GetComponent<Building>();
+			building.BuildingType = id;
+			building.RootObject = ArtChild(building.gameObject, "Circle", 0f);
+			building.RootObject.AddComponent<SpriteRenderer>();
+			building.RootObject.AddComponent<CityCircle>();
+			building.BagIcon = ArtChild(building.gameObject, "Bag", 0f);
+		}
+		return ArtPrefabs[key];
+	}
+
 	public GameObject GetEventObject(int id) { return null; }
-	public BattleIcon GetHeroMiniIcon(int basic_class) { return null; }
+
+	public BattleIcon GetHeroMiniIcon(int basic_class) {
+		string key = "MiniIcon" + basic_class;
+		if (!ArtPrefabs.ContainsKey(key)) {
+			ArtPrefab(key, typeof(UnityEngine.UI.Image), typeof(BattleIcon)).GetComponent<BattleIcon>().BasicClass = basic_class;
+		}
+		return ArtPrefabs[key].GetComponent<BattleIcon>();
+	}
 
 	// Missing art is a blank placeholder
 	public Sprite GetBattleScienceIcon(string name) { return new Sprite(); }
