@@ -158,7 +158,6 @@ public static class GameStart {
 			tutorial.TutorialWindows.Add(Window<TutorialWindow>(tutorial.AllTutorial, "Tutorial" + code, w => w.Code = code));
 			tutorial.TutorialBack.Add(Window<TutorialWindow>(tutorial.AllTutorial, "TutorialBack" + code, w => w.Code = code));
 		}
-		Engine.FillScene();
 	}
 
 	static GameObject Child(GameObject parent, string name) {
@@ -187,21 +186,24 @@ public static class GameStart {
 	#endregion
 
 	#region Battle
-	// The weapons and spells of battles (prefabs, made once)
+	// The prefabs of battles, made once: active under an inactive holder so that their copies wake
+	static GameObject BattleAssets;
 	static GameObject[] BattleWeapons;
 	static GameObject[] BattleSpells;
 
 	// The "battle" scene: the store of weapons and spells, the fight with the six places of each team (back
 	// places 1-3, front places 4-6, each on a line), and the interface with its bars, hero icons and spell buttons
 	static void BuildBattleScene() {
-		if (BattleWeapons == null) {
+		if (BattleAssets == null) {
+			BattleAssets = Engine.Prefab("BattleAssets");
 			BattleWeapons = new[] { Missile<Arrow>(AttackType.Range, 0.2f), Missile<MagicBall>(AttackType.Magic, 0.5f) };
 			BattleSpells = new GameObject[4];
 			for (int id = 1; id <= 4; id++) {
-				BattleSpells[id - 1] = Engine.Prefab("Spell" + id, typeof(MagicSpell));
-				BattleSpells[id - 1].GetComponent<MagicSpell>().SpellID = id;
-				BattleSpells[id - 1].SetActive(true);
+				BattleSpells[id - 1] = Child(BattleAssets, "Spell" + id);
+				BattleSpells[id - 1].AddComponent<MagicSpell>().SpellID = id;
 			}
+			Child(BattleAssets, "FriendProfile").AddComponent<BattleProfile>();
+			Child(BattleAssets, "EnemyProfile").AddComponent<BattleProfile>();
 		}
 		SceneRoot<BattleStorage>(s => {
 			s.WeaponList.AddRange(BattleWeapons);
@@ -235,10 +237,8 @@ public static class GameStart {
 				button.AddComponent<Stores.MagicSkill>().ID = id;
 				b.SkillList.Add(button.GetComponent<Stores.MagicSkill>());
 			}
-			b.FriendProfilePrefab = Engine.Prefab("FriendProfile", typeof(BattleProfile));
-			b.EnemyProfilePrefab = Engine.Prefab("EnemyProfile", typeof(BattleProfile));
-			b.FriendProfilePrefab.SetActive(true);
-			b.EnemyProfilePrefab.SetActive(true);
+			b.FriendProfilePrefab = BattleAssets.transform.Find("FriendProfile").gameObject;
+			b.EnemyProfilePrefab = BattleAssets.transform.Find("EnemyProfile").gameObject;
 		});
 		ui.CharacterPanel.SetActive(true);
 		// The scene leaves the selected enemy unset
@@ -248,11 +248,11 @@ public static class GameStart {
 
 	// An arrow or a magic ball: a trigger flying from the hero to its enemy
 	static GameObject Missile<T>(AttackType type, float size) where T : Missile {
-		GameObject missile = Engine.Prefab(typeof(T).Name, typeof(T), typeof(BoxCollider2D));
-		missile.GetComponent<T>().Type = (int)type;
-		missile.GetComponent<BoxCollider2D>().isTrigger = true;
-		missile.GetComponent<BoxCollider2D>().size = new Vector2(0.5f, size);
-		missile.SetActive(true);
+		GameObject missile = Child(BattleAssets, typeof(T).Name);
+		missile.AddComponent<T>().Type = (int)type;
+		BoxCollider2D collider = missile.AddComponent<BoxCollider2D>();
+		collider.isTrigger = true;
+		collider.size = new Vector2(0.5f, size);
 		return missile;
 	}
 

@@ -108,9 +108,7 @@ namespace UnityEngine {
 
 		public bool activeSelf { get { return active; } }
 
-		// A prefab asset (a root of the "prefabs" scene) is never active in a hierarchy: its scripts do
-		// not run, while an active prefab gives active copies.
-		public bool activeInHierarchy { get { return !destroyed && active && (t.parent == null ? scene != "prefabs" : t.parent.gameObject.activeInHierarchy); } }
+		public bool activeInHierarchy { get { return !destroyed && active && (t.parent == null || t.parent.gameObject.activeInHierarchy); } }
 
 		public void SetActive(bool value) {
 			if (active == value || destroyed)
@@ -143,12 +141,15 @@ namespace UnityEngine {
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
 		public Component GetComponent(Type type) {
-			foreach (Component c in components)
-				if (type.IsInstanceOfType(c) && !c.destroyed)
-					return c;
-			if (prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface)
-				return AddComponent(type);
-			return null;
+			Component found = components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+			if (found == null && prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface)
+				found = AddComponent(type);
+			// A script got before its object was ever active has its serialized fields all the same, as in Unity
+			if (!everActive && found is Behaviour b && !b.filled) {
+				b.filled = true;
+				SceneFields.Fill(found);
+			}
+			return found;
 		}
 
 		internal Component FindComponent(Type type, bool includeInactive) {
@@ -259,8 +260,8 @@ namespace UnityEngine {
 		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
 
 		[NonSerialized] internal bool awoken;
-		[NonSerialized] internal bool filled;
 		[NonSerialized] internal bool started;
+		[NonSerialized] internal bool filled;
 	}
 
 	public class YieldInstruction { }

@@ -121,24 +121,12 @@ namespace UnityEngine {
 	}
 
 	public static partial class Engine {
-		// A prefab (an asset, not in any scene): an inactive object carrying the given components. Set it
-		// active for copies that start active (its own scripts still never run)
+		// A prefab (an asset, not in any scene): an inactive object carrying the given components
 		public static GameObject Prefab(string name, params Type[] components) {
 			GameObject g = new GameObject(name, false) { prefab = true, scene = "prefabs" };
 			foreach (Type t in components)
 				g.AddComponent(t);
 			return g;
-		}
-
-		// The scene is loaded: the scripts of its inactive objects get their fields too (a scene file sets them
-		// whether the object is active or not), as they would on waking
-		public static void FillScene() {
-			List<Behaviour> unfilled;
-			while ((unfilled = components.OfType<Behaviour>().Where(b => !b.filled && !b.destroyed && b.transform.root.gameObject.scene != "prefabs").ToList()).Count > 0)
-				foreach (Behaviour b in unfilled) {
-					b.filled = true;
-					SceneFields.Fill(b);
-				}
 		}
 
 		// The values a scene sets on every component of type T: given to each T before it wakes

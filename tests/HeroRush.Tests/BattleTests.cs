@@ -1,43 +1,159 @@
-using System;
 using System.Linq;
+using Newtonsoft.Json.Linq;
+using Stores;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class BattleTests {
-	ITestOutputHelper output;
-	public BattleTests(ITestOutputHelper o) { output = o; }
+	// A debug battle of team_size NPC heroes of the given power against the player's team, until it is fought
+	static void DebugBattle(Game game, int teamSize, int power) {
+		MainController.Instance.LoadDebugBattle(teamSize, power);
+		game.Until(() => FightController.Instance != null && FightController.FightStarted, "the fight");
+	}
+
+	// The player's heroes get these stats on the server, and the game starts again with them
+	static void TrainTeam(Game game, GameServer.User user, int stat) {
+		foreach (GameServer.Unit unit in user.units) {
+			unit.strength = unit.agility = unit.intelect = unit.speed = stat;
+		}
+		game.Start();
+	}
+
+	// A press on the island's first city, then on its window's Attack: the battle is fought to its result window
+	static void AttackFirstCity(Game game) {
+		Engine.FindAll<Building>().First(b => b.gameObject.activeInHierarchy).OnPress();
+		game.Until(() => Interface.Instance.CityCaptureWindow.activeSelf, "the city window");
+		CityBattleWindow.Instance.Attack();
+		game.Until(() => FightController.Instance != null, "the battle", 60);
+		game.Until(() => Interface.Instance.CityResultWindow.activeSelf, "the result window", 60);
+	}
 
 	[Fact]
-	public void DebugBattleIsFoughtToItsEnd() {
+	public void DebugBattleIsFoughtUntilOneSideHasNoHeroAlive() {
 		using (Game game = new Game()) {
-			MainController.Instance.LoadDebugBattle(2, 10);
-			game.Until(() => FightController.Instance != null, "battle scene");
-			game.Until(() => FightController.FightStarted, "fight start");
-			DateTime t0 = DateTime.Now; int f0 = Engine.Frame; float g0 = Time.time;
-			game.Until(() => MainController.BattleFinished, "battle end", 120);
-			output.WriteLine("frames " + (Engine.Frame - f0) + " game " + (Time.time - g0) + " real " + (DateTime.Now - t0));
-			output.WriteLine("result " + MainController.BattleResult);
-			foreach (var st in BattleController.Instance.MyAnalytics.Concat(BattleController.Instance.EnemyAnalytics))
-				output.WriteLine(st.TeamID + " class " + st.hero.BasicClass + " hits " + st.Hits + " dmg " + st.Damage + " taken " + st.DamageTaken + " hp " + st.HealthLeft);
-			game.Until(() => FightController.Instance == null, "scene closed");
+			DebugBattle(game, 2, 10);
+			FightController fight = FightController.Instance;
+			Assert.Equal(2, fight.EnemyPool.Count);
+			Assert.Equal(Player.Instance.GetBattleHeroes().Count, fight.FriendsPool.Count);
+			game.Until(() => MainController.BattleFinished, "the battle's end", 60);
+			Assert.Equal(MainController.BattleResult == 1 ? 0 : 1, fight.EnemyPool.Count(h => h.Alive));
+			Assert.Equal(MainController.BattleResult == 1 ? 1 : 0, fight.FriendsPool.Count(h => h.Alive) > 0 ? 1 : 0);
+
+			game.Until(() => Interface.Instance.ResultWindow.activeSelf, "the result window");
+			Assert.True(FightController.Instance == null);
+			Assert.False(MainController.InBattle);
 		}
 	}
+
 	[Fact]
-	public void CityCaptureLostThenWon() {
+	public void CityIsCapturedAfterAWinAndNotAfterALoss() {
 		using (Game game = new Game()) {
 			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
-			var buildings = Engine.FindAll<Building>().Where(b => b.gameObject.activeInHierarchy).ToList();
-			output.WriteLine("buildings " + buildings.Count);
-			buildings[0].OnPress();
-			game.Run(0.2f);
-			output.WriteLine("city window " + Interface.Instance.CityCaptureWindow.activeSelf + " " + CityBattleWindow.Instance.CityName.text);
-			CityBattleWindow.Instance.Attack();
-			game.Until(() => FightController.Instance != null, "battle scene");
-			game.Until(() => MainController.BattleFinished, "battle end", 120);
-			output.WriteLine("result " + MainController.BattleResult);
-			game.Until(() => Interface.Instance.CityResultWindow.activeSelf, "result window");
-			output.WriteLine("gold label " + CityResultWindow.Instance.GoldLabel.text + " owned " + WorldController.Instance.GetCity(1).Owned + " srv " + user.cities[0].owned + " city2 " + WorldController.Instance.GetCity(2).Status);
+			JObject row = (JObject)Game.Server.Static["islands"][0]["cities"][0];
+			int nextID = (int)Game.Server.Static["islands"][0]["cities"][1]["id"];
+			int gold = user.gold;
+
+			TrainTeam(game, user, 1);
+			AttackFirstCity(game);
+			City city = WorldController.Instance.GetCity((int)row["id"]);
+			City next = WorldController.Instance.GetCity(nextID);
+			Assert.Equal(0, MainController.BattleResult);
+			Assert.True(CityResultWindow.Instance.LooseBack.activeSelf);
+			Assert.False(CityResultWindow.Instance.RewardPanel.activeSelf);
+			Assert.Equal(gold - (int)row["occupation_price"], user.gold);
+			Assert.Equal(0, user.cities[0].owned + user.cities[0].under_attack);
+			Assert.False(city.Owned);
+			Assert.Equal(BuildingStatus.NotAvaliable, next.Status);
+
+			TrainTeam(game, user, 100);
+			gold = user.gold;
+			AttackFirstCity(game);
+			city = WorldController.Instance.GetCity(city.ID);
+			next = WorldController.Instance.GetCity(nextID);
+			Assert.Equal(1, MainController.BattleResult);
+			Assert.True(CityResultWindow.Instance.RewardPanel.activeSelf);
+			Assert.Equal((string)row["reward_gold"], CityResultWindow.Instance.GoldLabel.text);
+			Assert.Equal((string)row["reward_crystals"], CityResultWindow.Instance.CryLabel.text);
+			Assert.Equal((string)row["reward_xp"], CityResultWindow.Instance.ExpLabel.text);
+			Assert.Equal(1, user.cities[0].owned);
+			Assert.Equal(user.gold.ToString(), MainStatusPanel.Instance.GoldLabel.text);
+			Assert.Equal(gold - (int)row["occupation_price"] + (int)row["reward_gold"], user.gold);
+			Assert.True(city.Owned);
+			Assert.Equal(BuildingStatus.Captured, city.Status);
+			Assert.Equal(BuildingStatus.Avaliable, next.Status);
+		}
+	}
+
+	[Fact]
+	public void SpellPressedInBattleChangesItsTargetsHealth() {
+		using (Game game = new Game()) {
+			DebugBattle(game, 1, 10);
+			MagicSkill lightning = BattleInterface.Instance.SkillList.First(s => s.ID == 1);
+			MagicSkillStat stat = lightning.GetSkillStat();
+			HeroAI target = FightController.Instance.EnemyPool[0];
+			FightController.Instance.PauseHeroes(true);
+
+			lightning.Press();
+			game.Run(0.5f);
+			Assert.Equal(target.MaximumHP, target.Health);
+
+			FightController.Instance.IncreaseCounter(4, stat.ActivationPrice);
+			Assert.Equal(1f, lightning.Fill.fillAmount);
+			lightning.Press();
+			game.Until(() => target.Health < target.MaximumHP, "the spell's hit");
+			Assert.Equal(target.MaximumHP - stat.Power, target.Health);
+			Assert.Equal((int)target.Health + "/" + (int)target.MaximumHP, BattleInterface.Instance.Hp2Status.text);
+			Assert.Equal(0f, FightController.Instance.getCounter(4).Amount);
+		}
+	}
+
+	[Fact]
+	public void PauseAndResumeKeepTheDeadDead() {
+		using (Game game = new Game()) {
+			DebugBattle(game, 2, 10);
+			HeroAI dying = null;
+			game.Until(() => (dying = FightController.Instance.AllHeroesPool.Values.FirstOrDefault(h => h.CurrentState == HeroState.Dying)) != null, "a hero dying", 60);
+			FightController.Instance.PauseHeroes(true);
+			game.Run(0.5f);
+			FightController.Instance.PauseHeroes(false);
+			Assert.NotEqual(HeroState.Wait, dying.CurrentState);
+			game.Until(() => dying.CurrentState == HeroState.Disappear, "the dead hero gone");
+			Assert.False(dying.Alive);
+			Assert.False(dying.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void HitsFollowTheDodgeAndCritTables() {
+		using (Game game = new Game()) {
+			DebugBattle(game, 1, 10);
+			FightController fight = FightController.Instance;
+			HeroAI attacker = fight.FriendsPool[0], target = fight.EnemyPool[0];
+			Hero a = attacker.GetHeroProfile();
+			string key = attacker.ID + "." + target.ID;
+			Assert.Equal(fight.CalculateCritChance(attacker, target), fight.GetCritChance(attacker.ID, target.ID));
+			Assert.Equal(fight.CalculateDodgeChance(attacker, target), fight.GetDodgeChance(attacker.ID, target.ID));
+			Assert.InRange(fight.CritTable[key], 0f, 0.7f);
+			Assert.InRange(fight.DodgeTable[key], 0f, a.getDodgeLimit());
+
+			Weapon weapon = new GameObject("Weapon").AddComponent<Weapon>();
+			weapon.SetStats(new WeaponStat(a.AttackPower));
+			weapon.SetOwner(0, attacker.ID);
+			weapon.Type = (int)AttackType.Magic;
+			float health = target.Health;
+			fight.DodgeTable[key] = 1f;
+			target.HitByWeapon(weapon);
+			Assert.Equal(health, target.Health);
+
+			fight.DodgeTable[key] = 0f;
+			fight.CritTable[key] = 0f;
+			target.HitByWeapon(weapon);
+			Assert.Equal(health - a.AttackPower, target.Health);
+
+			health = target.Health;
+			fight.CritTable[key] = 1f;
+			target.HitByWeapon(weapon);
+			Assert.Equal(health - a.CritPower, target.Health);
 		}
 	}
 }

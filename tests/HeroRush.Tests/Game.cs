@@ -6,7 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 
-// One engine and one game per process: the tests run one after the other
+// One game at a time: the engine stand-in is static
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 // The game as the example runs it: the server stand-in in-process on a free port, and the game

@@ -725,14 +725,18 @@ public class Storage : MonoBehaviour {
 	#endregion
 
 	#region Art
-	// The prefabs of the art, made once each: placeholders carrying what the scripts need
+	// The prefabs of the art, made once each: placeholders carrying what the scripts need, active under an
+	// inactive holder so that their copies wake
 	private Dictionary<string, GameObject> ArtPrefabs = new Dictionary<string, GameObject>();
+	private GameObject ArtHolder;
 
-	private GameObject ArtPrefab(string key, params System.Type[] components) {
+	private GameObject ArtPrefab(string key) {
 		GameObject prefab;
 		if (!ArtPrefabs.TryGetValue(key, out prefab)) {
-			prefab = Engine.Prefab(key, components);
-			prefab.SetActive(true);
+			if (ArtHolder == null) {
+				ArtHolder = Engine.Prefab("Art");
+			}
+			prefab = ArtChild(ArtHolder, key, 0f);
 			ArtPrefabs.Add(key, prefab);
 		}
 		return prefab;
@@ -750,12 +754,12 @@ public class Storage : MonoBehaviour {
 	public GameObject GetBattleAnimation(int basic_class, int sub_class) {
 		string key = "BattleHero" + basic_class;
 		if (!ArtPrefabs.ContainsKey(key)) {
-			GameObject hero = ArtPrefab(key, typeof(HeroAI), typeof(BoxCollider2D));
+			GameObject hero = ArtPrefab(key);
+			HeroAI ai = hero.AddComponent<HeroAI>();
 			AnimateHero(hero, basic_class);
-			BoxCollider2D body = hero.GetComponent<BoxCollider2D>();
+			BoxCollider2D body = hero.AddComponent<BoxCollider2D>();
 			body.size = new Vector2(1f, 2f);
 			body.offset = new Vector2(0f, 1f);
-			HeroAI ai = hero.GetComponent<HeroAI>();
 			if (basic_class == 4 || basic_class == 5) {
 				ai.TypeOfAttack = basic_class == 4 ? AttackType.Range : AttackType.Magic;
 				ArtChild(hero, "WeaponPlace", 1f).AddComponent<WeaponPlace>();
@@ -791,19 +795,18 @@ public class Storage : MonoBehaviour {
 	}
 
 	public GameObject GetHeroImage(int basic_class, int sub_class) {
-		return ArtPrefab("HeroImage" + basic_class, typeof(SpriteRenderer));
+		string key = "HeroImage" + basic_class;
+		if (!ArtPrefabs.ContainsKey(key)) {
+			ArtPrefab(key).AddComponent<SpriteRenderer>();
+		}
+		return ArtPrefabs[key];
 	}
 
-	// A city on the map: its circle (Building.RootObject) and its bag of taxes
+	// A city on the map
 	public GameObject GetBuilding(int id) {
 		string key = "Building" + id;
 		if (!ArtPrefabs.ContainsKey(key)) {
-			Building building = ArtPrefab(key, typeof(SpriteRenderer), typeof(Building)).GetComponent<Building>();
-			building.BuildingType = id;
-			building.RootObject = ArtChild(building.gameObject, "Circle", 0f);
-			building.RootObject.AddComponent<SpriteRenderer>();
-			building.RootObject.AddComponent<CityCircle>();
-			building.BagIcon = ArtChild(building.gameObject, "Bag", 0f);
+			ArtPrefab(key).AddComponent<Building>().BuildingType = id;
 		}
 		return ArtPrefabs[key];
 	}
@@ -813,7 +816,8 @@ public class Storage : MonoBehaviour {
 	public BattleIcon GetHeroMiniIcon(int basic_class) {
 		string key = "MiniIcon" + basic_class;
 		if (!ArtPrefabs.ContainsKey(key)) {
-			ArtPrefab(key, typeof(UnityEngine.UI.Image), typeof(BattleIcon)).GetComponent<BattleIcon>().BasicClass = basic_class;
+			ArtPrefab(key).AddComponent<UnityEngine.UI.Image>();
+			ArtPrefabs[key].AddComponent<BattleIcon>().BasicClass = basic_class;
 		}
 		return ArtPrefabs[key].GetComponent<BattleIcon>();
 	}
