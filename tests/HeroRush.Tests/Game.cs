@@ -5,6 +5,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
+using Xunit;
+
+// Every test drives the one engine and game: none runs beside another
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // One game at a time: the engine stand-in is static
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
