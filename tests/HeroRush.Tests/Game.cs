@@ -10,9 +10,6 @@ using Xunit;
 // Every test drives the one engine and game: none runs beside another
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One game at a time: the engine stand-in is static
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 // The game as the example runs it: the server stand-in in-process on a free port, and the game
 // started through GameStart with its own data folder, run frame by frame.
 public class Game : IDisposable {
