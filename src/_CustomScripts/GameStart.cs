@@ -226,16 +226,16 @@ public static class GameStart {
 		});
 		BattleInterface ui = SceneRoot<BattleInterface>(b => {
 			for (int basic = 1; basic <= 5; basic++) {
-				GameObject icon = Child(b.gameObject, "HeroIcon" + basic);
-				icon.AddComponent<Image>();
-				icon.AddComponent<BattleIcon>().BasicClass = basic;
-				b.HeroIcons.Add(icon.GetComponent<BattleIcon>());
+				BattleIcon icon = Child(b.gameObject, "HeroIcon" + basic).AddComponent<BattleIcon>();
+				icon.gameObject.AddComponent<Image>();
+				icon.BasicClass = basic;
+				b.HeroIcons.Add(icon);
 			}
 			for (int id = 1; id <= 4; id++) {
-				GameObject button = Child(b.gameObject, "Skill" + id);
-				button.AddComponent<Image>();
-				button.AddComponent<Stores.MagicSkill>().ID = id;
-				b.SkillList.Add(button.GetComponent<Stores.MagicSkill>());
+				Stores.MagicSkill button = Child(b.gameObject, "Skill" + id).AddComponent<Stores.MagicSkill>();
+				button.gameObject.AddComponent<Image>();
+				button.ID = id;
+				b.SkillList.Add(button);
 			}
 			b.FriendProfilePrefab = BattleAssets.transform.Find("FriendProfile").gameObject;
 			b.EnemyProfilePrefab = BattleAssets.transform.Find("EnemyProfile").gameObject;

@@ -19,9 +19,10 @@ public class BattleTests {
 		game.Start();
 	}
 
-	// A press on the island's first city, then on its window's Attack: the battle is fought to its result window
-	static void AttackFirstCity(Game game) {
-		Engine.FindAll<Building>().First(b => b.gameObject.activeInHierarchy).OnPress();
+	// A press on a city of the island (by its place in the island's list), then on its window's Attack: the battle
+	// is fought to its result window
+	static void AttackCity(Game game, int index) {
+		Engine.FindAll<Building>().Where(b => b.gameObject.activeInHierarchy).ElementAt(index).OnPress();
 		game.Until(() => Interface.Instance.CityCaptureWindow.activeSelf, "the city window");
 		CityBattleWindow.Instance.Attack();
 		game.Until(() => FightController.Instance != null, "the battle", 60);
@@ -54,7 +55,7 @@ public class BattleTests {
 			int gold = user.gold;
 
 			TrainTeam(game, user, 1);
-			AttackFirstCity(game);
+			AttackCity(game, 0);
 			City city = WorldController.Instance.GetCity((int)row["id"]);
 			City next = WorldController.Instance.GetCity(nextID);
 			Assert.Equal(0, MainController.BattleResult);
@@ -67,7 +68,7 @@ public class BattleTests {
 
 			TrainTeam(game, user, 100);
 			gold = user.gold;
-			AttackFirstCity(game);
+			AttackCity(game, 0);
 			city = WorldController.Instance.GetCity(city.ID);
 			next = WorldController.Instance.GetCity(nextID);
 			Assert.Equal(1, MainController.BattleResult);
