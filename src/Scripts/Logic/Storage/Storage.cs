@@ -6,6 +6,8 @@ using UnityEngine;
 public class Storage : MonoBehaviour {
 	public static Storage Instance;
 	public Dictionary<int, string> CountryDictionary = new Dictionary<int, string>();
+	// The hero animation the windows show (the art is blank: one for every class)
+	public GameObject HeroAnimation;
 
 	private Dictionary<int, Island> IslandList = new Dictionary<int, Island>();
 	private Dictionary<int, JSONNode> IslandMaps = new Dictionary<int, JSONNode>();
@@ -749,14 +751,18 @@ public class Storage : MonoBehaviour {
 		return child;
 	}
 
-	// A hero in battle: the hero's animation, its body, and its blade (classes 1-3) or the place its arrows
-	// (class 4) or magic balls (class 5) start from
+	// A hero in battle: its Spine animation (an AnimationContainer playing its child SkeletonAnimation), its body,
+	// and its blade (classes 1-3) or the place its arrows (class 4) or magic balls (class 5) start from
 	public GameObject GetBattleAnimation(int basic_class, int sub_class) {
 		string key = "BattleHero" + basic_class;
 		if (!ArtPrefabs.ContainsKey(key)) {
 			GameObject hero = ArtPrefab(key);
 			HeroAI ai = hero.AddComponent<HeroAI>();
-			AnimateHero(hero, basic_class);
+			AnimationContainer container = hero.AddComponent<AnimationContainer>();
+			container.SetClassID(basic_class);
+			GameObject skeleton = ArtChild(hero, "Skeleton", 0f);
+			skeleton.AddComponent<MeshRenderer>();
+			container.HeroAnimation = skeleton.AddComponent<Spine.Unity.SkeletonAnimation>();
 			BoxCollider2D body = hero.AddComponent<BoxCollider2D>();
 			body.size = new Vector2(1f, 2f);
 			body.offset = new Vector2(0f, 1f);
@@ -777,30 +783,8 @@ public class Storage : MonoBehaviour {
 		return ArtPrefabs[key];
 	}
 
-	// The hero's Spine animation: an AnimationContainer playing its child SkeletonAnimation
-	private void AnimateHero(GameObject hero, int basic_class) {
-		AnimationContainer container = hero.AddComponent<AnimationContainer>();
-		container.SetClassID(basic_class);
-		GameObject skeleton = ArtChild(hero, "Skeleton", 0f);
-		skeleton.AddComponent<MeshRenderer>();
-		container.HeroAnimation = skeleton.AddComponent<Spine.Unity.SkeletonAnimation>();
-	}
-
-	public GameObject GetHeroAnimation(int basic_class, int sub_class) {
-		string key = "HeroAnimation" + basic_class;
-		if (!ArtPrefabs.ContainsKey(key)) {
-			AnimateHero(ArtPrefab(key), basic_class);
-		}
-		return ArtPrefabs[key];
-	}
-
-	public GameObject GetHeroImage(int basic_class, int sub_class) {
-		string key = "HeroImage" + basic_class;
-		if (!ArtPrefabs.ContainsKey(key)) {
-			ArtPrefab(key).AddComponent<SpriteRenderer>();
-		}
-		return ArtPrefabs[key];
-	}
+	public GameObject GetHeroAnimation(int basic_class, int sub_class) { return HeroAnimation; }
+	public GameObject GetHeroImage(int basic_class, int sub_class) { return null; }
 
 	// A city on the map
 	public GameObject GetBuilding(int id) {
