@@ -40,7 +40,8 @@ namespace UnityEngine.UI {
 	public class MaskableGraphic : Graphic { }
 
 	public class Text : MaskableGraphic {
-		public string text = string.Empty;
+		string content = string.Empty;
+		public string text { get { return content; } set { content = value ?? string.Empty; } }   // as Unity's: null is kept as ""
 		public int fontSize = 14;
 
 		// A line of about 40 characters, 20 units high.

@@ -157,4 +157,31 @@ public class BattleTests {
 			Assert.Equal(health - a.CritPower, target.Health);
 		}
 	}
+
+	[Fact]
+	public void LostBattleRaisesARiotThatABattlePutsDown() {
+		using (Game game = new Game()) {
+			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			JObject row = (JObject)Game.Server.Static["islands"][0]["cities"][0];
+			user.cities[0].owned = 1;
+			TrainTeam(game, user, 1);
+			AttackCity(game, 1);
+			Assert.Equal(0, MainController.BattleResult);
+			Assert.Equal(1, user.cities[0].under_revolt);
+
+			TrainTeam(game, user, 100);
+			City city = WorldController.Instance.GetCity((int)row["id"]);
+			Assert.True(city.UnderRevolt);
+			Assert.Equal(BuildingStatus.Riot, city.Status);
+			int gold = user.gold;
+			AttackCity(game, 0);
+			Assert.Equal(BattleType.Riot, MainController.CurrentBattle);
+			Assert.Equal(1, MainController.BattleResult);
+			game.Until(() => user.cities[0].under_revolt == 0, "the riot put down");
+			Assert.Equal(1, user.cities[0].owned);
+			Assert.Equal(gold + (int)row["gold_income"], user.gold);
+			Assert.Equal((string)row["gold_income"], CityResultWindow.Instance.GoldLabel.text);
+			Assert.True(CityResultWindow.Instance.WinBack.activeSelf);
+		}
+	}
 }
