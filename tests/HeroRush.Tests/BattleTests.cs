@@ -20,13 +20,19 @@ public class BattleTests {
 	}
 
 	// A press on a city of the island (by its place in the island's list), then on its window's Attack: the battle
-	// is fought to its result window
-	static void AttackCity(Game game, int index) {
+	// is fought to its result window. Gives the number of enemy heroes fought
+	static int AttackCity(Game game, int index) {
 		Engine.FindAll<Building>().Where(b => b.gameObject.activeInHierarchy).ElementAt(index).OnPress();
 		game.Until(() => Interface.Instance.CityCaptureWindow.activeSelf, "the city window");
 		CityBattleWindow.Instance.Attack();
-		game.Until(() => FightController.Instance != null, "the battle", 60);
+		game.Until(() => FightController.Instance != null && FightController.FightStarted, "the battle", 60);
+		int enemies = FightController.Instance.EnemyPool.Count;
 		game.Until(() => Interface.Instance.CityResultWindow.activeSelf, "the result window", 60);
+		return enemies;
+	}
+
+	static int NPCCount(JObject city) {
+		return city["npcs"].Sum(n => (int)n["count"]);
 	}
 
 	[Fact]
@@ -68,7 +74,7 @@ public class BattleTests {
 
 			TrainTeam(game, user, 100);
 			gold = user.gold;
-			AttackCity(game, 0);
+			Assert.Equal(NPCCount(row), AttackCity(game, 0));
 			city = WorldController.Instance.GetCity(city.ID);
 			next = WorldController.Instance.GetCity(nextID);
 			Assert.Equal(1, MainController.BattleResult);
@@ -174,7 +180,7 @@ public class BattleTests {
 			Assert.True(city.UnderRevolt);
 			Assert.Equal(BuildingStatus.Riot, city.Status);
 			int gold = user.gold;
-			AttackCity(game, 0);
+			Assert.Equal(NPCCount(row), AttackCity(game, 0));
 			Assert.Equal(BattleType.Riot, MainController.CurrentBattle);
 			Assert.Equal(1, MainController.BattleResult);
 			game.Until(() => user.cities[0].under_revolt == 0, "the riot put down");
