@@ -297,7 +297,84 @@ public static class GameStart {
 	#endregion
 
 	#region Battle
+	// The prefabs of battles, made once: active under an inactive holder so that their copies wake
+	static GameObject BattleAssets;
+	static GameObject[] BattleWeapons;
+	static GameObject[] BattleSpells;
+
+	// The "battle" scene: the store of weapons and spells, the fight with the six places of each team (back
+	// places 1-3, front places 4-6, each on a line), and the interface with its bars, hero icons and spell buttons
 	static void BuildBattleScene() {
+		if (BattleAssets == null) {
+			BattleAssets = Engine.Prefab("BattleAssets");
+			BattleWeapons = new[] { Missile<Arrow>(AttackType.Range, 0.2f), Missile<MagicBall>(AttackType.Magic, 0.5f) };
+			BattleSpells = new GameObject[4];
+			for (int id = 1; id <= 4; id++) {
+				BattleSpells[id - 1] = Child(BattleAssets, "Spell" + id);
+				BattleSpells[id - 1].AddComponent<MagicSpell>().SpellID = id;
+			}
+			Child(BattleAssets, "FriendProfile").AddComponent<BattleProfile>();
+			Child(BattleAssets, "EnemyProfile").AddComponent<BattleProfile>();
+		}
+		SceneRoot<BattleStorage>(s => {
+			s.WeaponList.AddRange(BattleWeapons);
+			s.SpellList.AddRange(BattleSpells);
+			foreach (List<Sprite> icons in new[] { s.SkillIcons1, s.SkillIcons2, s.SkillIcons3, s.SkillIcons4 }) {
+				icons.Add(new Sprite());
+				icons.Add(new Sprite());
+			}
+		});
+		SceneRoot<FightController>(f => {
+			float[] lines = { -3f, -1.5f, 0f };
+			for (int place = 0; place < 6; place++) {
+				foreach (List<BattlePosition> team in new[] { f.LeftPositions, f.RightPositions }) {
+					BattlePosition position = Child(f.gameObject, "Position" + (place + 1)).AddComponent<BattlePosition>();
+					position.Line = place % 3;
+					position.transform.localPosition = new Vector3((team == f.LeftPositions ? -1f : 1f) * (place < 3 ? 6f : 4f), lines[place % 3], 0f);
+					team.Add(position);
+				}
+			}
+		});
+		BattleInterface ui = SceneRoot<BattleInterface>(b => {
+			for (int basic = 1; basic <= 5; basic++) {
+				BattleIcon icon = Child(b.gameObject, "HeroIcon" + basic).AddComponent<BattleIcon>();
+				icon.gameObject.AddComponent<Image>();
+				icon.BasicClass = basic;
+				b.HeroIcons.Add(icon);
+			}
+			for (int id = 1; id <= 4; id++) {
+				Stores.MagicSkill button = Child(b.gameObject, "Skill" + id).AddComponent<Stores.MagicSkill>();
+				button.gameObject.AddComponent<Image>();
+				button.ID = id;
+				b.SkillList.Add(button);
+			}
+			b.FriendProfilePrefab = BattleAssets.transform.Find("FriendProfile").gameObject;
+			b.EnemyProfilePrefab = BattleAssets.transform.Find("EnemyProfile").gameObject;
+		});
+		ui.CharacterPanel.SetActive(true);
+		// The scene leaves the selected enemy unset
+		UnityEngine.Object.DestroyImmediate(ui.SelectedEnemy.gameObject);
+		ui.SelectedEnemy = null;
+	}
+
+	// An arrow or a magic ball: a trigger flying from the hero to its enemy
+	static GameObject Missile<T>(AttackType type, float size) where T : Missile {
+		GameObject missile = Child(BattleAssets, typeof(T).Name);
+		missile.AddComponent<T>().Type = (int)type;
+		BoxCollider2D collider = missile.AddComponent<BoxCollider2D>();
+		collider.isTrigger = true;
+		collider.size = new Vector2(0.5f, size);
+		return missile;
+	}
+
+	// A root object of the scene carrying T, with its scene values, woken once they are set
+	static T SceneRoot<T>(Action<T> set) where T : Component {
+		GameObject obj = new GameObject(typeof(T).Name);
+		obj.SetActive(false);
+		T script = obj.AddComponent<T>();
+		set(script);
+		obj.SetActive(true);
+		return script;
 	}
 	#endregion
 

@@ -731,12 +731,75 @@ public class Storage : MonoBehaviour {
 	#endregion
 
 	#region Art
-	public GameObject GetBattleAnimation(int basic_class, int sub_class) { return null; }
+	// The prefabs of the art, made once each: placeholders carrying what the scripts need, active under an
+	// inactive holder so that their copies wake
+	private Dictionary<string, GameObject> ArtPrefabs = new Dictionary<string, GameObject>();
+	private GameObject ArtHolder;
+
+	private GameObject ArtPrefab(string key) {
+		GameObject prefab;
+		if (!ArtPrefabs.TryGetValue(key, out prefab)) {
+			if (ArtHolder == null) {
+				ArtHolder = Engine.Prefab("Art");
+			}
+			prefab = ArtChild(ArtHolder, key, 0f);
+			ArtPrefabs.Add(key, prefab);
+		}
+		return prefab;
+	}
+
+	private static GameObject ArtChild(GameObject parent, string name, float y) {
+		GameObject child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		child.transform.localPosition = new Vector3(0f, y, 0f);
+		return child;
+	}
+
+	// A hero in battle: its Spine animation (an AnimationContainer playing its child SkeletonAnimation), its body,
+	// and its blade (classes 1-3) or the place its arrows (class 4) or magic balls (class 5) start from
+	public GameObject GetBattleAnimation(int basic_class, int sub_class) {
+		string key = "BattleHero" + basic_class;
+		if (!ArtPrefabs.ContainsKey(key)) {
+			GameObject hero = ArtPrefab(key);
+			HeroAI ai = hero.AddComponent<HeroAI>();
+			AnimationContainer container = hero.AddComponent<AnimationContainer>();
+			container.SetClassID(basic_class);
+			GameObject skeleton = ArtChild(hero, "Skeleton", 0f);
+			skeleton.AddComponent<MeshRenderer>();
+			container.HeroAnimation = skeleton.AddComponent<Spine.Unity.SkeletonAnimation>();
+			BoxCollider2D body = hero.AddComponent<BoxCollider2D>();
+			body.size = new Vector2(1f, 2f);
+			body.offset = new Vector2(0f, 1f);
+			if (basic_class == 4 || basic_class == 5) {
+				ai.TypeOfAttack = basic_class == 4 ? AttackType.Range : AttackType.Magic;
+				ArtChild(hero, "WeaponPlace", 1f).AddComponent<WeaponPlace>();
+			}
+			else {
+				ai.TypeOfAttack = AttackType.Meele;
+				GameObject blade = ArtChild(hero, "Weapon", 1f);
+				AttachedWeapon weapon = blade.AddComponent<AttachedWeapon>();
+				weapon.Blade = blade.AddComponent<BoxCollider2D>();
+				weapon.Blade.isTrigger = true;
+				weapon.Blade.enabled = false;
+				weapon.Blade.size = new Vector2(4.4f, 0.4f);
+			}
+		}
+		return ArtPrefabs[key];
+	}
+
 	public GameObject GetHeroAnimation(int basic_class, int sub_class) { return HeroAnimation; }
 	public GameObject GetHeroImage(int basic_class, int sub_class) { return null; }
 	public GameObject GetBuilding(int id) { return id > 0 && id <= CityObjects.Count ? CityObjects[id - 1] : null; }
 	public GameObject GetEventObject(int id) { return id > 0 && id <= EventObjects.Count ? EventObjects[id - 1] : null; }
-	public BattleIcon GetHeroMiniIcon(int basic_class) { return null; }
+
+	public BattleIcon GetHeroMiniIcon(int basic_class) {
+		string key = "MiniIcon" + basic_class;
+		if (!ArtPrefabs.ContainsKey(key)) {
+			ArtPrefab(key).AddComponent<UnityEngine.UI.Image>();
+			ArtPrefabs[key].AddComponent<BattleIcon>().BasicClass = basic_class;
+		}
+		return ArtPrefabs[key].GetComponent<BattleIcon>();
+	}
 
 	// Missing art is a blank placeholder
 	public Sprite GetBattleScienceIcon(string name) { return new Sprite(); }

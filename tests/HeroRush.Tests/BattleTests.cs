@@ -1,0 +1,193 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Stores;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests {
+	// A debug battle of team_size NPC heroes of the given power against the player's team, until it is fought
+	static void DebugBattle(Game game, int teamSize, int power) {
+		MainController.Instance.LoadDebugBattle(teamSize, power);
+		game.Until(() => FightController.Instance != null && FightController.FightStarted, "the fight");
+	}
+
+	// The player's heroes get these stats on the server, and the game starts again with them
+	static void TrainTeam(Game game, GameServer.User user, int stat) {
+		foreach (GameServer.Unit unit in user.units) {
+			unit.strength = unit.agility = unit.intelect = unit.speed = stat;
+		}
+		game.Start();
+	}
+
+	// A press on a city of the island (by its place in the island's list), then on its window's Attack: the battle
+	// is fought to its result window. Gives the number of enemy heroes fought
+	static int AttackCity(Game game, int index) {
+		Engine.FindAll<Building>().Where(b => b.gameObject.activeInHierarchy).ElementAt(index).OnPress();
+		game.Until(() => Interface.Instance.CityCaptureWindow.activeSelf, "the city window");
+		CityBattleWindow.Instance.Attack();
+		game.Until(() => FightController.Instance != null && FightController.FightStarted, "the battle", 60);
+		int enemies = FightController.Instance.EnemyPool.Count;
+		game.Until(() => Interface.Instance.CityResultWindow.activeSelf, "the result window", 60);
+		return enemies;
+	}
+
+	static int NPCCount(JObject city) {
+		return city["npcs"].Sum(n => (int)n["count"]);
+	}
+
+	[Fact]
+	public void DebugBattleIsFoughtUntilOneSideHasNoHeroAlive() {
+		using (Game game = new Game()) {
+			DebugBattle(game, 2, 10);
+			FightController fight = FightController.Instance;
+			Assert.Equal(2, fight.EnemyPool.Count);
+			Assert.Equal(Player.Instance.GetBattleHeroes().Count, fight.FriendsPool.Count);
+			game.Until(() => MainController.BattleFinished, "the battle's end", 60);
+			Assert.Equal(MainController.BattleResult == 1 ? 0 : 1, fight.EnemyPool.Count(h => h.Alive));
+			Assert.Equal(MainController.BattleResult == 1 ? 1 : 0, fight.FriendsPool.Count(h => h.Alive) > 0 ? 1 : 0);
+
+			game.Until(() => Interface.Instance.ResultWindow.activeSelf, "the result window");
+			Assert.True(FightController.Instance == null);
+			Assert.False(MainController.InBattle);
+		}
+	}
+
+	[Fact]
+	public void CityIsCapturedAfterAWinAndNotAfterALoss() {
+		using (Game game = new Game()) {
+			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			JObject row = (JObject)Game.Server.Static["islands"][0]["cities"][0];
+			int nextID = (int)Game.Server.Static["islands"][0]["cities"][1]["id"];
+			int gold = user.gold;
+
+			TrainTeam(game, user, 1);
+			AttackCity(game, 0);
+			City city = WorldController.Instance.GetCity((int)row["id"]);
+			City next = WorldController.Instance.GetCity(nextID);
+			Assert.Equal(0, MainController.BattleResult);
+			Assert.True(CityResultWindow.Instance.LooseBack.activeSelf);
+			Assert.False(CityResultWindow.Instance.RewardPanel.activeSelf);
+			Assert.Equal(gold - (int)row["occupation_price"], user.gold);
+			Assert.Equal(0, user.cities[0].owned + user.cities[0].under_attack);
+			Assert.False(city.Owned);
+			Assert.Equal(BuildingStatus.NotAvaliable, next.Status);
+
+			TrainTeam(game, user, 100);
+			gold = user.gold;
+			Assert.Equal(NPCCount(row), AttackCity(game, 0));
+			city = WorldController.Instance.GetCity(city.ID);
+			next = WorldController.Instance.GetCity(nextID);
+			Assert.Equal(1, MainController.BattleResult);
+			Assert.True(CityResultWindow.Instance.RewardPanel.activeSelf);
+			Assert.Equal((string)row["reward_gold"], CityResultWindow.Instance.GoldLabel.text);
+			Assert.Equal((string)row["reward_crystals"], CityResultWindow.Instance.CryLabel.text);
+			Assert.Equal((string)row["reward_xp"], CityResultWindow.Instance.ExpLabel.text);
+			Assert.Equal(1, user.cities[0].owned);
+			Assert.Equal(user.gold.ToString(), MainStatusPanel.Instance.GoldLabel.text);
+			Assert.Equal(gold - (int)row["occupation_price"] + (int)row["reward_gold"], user.gold);
+			Assert.True(city.Owned);
+			Assert.Equal(BuildingStatus.Captured, city.Status);
+			Assert.Equal(BuildingStatus.Avaliable, next.Status);
+		}
+	}
+
+	[Fact]
+	public void SpellPressedInBattleChangesItsTargetsHealth() {
+		using (Game game = new Game()) {
+			DebugBattle(game, 1, 10);
+			MagicSkill lightning = BattleInterface.Instance.SkillList.First(s => s.ID == 1);
+			MagicSkillStat stat = lightning.GetSkillStat();
+			HeroAI target = FightController.Instance.EnemyPool[0];
+			FightController.Instance.PauseHeroes(true);
+
+			lightning.Press();
+			game.Run(0.5f);
+			Assert.Equal(target.MaximumHP, target.Health);
+
+			FightController.Instance.IncreaseCounter(4, stat.ActivationPrice);
+			Assert.Equal(1f, lightning.Fill.fillAmount);
+			lightning.Press();
+			game.Until(() => target.Health < target.MaximumHP, "the spell's hit");
+			Assert.Equal(target.MaximumHP - stat.Power, target.Health);
+			Assert.Equal((int)target.Health + "/" + (int)target.MaximumHP, BattleInterface.Instance.Hp2Status.text);
+			Assert.Equal(0f, FightController.Instance.getCounter(4).Amount);
+		}
+	}
+
+	[Fact]
+	public void PauseAndResumeKeepTheDeadDead() {
+		using (Game game = new Game()) {
+			DebugBattle(game, 2, 10);
+			HeroAI dying = null;
+			game.Until(() => (dying = FightController.Instance.AllHeroesPool.Values.FirstOrDefault(h => h.CurrentState == HeroState.Dying)) != null, "a hero dying", 60);
+			FightController.Instance.PauseHeroes(true);
+			game.Run(0.5f);
+			FightController.Instance.PauseHeroes(false);
+			Assert.NotEqual(HeroState.Wait, dying.CurrentState);
+			game.Until(() => dying.CurrentState == HeroState.Disappear, "the dead hero gone");
+			Assert.False(dying.Alive);
+			Assert.False(dying.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void HitsFollowTheDodgeAndCritTables() {
+		using (Game game = new Game()) {
+			DebugBattle(game, 1, 10);
+			FightController fight = FightController.Instance;
+			HeroAI attacker = fight.FriendsPool[0], target = fight.EnemyPool[0];
+			Hero a = attacker.GetHeroProfile();
+			string key = attacker.ID + "." + target.ID;
+			Assert.Equal(fight.CalculateCritChance(attacker, target), fight.GetCritChance(attacker.ID, target.ID));
+			Assert.Equal(fight.CalculateDodgeChance(attacker, target), fight.GetDodgeChance(attacker.ID, target.ID));
+			Assert.InRange(fight.CritTable[key], 0f, 0.7f);
+			Assert.InRange(fight.DodgeTable[key], 0f, a.getDodgeLimit());
+
+			Weapon weapon = new GameObject("Weapon").AddComponent<Weapon>();
+			weapon.SetStats(new WeaponStat(a.AttackPower));
+			weapon.SetOwner(0, attacker.ID);
+			weapon.Type = (int)AttackType.Magic;
+			float health = target.Health;
+			fight.DodgeTable[key] = 1f;
+			target.HitByWeapon(weapon);
+			Assert.Equal(health, target.Health);
+
+			fight.DodgeTable[key] = 0f;
+			fight.CritTable[key] = 0f;
+			target.HitByWeapon(weapon);
+			Assert.Equal(health - a.AttackPower, target.Health);
+
+			health = target.Health;
+			fight.CritTable[key] = 1f;
+			target.HitByWeapon(weapon);
+			Assert.Equal(health - a.CritPower, target.Health);
+		}
+	}
+
+	[Fact]
+	public void LostBattleRaisesARiotThatABattlePutsDown() {
+		using (Game game = new Game()) {
+			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			JObject row = (JObject)Game.Server.Static["islands"][0]["cities"][0];
+			user.cities[0].owned = 1;
+			TrainTeam(game, user, 1);
+			AttackCity(game, 1);
+			Assert.Equal(0, MainController.BattleResult);
+			Assert.Equal(1, user.cities[0].under_revolt);
+
+			TrainTeam(game, user, 100);
+			City city = WorldController.Instance.GetCity((int)row["id"]);
+			Assert.True(city.UnderRevolt);
+			Assert.Equal(BuildingStatus.Riot, city.Status);
+			int gold = user.gold;
+			Assert.Equal(NPCCount(row), AttackCity(game, 0));
+			Assert.Equal(BattleType.Riot, MainController.CurrentBattle);
+			Assert.Equal(1, MainController.BattleResult);
+			game.Until(() => user.cities[0].under_revolt == 0, "the riot put down");
+			Assert.Equal(1, user.cities[0].owned);
+			Assert.Equal(gold + (int)row["gold_income"], user.gold);
+			Assert.Equal((string)row["gold_income"], CityResultWindow.Instance.GoldLabel.text);
+			Assert.True(CityResultWindow.Instance.WinBack.activeSelf);
+		}
+	}
+}
