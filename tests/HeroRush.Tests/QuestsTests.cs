@@ -49,18 +49,19 @@ public class QuestsTests {
 		return quest;
 	}
 
-	// The end of a battle as FightController.FinishBattle sends it and the return to the main scene shows it
-	static void EndBattle(Game game, int result, string cmd) {
-		MainController.BattleResult = result;
-		MainController.InBattle = true;
-		if (cmd == "quest_finish") {
-			ServerController.Instance.FinishQuest(OnlineBuffer.GetActiveQuest().DynamicID, result);
+	// The player's heroes made strong enough to win (on the server), and the game started again with them
+	static void TrainTeam(Game game, GameServer.User user) {
+		foreach (GameServer.Unit unit in user.units) {
+			unit.strength = unit.agility = unit.intelect = unit.speed = 100;
 		}
-		else {
-			ServerController.Instance.FinishLeagueFight(OnlineBuffer.Instance.CurrentEnemy.UserID, result);
-		}
+		game.Start();
+	}
+
+	// The battle fought to its result window, and its finish command answered
+	static void Fight(Game game, string cmd) {
+		game.Until(() => FightController.Instance != null, "the battle", 60);
+		game.Until(() => Interface.Instance.ResultWindow.activeSelf, "the result window", 60);
 		Answered(game, cmd);
-		MainController.Instance.OpenMainScene();
 	}
 
 	// The gold of the levels passed
@@ -77,6 +78,7 @@ public class QuestsTests {
 	public void QuestIsChosenFoughtAndFinishedWithItsReward() {
 		using (Game game = new Game()) {
 			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			TrainTeam(game, user);
 			int points = Player.Instance.QuestPoints, gold = user.gold;
 			Quest quest = EngageQuest(game);
 			FractionCard card = (FractionCard)QuestWindow.Instance.CardList[0];
@@ -89,7 +91,8 @@ public class QuestsTests {
 			Assert.Equal(points - quest.QuestPoints, Player.Instance.QuestPoints);
 			Assert.Equal(user.quest_points, Player.Instance.QuestPoints);
 
-			EndBattle(game, 1, "quest_finish");
+			Fight(game, "quest_finish");
+			Assert.Equal(1, MainController.BattleResult);
 			VictoryWindow window = Interface.Instance.ResultWindow.GetComponent<VictoryWindow>();
 			Assert.True(window.QuestRewardPanel.activeSelf);
 			RewardPanel reward = window.QuestRewardPanel.GetComponent<RewardPanel>();
@@ -150,7 +153,7 @@ public class QuestsTests {
 			QuestGroup second = BalanceController.Instance.QuestGroupList.Values.First(g => g.requiredGroupID > 0);
 			QuestGroup first = BalanceController.Instance.GetQuestGroup(second.requiredGroupID);
 			user.quest_groups.First(g => g.quest_group_id == first.ID).reputation = first.MaxReputation - 1;
-			game.Start();
+			TrainTeam(game, user);
 			second = BalanceController.Instance.GetQuestGroup(second.ID);
 			first = BalanceController.Instance.GetQuestGroup(first.ID);
 			Quest quest = EngageQuest(game);
@@ -158,8 +161,7 @@ public class QuestsTests {
 			Assert.Equal("0", card.QuestsLabel.text);
 			Assert.False(second.IsUnlocked());
 
-			Answered(game, "quest_start");
-			EndBattle(game, 1, "quest_finish");
+			Fight(game, "quest_finish");
 			Assert.True(first.isComplete());
 			Assert.True(second.Active);
 			Interface.Instance.openQuestWindow();
@@ -175,6 +177,7 @@ public class QuestsTests {
 	public void TournamentIsJoinedAndAFightWithAnotherPlayerShowsInTheLeagueList() {
 		using (Game game = new Game()) {
 			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			TrainTeam(game, user);
 			GameServer.Server.Clock += Constant("TOURNAMENT_FIRST_PHASE_COOLDOWN") + Constant("TOURNAMENT_SECOND_PHASE_COOLDOWN");
 			GameServer.User other = OtherPlayer();
 			Send(other, "tournament_join");
@@ -200,13 +203,14 @@ public class QuestsTests {
 			Assert.Equal(other.units.Count(x => x.in_team == 1), OnlineBuffer.Instance.EnemyTeam.Count);
 			panel.ToBattle();
 
-			int gold = user.gold;
-			EndBattle(game, 1, "tournament_fight_finish");
+			int gold = user.gold, glory = user.trophies;
+			Fight(game, "tournament_fight_finish");
+			Assert.Equal(1, MainController.BattleResult);
 			LeagueStat league = BalanceController.Instance.GetLeague(LeagueController.CurrentLeague);
 			RewardPanel reward = Interface.Instance.ResultWindow.GetComponent<VictoryWindow>().PVPRewardPanel.GetComponent<RewardPanel>();
 			Assert.Equal(league.FightWin.Gold.ToString(), reward.Reward1.text);
-			Assert.Equal(Constant("TOURNAMENT_FIGHT_WIN_GLORY").ToString(), reward.Reward3.text);
 			Assert.Equal(gold + league.FightWin.Gold, Player.Instance.Gold);
+			Assert.Equal(glory + Constant("TOURNAMENT_FIGHT_WIN_GLORY"), Player.Instance.Glory);
 
 			Interface.Instance.PressLeague();
 			Answered(game, "tournament_update");
@@ -221,6 +225,7 @@ public class QuestsTests {
 	public void TournamentWaitsForPlayersThenRewardsByRankAndMovesTheLeagueByGlory() {
 		using (Game game = new Game()) {
 			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			TrainTeam(game, user);
 			int first = Constant("TOURNAMENT_FIRST_PHASE_COOLDOWN"), second = Constant("TOURNAMENT_SECOND_PHASE_COOLDOWN");
 			GameServer.Server.Clock += first + second;
 			GameServer.User other = OtherPlayer();
@@ -236,7 +241,7 @@ public class QuestsTests {
 			LeagueList.Instance.Find();
 			Answered(game, "tournament_fight_search");
 			Interface.Instance.BattlePanel.GetComponent<BattlePanel>().ToBattle();
-			EndBattle(game, 1, "tournament_fight_finish");
+			Fight(game, "tournament_fight_finish");
 
 			// the player fought already: a team built from static.json
 			JObject opponent = (JObject)Send(other, "tournament_fight_search")["opponent_model"];
