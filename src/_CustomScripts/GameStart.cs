@@ -385,22 +385,8 @@ public static class GameStart {
 				s.CardList.Add(Child(s.gameObject, "QuestPointCard" + pack).AddComponent<QuestPointCard>());
 			}
 		});
-		// The reward panels are filled before they are shown
-		Engine.SceneValues<VictoryWindow>(w => {
-			foreach (GameObject panel in new[] { w.QuestRewardPanel, w.PVPRewardPanel, w.PVPLoosePanel }) {
-				panel.SetActive(true);
-				panel.AddComponent<RewardPanel>();
-				panel.SetActive(false);
-			}
-		});
-		Engine.SceneValues<LeagueController>(c => {
-			for (int rank = 1; rank <= 4; rank++) {
-				if (rank <= 3) {
-					c.RankIcons.Add(new Sprite());
-				}
-				c.RankIconsBig.Add(new Sprite());
-			}
-		});
+		// The big rank icons of the league reward (the clans' part gives the small ones)
+		Engine.SceneValues<LeagueController>(c => c.RankIconsBig.AddRange(new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() }));
 		Engine.SceneValues<BattlePanel>(p => {
 			for (int mark = 1; mark <= 5; mark++) {
 				p.MarkList.Add(Child(p.gameObject, "Mark" + mark).AddComponent<ImageSwitcher>());
