@@ -146,6 +146,7 @@ namespace UnityEngine {
 					return c;
 			if (prefab && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) && !type.IsInterface) {
 				Component added = AddComponent(type);
+				added.part = true;
 				SceneFields.Fill(added);    // a scene object's fields are there before it is shown
 				return added;
 			}
@@ -211,6 +212,7 @@ namespace UnityEngine {
 
 	public class Component : Object {
 		[NonSerialized] internal GameObject owner;
+		[NonSerialized] internal bool part;     // made by the stand-in as a part of an unwritten scene object
 
 		public GameObject gameObject { get { return owner; } internal set { owner = value; } }
 

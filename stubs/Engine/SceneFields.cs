@@ -2,7 +2,8 @@
 // are not here). In one place, as DESIGN.md says:
 // - When a component wakes, each serialized field (public, or [SerializeField]) that is still null
 //   gets what a scene would have given it: a field of one of the game's MonoBehaviour types gets the
-//   scene's existing instance of that type if there is one; any other Component field gets a fresh
+//   scene's existing instance of that type if there is one (not a part made for another field, unless
+//   the type is a singleton with an Instance); any other Component field gets a fresh
 //   child object carrying that component; a GameObject field gets a bare child, inactive (windows
 //   and panels start hidden); art (Sprite, Material, ...) a blank placeholder; a string "", a list
 //   or array an empty one, a [Serializable] class a new instance (as Unity's deserializer does).
@@ -59,6 +60,18 @@ namespace UnityEngine {
 						set(c);
 		}
 
+		// The scene's instance of a script type that a field refers to: the owner's own or its parents',
+		// else one the scene holds (made by the start) or the single one of a type with an Instance; a part
+		// made for another script's field is that script's own
+		static Component Shared(Type type, Component owner) {
+			for (Transform t = owner.transform; t != null; t = t.parent)
+				if (t.gameObject.FindComponent(type, true) is Component mine)
+					return mine;
+			bool single = type.GetField("Instance", BindingFlags.Static | BindingFlags.Public) != null;
+			return Engine.FindAll<Component>().FirstOrDefault(c => type.IsInstanceOfType(c) && (single || !c.part)
+				&& c.transform.root.gameObject.scene != "prefabs");
+		}
+
 		static object Make(Type type, string name, Component owner) {
 			if (type == typeof(string))
 				return string.Empty;
@@ -70,7 +83,7 @@ namespace UnityEngine {
 			if (typeof(Component).IsAssignableFrom(type)) {
 				if (type.IsAbstract)
 					return null;
-				if (type.Assembly != engine && Engine.FindLive(type) is Component existing)
+				if (type.Assembly != engine && Shared(type, owner) is Component existing)
 					return existing;
 				if (type == typeof(Transform) || type == typeof(RectTransform)) {
 					GameObject holder = new GameObject(name, true) { prefab = true };
@@ -80,6 +93,7 @@ namespace UnityEngine {
 				GameObject child = new GameObject(name, false) { prefab = true };
 				child.transform.SetParent(owner.transform, false);
 				Component made = child.AddComponent(type);
+				made.part = true;
 				child.SetActive(true);
 				return made;
 			}

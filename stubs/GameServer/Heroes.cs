@@ -24,11 +24,11 @@ namespace GameServer {
 		}
 
 		JObject HeroAnswer(User u, Unit hero) {
-			return new JObject { ["user_model"] = u.Model(), ["user_unit"] = hero.Json() };
+			return new JObject { ["user_model"] = u.Model(), ["user_unit"] = hero.Json(), ["user_tasks"] = Tasks(u) };
 		}
 
 		JObject TeamAnswer(User u) {
-			return new JObject { ["user_model"] = u.Model(), ["user_units_team"] = u.Units() };
+			return new JObject { ["user_model"] = u.Model(), ["user_units_team"] = u.Units(), ["user_tasks"] = Tasks(u) };
 		}
 
 		IEnumerable<JObject> Subclasses(int basicClass, int classLevel) {
@@ -86,6 +86,7 @@ namespace GameServer {
 			u.candidates.Clear();
 			u.units.Add(hero);
 			u.heroes_hired++;
+			Progress(u, 2, 1);
 			return HeroAnswer(u, hero);
 		}
 
@@ -102,6 +103,8 @@ namespace GameServer {
 			Unit hero = u.Unit(Int(form, "user_unit_id"));
 			if (hero.in_team == 0 && u.TeamCount >= u.TeamSlots)
 				throw new Refusal(NoFreeSlot, "no free team slot");
+			if (hero.in_team == 0)
+				Progress(u, 7, 1);
 			hero.in_team = 1;
 			return TeamAnswer(u);
 		}
@@ -163,6 +166,7 @@ namespace GameServer {
 			JToken price = Static["units"]["level_prices"].FirstOrDefault(p => (int)p["level"] == hero.level + 1);
 			u.Pay(price == null ? 0 : (int)price["price"], 0);
 			hero.level++;
+			Progress(u, 3, 1);
 			return HeroAnswer(u, hero);
 		}
 
