@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -46,6 +47,33 @@ public class LoginTests {
 			ServerController.ServerURL = "http://127.0.0.1:9";
 			ServerController.Instance.Ping();
 			game.Until(() => Interface.Instance.MaintanceWindow.activeSelf, "maintenance window");
+		}
+	}
+}
+
+public class TutorialTests {
+	[Fact]
+	public void TutorialLeadsTheNewPlayerThroughTheTeamToTheFirstBattle() {
+		using (Game game = new Game()) {
+			Interface.Instance.FlagWindow.GetComponent<FlagWindow>().Next();
+			TutorialController tutorial = TutorialController.Instance;
+			Assert.Equal(1, TutorialController.Step);
+			tutorial.FinishStep(1);
+			HeroPanel.Instance.CardList.First(c => c.CurrentHero != null && !c.CurrentHero.isChoosen).ToTeam();
+			Assert.Equal(3, TutorialController.Step);
+			game.Until(() => Player.Instance.getTeamCount() == 2, "the hero in the team");
+			tutorial.FinishStep(3);
+
+			Engine.FindAll<Building>().First(b => b.gameObject.activeInHierarchy).OnPress();
+			Assert.Equal(5, TutorialController.Step);
+			Interface.Instance.CityCaptureWindow.GetComponent<CityBattleWindow>().Attack();
+			game.Until(() => TutorialController.Step == 6, "the spell step");
+			Assert.True(tutorial.TutorialWindows[5].gameObject.activeSelf);
+			BattleInterface.Instance.SkillList[0].Press();
+			Assert.False(tutorial.AllTutorial.activeSelf);
+			game.Until(() => TutorialController.Step == 7, "the battle's end", 120f);
+			Assert.True(Interface.Instance.CityResultWindow.activeSelf);
+			Assert.Equal(TextController.Instance.getText("Tutorial7.Description"), tutorial.TutorialWindows[6].MessageText.text);
 		}
 	}
 }
