@@ -117,9 +117,10 @@ namespace GameServer {
 				last_login_timestamp = now, last_action_timestamp = now
 			};
 			foreach (int basicClass in new[] { 1, 4 }) {
-				u.units.Add(NewUnit(u, basicClass, 1, 8, 12));
+				Unit hero = NewUnit(u, basicClass, 1, 8, 12);
+				hero.in_team = 1;
+				u.units.Add(hero);
 			}
-			u.units[0].in_team = 1;
 			NewWorld(u);
 			NewQuests(u);
 			NewSciences(u);

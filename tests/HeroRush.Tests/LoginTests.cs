@@ -59,9 +59,13 @@ public class TutorialTests {
 			TutorialController tutorial = TutorialController.Instance;
 			Assert.Equal(1, TutorialController.Step);
 			tutorial.FinishStep(1);
+			HeroCard card = HeroPanel.Instance.CardList[1];
+			card.FromTeam();
+			game.Until(() => Player.Instance.getTeamCount() == 1, "a hero out of the team");
+			Assert.Equal(2, TutorialController.Step);
 			HeroPanel.Instance.CardList.First(c => c.CurrentHero != null && !c.CurrentHero.isChoosen).ToTeam();
 			Assert.Equal(3, TutorialController.Step);
-			game.Until(() => Player.Instance.getTeamCount() == 2, "the hero in the team");
+			game.Until(() => Player.Instance.getTeamCount() == 2, "the hero back in the team");
 			tutorial.FinishStep(3);
 
 			Engine.FindAll<Building>().First(b => b.gameObject.activeInHierarchy).OnPress();
