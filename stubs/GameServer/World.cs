@@ -252,7 +252,12 @@ namespace GameServer {
 		JObject GetProfile(User u, Dictionary<string, string> form) {
 			if (!users.TryGetValue(Int(form, "profile_user_id"), out User other))
 				throw new Refusal("227", "no such player");
-			return new JObject { ["user_model"] = other.Model(), ["units_team"] = new JArray(other.units.Where(x => x.in_team == 1).Select(x => x.Json())) };
+			JObject profile = new JObject { ["user_model"] = other.Model(), ["units_team"] = new JArray(other.units.Where(x => x.in_team == 1).Select(x => x.Json())) };
+			if (ClanModel(other) != null) {
+				profile["clan_model"] = ClanModel(other);
+				profile["clan_member_model"] = MemberModel(other);
+			}
+			return profile;
 		}
 
 		[Command("user_set_cheatquestreset")]
