@@ -170,8 +170,9 @@ namespace GameServer {
 			Server server = new Server(FindData(AppContext.BaseDirectory));
 			server.Start(port);
 			Console.WriteLine("Game server stand-in on http://127.0.0.1:" + port + "/");
-			// A line "clock SECONDS" on the standard input moves the clock forward (taxes and cooldowns without waiting)
-			for (string line; (line = Console.ReadLine()) != null; )
+			// A line "clock SECONDS" on a piped standard input moves the clock forward (taxes and cooldowns without
+			// waiting); a terminal's is left alone, so that the server runs in the background
+			for (string line; Console.IsInputRedirected && (line = Console.ReadLine()) != null; )
 				if (line.StartsWith("clock ") && int.TryParse(line.Substring(6), out int seconds))
 					Clock += seconds;
 			Thread.Sleep(Timeout.Infinite);
