@@ -5,6 +5,7 @@
 //   Type#N.Method args      button or card press would (N picks the N-th active one, from 1); an
 //                           argument of a component type is given the same way
 //   point Type#N            the next press is made with the pointer over that component's object
+//                           (or over the N-th active object of that name)
 //   type NAME TEXT          types the text into the active input field NAME, as the player would
 //   screen                  prints every active window with the texts of its active labels and input fields
 //   wait SECONDS            lets the game run before the next line is read
@@ -62,7 +63,7 @@ public static class Program {
 			else if (words[0] == "wait")
 				Run(double.Parse(words[1], CultureInfo.InvariantCulture));
 			else if (words[0] == "point") {
-				Engine.Pointed = Find(words[1])?.gameObject;
+				Engine.Pointed = Find(words[1])?.gameObject ?? Named(words[1]);
 				Console.WriteLine((Engine.Pointed != null ? "ok point " : "no active ") + words[1]);
 			}
 			else {
@@ -123,6 +124,13 @@ public static class Program {
 		string[] parts = target.Split('#');
 		int index = parts.Length > 1 ? int.Parse(parts[1]) : 1;
 		return Engine.FindAll<Behaviour>().Where(c => c.GetType().Name == parts[0] && c.gameObject.activeInHierarchy).ElementAtOrDefault(index - 1);
+	}
+
+	// "Name" or "Name#N": the N-th active object of that name (a button found by its name), or null
+	static GameObject Named(string target) {
+		string[] parts = target.Split('#');
+		int index = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+		return Engine.Objects.Where(g => g.name == parts[0] && g.activeInHierarchy).ElementAtOrDefault(index - 1);
 	}
 
 	static object Convert(string text, Type type) {

@@ -58,7 +58,6 @@ public static class GameStart {
 		Engine.SceneValues<PackageShop>(l => l.CardPrefab = Engine.Prefab("PackageCard", typeof(PackageCard)));
 		Engine.SceneValues<ResourceShop>(l => l.CardPrefab = ResourcePanelPrefab());
 		Engine.SceneValues<ScienceSkillList>(l => l.CardPrefab = Engine.Prefab("SkillCard", typeof(SkillCard)));
-		Engine.SceneValues<ChatList>(l => l.CardPrefab = Engine.Prefab("ChatCard", typeof(ChatCard)));
 		Engine.SceneValues<TextList>(l => l.CardPrefab = Engine.Prefab("TypeCard", typeof(TypeCard)));
 		Engine.SceneValues<ProfileWindow>(w => {
 			w.CardPrefab = Engine.Prefab("AchievementCard", typeof(AchievementCard));
@@ -168,6 +167,13 @@ public static class GameStart {
 		return obj;
 	}
 
+	// Labels that sit in the part of the window that shows them
+	static void Under(GameObject part, params Component[] labels) {
+		foreach (Component label in labels) {
+			label.transform.SetParent(part.transform, false);
+		}
+	}
+
 	// An inactive child window carrying T, with its scene values
 	static T Window<T>(GameObject parent, string name, Action<T> set) where T : Component {
 		GameObject obj = Child(parent, name);
@@ -185,13 +191,10 @@ public static class GameStart {
 		});
 		// A hero card's labels sit in the state they belong to
 		Engine.SceneValues<HeroCard>(c => {
-			c.NameLabel.transform.SetParent(c.ActiveState.transform, false);
-			c.LevelLabel.transform.SetParent(c.ActiveState.transform, false);
-			c.CenterLabel.transform.SetParent(c.EmptyState.transform, false);
-			c.NeedLevelLabel.transform.SetParent(c.LockedState.transform, false);
-			c.NeedLevelText.transform.SetParent(c.LockedState.transform, false);
-			c.SlotPrice.transform.SetParent(c.BuySlotState.transform, false);
-			c.BuySlotText.transform.SetParent(c.BuySlotState.transform, false);
+			Under(c.ActiveState, c.NameLabel, c.LevelLabel);
+			Under(c.EmptyState, c.CenterLabel);
+			Under(c.LockedState, c.NeedLevelLabel, c.NeedLevelText);
+			Under(c.BuySlotState, c.SlotPrice, c.BuySlotText);
 		});
 		Engine.SceneValues<ManagePanel>(p => {
 			p.Buttons = Child(p.gameObject, "Buttons");
@@ -254,6 +257,11 @@ public static class GameStart {
 		ResourcePanel panel = prefab.GetComponent<ResourcePanel>();
 		panel.GoldCard = Child(prefab, "GoldCard").AddComponent<ResourceCard>();
 		panel.CrystalCard = Child(prefab, "CrystalCard").AddComponent<ResourceCard>();
+		// Each card is its own buy button
+		foreach (ResourceCard card in new[] { panel.GoldCard, panel.CrystalCard }) {
+			card.gameObject.AddComponent<ActionButton>();
+			card.tag = "Button";
+		}
 		return prefab;
 	}
 
@@ -285,9 +293,19 @@ public static class GameStart {
 				p.cardList.Add(card);
 			}
 		});
-		Engine.SceneValues<BuildingCard>(c => c.priceCoinsText.transform.SetParent(c.bottom.transform, false));
+		Engine.SceneValues<BuildingCard>(c => Under(c.bottom, c.priceCoinsText));
 		Engine.SceneValues<TradingWindow>(w => w.ExchangeSlider.onValueChanged.AddListener(value => w.OnSliderChange()));
-		Engine.SceneValues<SettingWindow>(w => w.LanguageList.AddComponent<LanguageList>());
+		Engine.SceneValues<SettingWindow>(w => {
+			w.LanguageList.AddComponent<LanguageList>();
+			w.SoundSlider.onValueChanged.AddListener(w.SetVolume);
+			w.MusicSlider.onValueChanged.AddListener(w.SetMusic);
+		});
+		Engine.SceneValues<CityResultWindow>(w => {
+			Under(w.RewardPanel, w.GoldLabel, w.CryLabel, w.ExpLabel);
+			Under(w.WinBack, w.WinLabel);
+			Under(w.LooseBack, w.LooseLabel);
+		});
+		Engine.SceneValues<TaskCard>(c => Under(c.ProgressPanel, c.ProgressNow));
 		Engine.SceneValues<ProfileWindow>(w => {
 			for (int i = 0; i < 5; i++) {
 				w.HeroesList.Add(Child(w.gameObject, "Hero" + i).AddComponent<HeroProfileCard>());
@@ -380,6 +398,18 @@ public static class GameStart {
 
 	#region Quests and league
 	static void SetQuests() {
+		// The result window's label sits in the back it belongs to
+		Engine.SceneValues<VictoryWindow>(w => {
+			Under(w.WinBack, w.WinLabel);
+			Under(w.LooseBack, w.LooseLabel);
+		});
+		// The battle report: a card for each place of both teams
+		Engine.SceneValues<ReportWindow>(w => {
+			for (int place = 1; place <= 6; place++) {
+				w.MyHeroesList.Add(Child(w.gameObject, "MyHero" + place).AddComponent<ReportCard>());
+				w.EnemyHeroesList.Add(Child(w.gameObject, "EnemyHero" + place).AddComponent<ReportCard>());
+			}
+		});
 		Engine.SceneValues<QuestShop>(s => {
 			for (int pack = 1; pack <= 3; pack++) {
 				s.CardList.Add(Child(s.gameObject, "QuestPointCard" + pack).AddComponent<QuestPointCard>());
@@ -416,13 +446,13 @@ public static class GameStart {
 			}
 		});
 		Engine.SceneValues<ScienceTypeCard>(c => {
-			c.LevelLabel.transform.SetParent(c.LockedState.transform, false);
-			c.NameLabel.transform.SetParent(c.UnlockedState.transform, false);
+			Under(c.LockedState, c.LevelLabel);
+			Under(c.UnlockedState, c.NameLabel);
 		});
 		Engine.SceneValues<ScienceGeneral>(w => {
 			UnityEngine.Object.Destroy(w.SelectedCard.gameObject);
 			w.SelectedCard = null;
-			w.LevelLabel.transform.SetParent(w.LevelSection.transform, false);
+			Under(w.LevelSection, w.LevelLabel);
 			for (int branch = 1; branch <= 4; branch++) {
 				w.TabNames.Add(Child(w.gameObject, "Tab" + branch).AddComponent<Text>());
 				w.BranchObjects.Add(Child(w.gameObject, "Branch" + branch).AddComponent<ScienceBranch>().gameObject);
@@ -431,9 +461,7 @@ public static class GameStart {
 		Engine.SceneValues<ScienceBranch>(b => b.ScrollObject.SetActive(true));
 		Engine.SceneValues<StatScienceWindow>(w => {
 			w.StrSkill.StatID = (int)HeroParameterTypes.Strength;
-			w.AgilSkill = Child(w.gameObject, "AgilSkill").AddComponent<StatCard>();
 			w.AgilSkill.StatID = (int)HeroParameterTypes.Agility;
-			w.WisdomSkill = Child(w.gameObject, "WisdomSkill").AddComponent<StatCard>();
 			w.WisdomSkill.StatID = (int)HeroParameterTypes.Intelect;
 		});
 		Engine.SceneValues<ScienceSkillList>(l => {
@@ -463,7 +491,7 @@ public static class GameStart {
 				w.ScienceList.Add(panel);
 			}
 		});
-		Engine.SceneValues<HireCard>(c => c.NeedScienceLabel.transform.SetParent(c.LockedState.transform, false));
+		Engine.SceneValues<HireCard>(c => Under(c.LockedState, c.NeedScienceLabel));
 	}
 
 	// A part of a window or card with its own look: a child carrying an Image and T
@@ -480,13 +508,18 @@ public static class GameStart {
 		Engine.SceneValues<LeagueController>(l => l.RankIcons.AddRange(new[] { new Sprite(), new Sprite(), new Sprite() }));
 		// The search's type list drops down when pressed
 		Engine.SceneValues<ClanSearchWindow>(w => w.TypesList.gameObject.SetActive(false));
-		// Fields the filling would give one shared object: the editor's country field, the chat's general list
-		Engine.SceneValues<ClanEditor>(e => e.CountryField = Child(e.gameObject, "CountryField").AddComponent<SelectField>());
 		Engine.SceneValues<ChatWindow>(w => {
 			w.clanList.isGeneral = false;
 			w.clanList.CardPrefab = ChatCardPrefab(false);
-			w.generalList = Child(w.gameObject, "generalList").AddComponent<ChatList>();
 			w.generalList.CardPrefab = ChatCardPrefab(true);
+		});
+		// The card's action buttons are found by name under the pointer (ChatList)
+		Engine.SceneValues<ChatAdditionalPanel>(p => {
+			p.acceptButton.name = "Accept";
+			p.profileButton.name = "Profile";
+			p.refuseButton.name = "Refuse";
+			p.clanProfileButton.name = "ClanProfile";
+			p.inviteButton.name = "Invite";
 		});
 	}
 

@@ -49,6 +49,16 @@ public class BattleTests {
 			game.Until(() => Interface.Instance.ResultWindow.activeSelf, "the result window");
 			Assert.True(FightController.Instance == null);
 			Assert.False(MainController.InBattle);
+			VictoryWindow result = Interface.Instance.ResultWindow.GetComponent<VictoryWindow>();
+			Assert.Equal(MainController.BattleResult == 1, result.WinLabel.gameObject.activeInHierarchy);
+			Assert.Equal(MainController.BattleResult != 1, result.LooseLabel.gameObject.activeInHierarchy);
+
+			// The report lists each hero of both teams with the damage done
+			Interface.Instance.ShowReportWindow();
+			ReportWindow report = Interface.Instance.ReportWindow.GetComponent<ReportWindow>();
+			Assert.Equal(fight.FriendsPool.Count, report.MyHeroesList.Count(c => c.gameObject.activeSelf));
+			Assert.Equal(2, report.EnemyHeroesList.Count(c => c.gameObject.activeSelf));
+			Assert.Equal("" + BattleController.Instance.GetAnalytic(0, 1).Damage, report.EnemyHeroesList[0].DamageLabel.text);
 		}
 	}
 
@@ -67,6 +77,8 @@ public class BattleTests {
 			Assert.Equal(0, MainController.BattleResult);
 			Assert.True(CityResultWindow.Instance.LooseBack.activeSelf);
 			Assert.False(CityResultWindow.Instance.RewardPanel.activeSelf);
+			Assert.False(CityResultWindow.Instance.GoldLabel.gameObject.activeInHierarchy);
+			Assert.False(CityResultWindow.Instance.WinLabel.gameObject.activeInHierarchy);
 			Assert.Equal(gold - (int)row["occupation_price"], user.gold);
 			Assert.Equal(0, user.cities[0].owned + user.cities[0].under_attack);
 			Assert.False(city.Owned);

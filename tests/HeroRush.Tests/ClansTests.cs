@@ -90,11 +90,14 @@ public class ClansTests {
 		Card<ChatCard>(game, c => c.message.text == line, line);
 	}
 
-	// A chat card pressed and its list's action done
-	static void Answer(Game game, Func<ChatMessage, bool> match, Action<ChatList> action, string cmd) {
+	// A chat card's action button pressed: the card's panel opened, then the card pressed under the button
+	static void Answer(Game game, Func<ChatMessage, bool> match, string button, string cmd) {
 		ChatCard card = Card<ChatCard>(game, c => c.CurrentMessage != null && match(c.CurrentMessage), cmd);
+		if (!card.additionalPanel.gameObject.activeSelf)
+			card.Press();
+		Engine.Pointed = card.additionalPanel.transform.Find(button).gameObject;
 		card.Press();
-		action(card.GetComponentInParent<ChatList>());
+		Engine.Pointed = null;
 		Answered(game, cmd);
 	}
 
@@ -116,10 +119,13 @@ public class ClansTests {
 			game.Run(0.1f);
 			ClanEditor editor = Window<ClanEditor>(Interface.Instance.ClanEditWindow);
 			SetType(editor, 2);
+			SelectField country = Engine.FindAll<SelectField>().Where(f => f.gameObject.activeInHierarchy).ElementAt(1);
+			country.NextValue();
 			editor.DescField.text = "We hold the pass";
 			editor.Save();
 			game.Until(() => window.TypeLabel.text == Text("Label_JoinType2"), "clan edited");
 			Assert.Equal(2, clan.join_type);
+			Assert.Equal(country.GetCurrentKey(), clan.country_id);
 			Assert.Equal("We hold the pass", window.Description.text);
 
 			Interface.Instance.OpenClanStats();
@@ -158,7 +164,7 @@ public class ClansTests {
 
 				a.Start();
 				OpenChat(a, false);
-				Answer(a, m => m is ClanRequest && m.userID == bUser.id, l => l.RefuseRequest(), "clan_request_decline");
+				Answer(a, m => m is ClanRequest && m.userID == bUser.id, "Refuse", "clan_request_decline");
 				Assert.Empty(ClanController.Instance.RequestList);
 				window = OpenMyClan(a);
 				window.Edit();
@@ -219,8 +225,8 @@ public class ClansTests {
 
 					a.Start();
 					chat = OpenChat(a, true);
-					Answer(a, m => m.message == "B seeks a clan", l => l.InviteRequest(), "clan_invite_send");
-					Answer(a, m => m.message == "C seeks a clan", l => l.InviteRequest(), "clan_invite_send");
+					Answer(a, m => m.message == "B seeks a clan", "Invite", "clan_invite_send");
+					Answer(a, m => m.message == "C seeks a clan", "Invite", "clan_invite_send");
 					chat.ChangeChatState(false);
 					Say(a, chat, "Welcome to the oaks");
 
@@ -228,14 +234,14 @@ public class ClansTests {
 					chat = OpenChat(b, false);
 					chat.EnterLine("Any clan");
 					Assert.Equal(clan.name, Card<ChatCard>(b, x => x.CurrentMessage is ClanInvite, "invite").userName.text);
-					Answer(b, m => m is ClanInvite && m.clanID == clan.id, l => l.AcceptRequest(), "clan_invite_accept");
+					Answer(b, m => m is ClanInvite && m.clanID == clan.id, "Accept", "clan_invite_accept");
 					b.Until(() => ClanController.Joined, "joined by invite");
 					Say(b, chat, "Glad to join");
 					Card<ChatCard>(b, x => x.message.text == "Welcome to the oaks", "A's clan line");
 
 					c.Start();
 					OpenChat(c, false).EnterLine("Any clan");
-					Answer(c, m => m is ClanInvite && m.clanID == clan.id, l => l.RefuseRequest(), "clan_invite_decline");
+					Answer(c, m => m is ClanInvite && m.clanID == clan.id, "Refuse", "clan_invite_decline");
 					Assert.Empty(ClanController.Instance.InviteList);
 					Assert.Null(cUser.clan);
 					Interface.Instance.OpenClanStats();
@@ -246,7 +252,8 @@ public class ClansTests {
 					a.Start();
 					OpenChat(a, false);
 					Assert.Equal(bUser.name, Card<ChatCard>(a, x => x.message.text == "Glad to join", "B's clan line").userName.text);
-					Answer(a, m => m is ClanRequest && m.userID == cUser.id, l => l.AcceptRequest(), "clan_request_accept");
+					Assert.Equal(ChatController.GetInstance().clanChatList.Count, Engine.FindAll<ChatCard>().Count(x => x.gameObject.activeInHierarchy));
+					Answer(a, m => m is ClanRequest && m.userID == cUser.id, "Accept", "clan_request_accept");
 					Assert.Same(clan, cUser.clan);
 					Assert.Equal(3, ClanController.Instance.GetMemberCount());
 				}

@@ -245,7 +245,9 @@ public class HeroesTests {
 			((PackageCard)Window<PackageShop>(Interface.Instance.PackageShopWindow).CardList[0]).PressBuy();
 			Assert.Equal("Покупки не доступны в текущей версии", Window<WarningWindow>(Interface.Instance.GetMessageWindow(1).gameObject).MessageLabel.text);
 			Interface.Instance.OpenResourceShop();
-			((ResourcePanel)ResourceShop.Instance.CardList[0]).GoldCard.PressBuy();
+			Engine.Pointed = ((ResourcePanel)ResourceShop.Instance.CardList[0]).GoldCard.gameObject;
+			ResourceShop.Instance.OnPress();
+			Engine.Pointed = null;
 			Assert.Contains("Need mobile platform to buy", ServerController.Instance.DebugText.text);
 
 			ServerController.Instance.buyItem("data", "receipt");

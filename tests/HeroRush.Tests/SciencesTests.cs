@@ -69,6 +69,7 @@ public class SciencesTests {
 			Assert.Equal("+" + (int)((1f + (float)stat["bonus"]) * 100f) + " %", strength.BonusLabel.text);
 			Assert.Equal((string)Up("science_skill", "upgrades", 2)["price"], strength.CrystalsLabel.text);
 			Assert.Equal(2000 - (int)stat["price"], Player.Instance.Crystals);
+			Assert.DoesNotContain(Engine.FindAll<StatCard>(), c => c.gameObject.activeInHierarchy && c.StatName.text.Length == 0);
 			Interface.Instance.CloseStatSciece();
 
 			Interface.Instance.OpenScienceSkills();

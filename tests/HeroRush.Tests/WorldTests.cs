@@ -207,6 +207,7 @@ public class WorldTests {
 			Interface.Instance.OpenTaskWindow();
 			game.Until(() => Active<TaskCard>().Any(c => c.CollectButton.activeSelf), "a done task");
 			TaskCard card = Active<TaskCard>().First(c => c.CollectButton.activeSelf);
+			Assert.False(card.ProgressNow.gameObject.activeInHierarchy);
 			JObject task = Row("tasks", card.CurrentTask.ID);
 			Assert.Equal(4, (int)task["type_id"]);
 			int gold = user.gold, gems = user.gems, exp = user.exp;
@@ -257,8 +258,8 @@ public class WorldTests {
 		using (Game game = new Game()) {
 			Interface.Instance.OpenSettingWindow();
 			SettingWindow window = SettingWindow.Instance;
-			window.SetVolume(0.25f);
-			window.SetMusic(0.5f);
+			window.SoundSlider.value = 0.25f;
+			window.MusicSlider.value = 0.5f;
 			window.SwitchMusic();
 			Assert.Equal(0.25f, PlayerPrefs.GetFloat("SoundVolume"));
 			Assert.Equal(0f, PlayerPrefs.GetFloat("MusicVolume"));
