@@ -121,16 +121,19 @@ public static class Program {
 
 	// "Type" or "Type#N": the N-th active component of that type, or null
 	static Behaviour Find(string target) {
-		string[] parts = target.Split('#');
-		int index = parts.Length > 1 ? int.Parse(parts[1]) : 1;
-		return Engine.FindAll<Behaviour>().Where(c => c.GetType().Name == parts[0] && c.gameObject.activeInHierarchy).ElementAtOrDefault(index - 1);
+		return Nth(target, Engine.FindAll<Behaviour>().Where(c => c.gameObject.activeInHierarchy), c => c.GetType().Name);
 	}
 
 	// "Name" or "Name#N": the N-th active object of that name (a button found by its name), or null
 	static GameObject Named(string target) {
+		return Nth(target, Engine.Objects.Where(g => g.activeInHierarchy), g => g.name);
+	}
+
+	// "Key#N": the N-th of the active ones whose key is Key (from 1), or null
+	static T Nth<T>(string target, IEnumerable<T> active, Func<T, string> key) {
 		string[] parts = target.Split('#');
 		int index = parts.Length > 1 ? int.Parse(parts[1]) : 1;
-		return Engine.Objects.Where(g => g.name == parts[0] && g.activeInHierarchy).ElementAtOrDefault(index - 1);
+		return active.Where(x => key(x) == parts[0]).ElementAtOrDefault(index - 1);
 	}
 
 	static object Convert(string text, Type type) {
