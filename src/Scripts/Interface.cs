@@ -162,7 +162,7 @@ public class Interface : MonoBehaviour  {
 
 	public void ShowNotHeroesMessage()
 	{
-		ShowMessageWindow(1, "msg.team.4");
+		ShowMessageWindow(1, TextController.Instance.getText("msg.team.4"));
 	}
 
 	public void ShowMessageWindow(int code, string message)

@@ -262,7 +262,9 @@ namespace GameServer {
 
 		[Command("user_set_cheatquestreset")]
 		JObject ResetQuestTimers(User u, Dictionary<string, string> form) {
-			u.last_quest_timestamp = 0;
+			// The quest points' timer runs out: the points due under the limit come at once
+			u.quest_points = Math.Max(u.quest_points, MaxQuestPoints(u));
+			u.last_quest_points_timestamp = Now;
 			JObject answer = new JObject { ["user_model"] = u.Model(), ["user_tasks"] = Tasks(u) };
 			AddQuestState(u, answer);
 			return answer;

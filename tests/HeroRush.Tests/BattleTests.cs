@@ -11,12 +11,16 @@ public class BattleTests {
 		game.Until(() => FightController.Instance != null && FightController.FightStarted, "the fight");
 	}
 
-	// The player's heroes get these stats on the server, and the game starts again with them
+	// The player's heroes get these stats on the server; the team's answer to a hero taken out and put back brings
+	// them to the game
 	static void TrainTeam(Game game, GameServer.User user, int stat) {
 		foreach (GameServer.Unit unit in user.units) {
 			unit.strength = unit.agility = unit.intelect = unit.speed = stat;
 		}
-		game.Start();
+		ServerController.Instance.FromTeam(user.units[0].id);
+		game.Until(() => ServerController.Instance.IsCommandReady("unit_team_remove"), "out of the team");
+		ServerController.Instance.ToTeam(user.units[0].id);
+		game.Until(() => ServerController.Instance.IsCommandReady("unit_team_add"), "back in the team");
 	}
 
 	// A press on a city of the island (by its place in the island's list), then on its window's Attack: the battle
@@ -177,26 +181,44 @@ public class BattleTests {
 	}
 
 	[Fact]
+	public void AttackWithNoHeroInTheTeamShowsTheMessageAndStartsNothing() {
+		using (Game game = new Game()) {
+			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			user.units.ForEach(u => u.in_team = 0);
+			game.Start();
+			Engine.FindAll<Building>().First(b => b.gameObject.activeInHierarchy).OnPress();
+			CityBattleWindow.Instance.Attack();
+			WarningWindow message = Interface.Instance.MessageWindows[0];
+			Assert.True(message.gameObject.activeSelf);
+			Assert.Equal(TextController.Instance.getText("msg.team.4"), message.MessageLabel.text);
+			Assert.True(ServerController.Instance.IsCommandReady("city_capture_start"));
+		}
+	}
+
+	[Fact]
 	public void LostBattleRaisesARiotThatABattlePutsDown() {
 		using (Game game = new Game()) {
 			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
 			JObject row = (JObject)Game.Server.Static["islands"][0]["cities"][0];
 			user.cities[0].owned = 1;
+			game.Start();
 			TrainTeam(game, user, 1);
 			AttackCity(game, 1);
 			Assert.Equal(0, MainController.BattleResult);
 			Assert.Equal(1, user.cities[0].under_revolt);
 
-			TrainTeam(game, user, 100);
+			// the riot shows in the same session, and its end
 			City city = WorldController.Instance.GetCity((int)row["id"]);
+			game.Until(() => city.Status == BuildingStatus.Riot, "the riot on the map");
 			Assert.True(city.UnderRevolt);
-			Assert.Equal(BuildingStatus.Riot, city.Status);
+			TrainTeam(game, user, 100);
 			int gold = user.gold;
 			Assert.Equal(NPCCount(row), AttackCity(game, 0));
 			Assert.Equal(BattleType.Riot, MainController.CurrentBattle);
 			Assert.Equal(1, MainController.BattleResult);
 			game.Until(() => user.cities[0].under_revolt == 0, "the riot put down");
 			Assert.Equal(1, user.cities[0].owned);
+			game.Until(() => city.Status == BuildingStatus.Captured, "the riot's end on the map");
 			Assert.Equal(gold + (int)row["gold_income"], user.gold);
 			Assert.Equal((string)row["gold_income"], CityResultWindow.Instance.GoldLabel.text);
 			Assert.True(CityResultWindow.Instance.WinBack.activeSelf);

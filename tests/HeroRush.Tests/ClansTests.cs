@@ -232,7 +232,6 @@ public class ClansTests {
 
 					b.Start();
 					chat = OpenChat(b, false);
-					chat.EnterLine("Any clan");
 					Assert.Equal(clan.name, Card<ChatCard>(b, x => x.CurrentMessage is ClanInvite, "invite").userName.text);
 					Answer(b, m => m is ClanInvite && m.clanID == clan.id, "Accept", "clan_invite_accept");
 					b.Until(() => ClanController.Joined, "joined by invite");
@@ -240,10 +239,18 @@ public class ClansTests {
 					Card<ChatCard>(b, x => x.message.text == "Welcome to the oaks", "A's clan line");
 
 					c.Start();
-					OpenChat(c, false).EnterLine("Any clan");
+					OpenChat(c, false);
 					Answer(c, m => m is ClanInvite && m.clanID == clan.id, "Refuse", "clan_invite_decline");
 					Assert.Empty(ClanController.Instance.InviteList);
 					Assert.Null(cUser.clan);
+					// B's profile shows B's clan, a clanless player's after it none
+					ProfileWindow profile = Window<ProfileWindow>(Interface.Instance.PlayerWindow);
+					Player.Instance.OpenMemberProfile(bUser.id);
+					Answered(c, "user_get_profile");
+					Assert.Equal(clan.name, profile.ClanName.text);
+					Player.Instance.OpenMemberProfile(Filler().id);
+					Answered(c, "user_get_profile");
+					Assert.Equal("", profile.ClanName.text);
 					Interface.Instance.OpenClanStats();
 					PressClan(c, clan.id);
 					Window<ClanStatistics>(Interface.Instance.ClanStatsWindow).Request();

@@ -182,10 +182,10 @@ public class WorldTests {
 				Assert.Equal(gems, User().gems);
 				Assert.True(window.gameObject.activeSelf);
 
+				// the exchange's finish brings the next one, once its time has come
+				GameServer.Server.Clock += (int)Row("events", exchange.ID)["generation_time"];
 				ServerController.Instance.ExchangeCrystalsToGold(exchange.DynamicID, 1);
 				Answered(game, "event_exchange_gemstogold");
-				GameServer.Server.Clock += (int)Row("events", exchange.ID)["generation_time"];
-				ServerController.Instance.UpdateEvent();
 				game.Until(() => Active<EventObject>().Any(e => e.Type == TypeOfEvent.Exchange && e.EventID != exchange.DynamicID), "new exchange");
 			}
 			finally {
@@ -244,12 +244,16 @@ public class WorldTests {
 		using (Game game = new Game()) {
 			Interface.Instance.OpenMyProfile();
 			ProfileWindow window = Interface.Instance.PlayerWindow.GetComponent<ProfileWindow>();
-			foreach (string name in new[] { "Abc", "Abcdefghijklmnopqrs", "Ravenhold" }) {
+			string before = User().name;
+			foreach (string name in new[] { "Abc", "Bad#Name", "Abcdefghijklmnopqrs", "Ravenhold" }) {
 				window.NameInput.text = name;
 				window.OnNameChange(name);
 				Answered(game, "user_set_name");
+				Assert.Equal(name == "Ravenhold" ? name : before, User().name);
 			}
-			game.Until(() => User().name == "Ravenhold", "renamed");
+			// the profile opened again shows the new name without a new start
+			Interface.Instance.OpenMyProfile();
+			Assert.Equal(User().name, window.NameInput.text);
 		}
 	}
 
@@ -288,6 +292,15 @@ public class WorldTests {
 			Assert.True(level.gameObject.activeSelf);
 			Assert.Equal("2", level.LevelLabel.text);
 			Assert.Equal((string)Row("exp_level", 2, "level")["gold"], level.GoldLabel.text);
+
+			// the quest timers reset: the quest points due under the limit come at once and the quest window shows them
+			ServerController.Instance.SetResources(2, 5000, 70, 30, 0, 20);
+			Answered(game, "user_set_cheat");
+			ServerController.Instance.ResetQuestTimers();
+			game.Until(() => Player.Instance.QuestPoints == Player.MaxQuestPoints, "quest points at the limit");
+			Interface.Instance.openQuestWindow();
+			Answered(game, "quest_update");
+			Assert.Equal(User().quest_points + "/" + Player.MaxQuestPoints, QuestWindow.Instance.PointsLabel.text);
 		}
 	}
 }

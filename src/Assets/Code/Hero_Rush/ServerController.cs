@@ -1162,6 +1162,8 @@ public class ServerController : MonoBehaviour {
             return;
         }
         Debug.Log("Set Name OK");
+        OnlineBuffer.Instance.ParseUserModel(JSONNode.Parse(result)["user_model"]);
+        OnlineBuffer.Instance.InvokeUpdate();
     }
     #endregion
 
@@ -2117,6 +2119,7 @@ public class ServerController : MonoBehaviour {
         }
 
         OnlineBuffer.FinishSiege();
+        UpdateEvent();
     }
     #endregion
 
@@ -2347,6 +2350,7 @@ public class ServerController : MonoBehaviour {
         if (OnEventFinish != null) {
             OnEventFinish();
         }
+        UpdateEvent();
     }
     #endregion
 
@@ -3598,6 +3602,9 @@ public class ServerController : MonoBehaviour {
         if (ClanController.Instance.CurrentClan.ClanID > 0) {
             ClanChatGet();
         }
+        else {
+            GetClanInvites();
+        }
     }
 
 
@@ -3975,6 +3982,9 @@ public class ServerController : MonoBehaviour {
             p.rank = member_model["role"].AsInt;
 
             OnlineBuffer.Instance.ParseOtherClan(clan_model, true);
+        }
+        else {
+            ClanController.Instance.SetPreviewClan(null);
         }
         OnlineBuffer.Instance.SetOnlineProfile(p);
     }
