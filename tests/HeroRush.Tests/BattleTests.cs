@@ -181,6 +181,28 @@ public class BattleTests {
 	}
 
 	[Fact]
+	public void SiegeEventOnTheMapIsFoughtAndItsWinPaysItsReward() {
+		using (Game game = new Game()) {
+			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			TrainTeam(game, user, 100);
+			int gold = user.gold, gems = user.gems;
+			EventObject siege = Engine.FindAll<EventObject>().Single(e => e.gameObject.activeInHierarchy && e.Type == TypeOfEvent.Siege);
+			JObject row = (JObject)Game.Server.Static["events"].First(e => (int)e["type"] == 3);
+			siege.OnPress();
+			game.Until(() => FightController.Instance != null && FightController.FightStarted, "the battle", 60);
+			Assert.Equal(NPCCount(row), FightController.Instance.EnemyPool.Count);
+			game.Until(() => Interface.Instance.ResultWindow.activeSelf, "the result window", 60);
+			Assert.Equal(1, MainController.BattleResult);
+			game.Until(() => ServerController.Instance.IsCommandReady("event_siege_finish") && user.events.Count(e => e.event_id == (int)row["id"]) == 0, "event_siege_finish");
+			Assert.Equal(gold + (int)row["gold"], user.gold);
+			Assert.Equal(gems + (int)row["crystals"], user.gems);
+			VictoryWindow result = Interface.Instance.ResultWindow.GetComponent<VictoryWindow>();
+			Assert.Equal((string)row["gold"], result.QuestRewardPanel.GetComponent<RewardPanel>().Reward1.text);
+			game.Until(() => !siege.gameObject.activeInHierarchy, "the siege off the map");
+		}
+	}
+
+	[Fact]
 	public void AttackWithNoHeroInTheTeamShowsTheMessageAndStartsNothing() {
 		using (Game game = new Game()) {
 			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
@@ -192,6 +214,13 @@ public class BattleTests {
 			Assert.True(message.gameObject.activeSelf);
 			Assert.Equal(TextController.Instance.getText("msg.team.4"), message.MessageLabel.text);
 			Assert.True(ServerController.Instance.IsCommandReady("city_capture_start"));
+
+			// nor does a siege event start its battle
+			message.gameObject.SetActive(false);
+			Engine.FindAll<EventObject>().Single(e => e.gameObject.activeInHierarchy && e.Type == TypeOfEvent.Siege).OnPress();
+			Assert.Equal(TextController.Instance.getText("msg.team.4"), message.MessageLabel.text);
+			Assert.True(message.gameObject.activeSelf);
+			Assert.False(MainController.InBattle);
 		}
 	}
 

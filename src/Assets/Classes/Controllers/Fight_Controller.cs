@@ -102,7 +102,7 @@ public class FightController : MonoBehaviour {
 				LoadEnemyPlayer ();
 				BattleInterface.Instance.SetEnemyName(OnlineBuffer.Instance.CurrentEnemy.UserName);
 			}
-			else if (MainController.CurrentBattle == BattleType.Debug)
+			else if (MainController.CurrentBattle == BattleType.Debug || MainController.CurrentBattle == BattleType.Event)
 			{
 				LoadEnemyPlayer ();
 				BattleInterface.Instance.SetEnemyName(NpcName);

@@ -96,7 +96,7 @@ public class VictoryWindow : MonoBehaviour
 
 		QuestGroup group = BalanceController.Instance.GetQuestGroup(QuestController.Instance.currentFraction);
 		
-		string groupLabel = TextController.Instance.getText(group.Name);
+		string groupLabel = group != null ? TextController.Instance.getText(group.Name) : string.Empty;
 		FractionLabel.text = groupLabel.ToUpper();
 		
 		Reputation rep = QuestController.Instance.getReputation(QuestController.Instance.GetCurrentReputation(), QuestController.Instance.currentFraction);

@@ -17,6 +17,19 @@ public class EventObject : MapObject
 			MainController.CurrentEvent = CurrentEvent;
 			Interface.Instance.OpenTradeWindow();
 		}
+		else if (Type == TypeOfEvent.Siege)
+		{
+			if (Player.Instance.getTeamCount() <= 0)
+			{
+				Interface.Instance.ShowNotHeroesMessage();
+				return;
+			}
+			MainController.CurrentEvent = CurrentEvent;
+			OnlineBuffer.Instance.LoadNPCHeroes(CurrentEvent.NPCList);
+			MainController.CurrentBattle = BattleType.Event;
+			MainController.SetBattleReward(new Reward() { Gold = CurrentEvent.GoldReward, Crystals = CurrentEvent.CrystalReward });
+			Interface.Instance.ToBattle();
+		}
 	}
 
 	public void SetEvent(GameEvent  data)
