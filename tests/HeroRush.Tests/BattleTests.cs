@@ -24,7 +24,7 @@ public class BattleTests {
 	}
 
 	// A press on a city of the island (by its place in the island's list), then on its window's Attack: the battle
-	// is fought to its result window. Gives the number of enemy heroes fought
+	// is fought to its result window and the server's answer to its finish. Gives the number of enemy heroes fought
 	static int AttackCity(Game game, int index) {
 		Engine.FindAll<Building>().Where(b => b.gameObject.activeInHierarchy).ElementAt(index).OnPress();
 		game.Until(() => Interface.Instance.CityCaptureWindow.activeSelf, "the city window");
@@ -32,6 +32,7 @@ public class BattleTests {
 		game.Until(() => FightController.Instance != null && FightController.FightStarted, "the battle", 60);
 		int enemies = FightController.Instance.EnemyPool.Count;
 		game.Until(() => Interface.Instance.CityResultWindow.activeSelf, "the result window", 60);
+		game.Until(() => ServerController.Instance.IsCommandReady("city_capture_finish") && ServerController.Instance.IsCommandReady("event_revolt_finish"), "the finish's answer");
 		return enemies;
 	}
 
@@ -99,8 +100,8 @@ public class BattleTests {
 			Assert.Equal((string)row["reward_crystals"], CityResultWindow.Instance.CryLabel.text);
 			Assert.Equal((string)row["reward_xp"], CityResultWindow.Instance.ExpLabel.text);
 			Assert.Equal(1, user.cities[0].owned);
-			Assert.Equal(user.gold.ToString(), MainStatusPanel.Instance.GoldLabel.text);
 			Assert.Equal(gold - (int)row["occupation_price"] + (int)row["reward_gold"], user.gold);
+			Assert.Equal(user.gold.ToString(), StatusPanel.Instance.GoldLabel.text);
 			Assert.True(city.Owned);
 			Assert.Equal(BuildingStatus.Captured, city.Status);
 			Assert.Equal(BuildingStatus.Avaliable, next.Status);

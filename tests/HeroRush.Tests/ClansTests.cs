@@ -29,13 +29,13 @@ public class ClansTests {
 		game.Until(() => w.gameObject.activeSelf && w.MessageLabel.text == Text(key), key);
 	}
 
-	// A new player picks a flag (and gets a name): the main screen, with the chat, shows
+	// A new player picks a flag (and gets a name, its answer in): the main screen, with the chat, shows
 	static GameServer.User NewPlayer(Game game) {
 		FlagWindow flags = Window<FlagWindow>(Interface.Instance.FlagWindow);
 		flags.SetFlag(1);
 		flags.Next();
 		GameServer.User user = Game.Server.FindUser(ServerController.UserID);
-		game.Until(() => user.name.Length > 0, "name set");
+		game.Until(() => Player.Instance.Name.Length > 0, "name set");
 		return user;
 	}
 

@@ -10,10 +10,12 @@ public class HeroesTests {
 		return Game.Server.FindUser(ServerController.UserID);
 	}
 
-	// A new player past the flag window
+	// A new player past the flag window, with the name it brings: an answer of that flow coming after a later press
+	// would undo it
 	static Game Play() {
 		Game game = new Game();
 		Interface.Instance.FlagWindow.GetComponent<FlagWindow>().Next();
+		game.Until(() => Player.Instance.Name.Length > 0, "the name");
 		return game;
 	}
 

@@ -1148,6 +1148,8 @@ public class ServerController : MonoBehaviour {
             return;
         }
         DebugOut(2, result);
+        OnlineBuffer.Instance.ParseUserModel(JSONNode.Parse(result)["user_model"]);
+        OnlineBuffer.Instance.InvokeUpdate();
 
         if (Player.FractionID > 0) {
             int i = UnityEngine.Random.Range(0, RandomNames.Length);
@@ -2108,6 +2110,7 @@ public class ServerController : MonoBehaviour {
             JSONNode city_model = node["user_city_model"];
             OnlineBuffer.Instance.ParseCity(city_model);
             CheckTaskUpdate(node);
+            OnlineBuffer.Instance.InvokeUpdate();
         }
         else {
             Debug.Log("City Not Captured");
