@@ -330,7 +330,7 @@ public class MainController : MonoBehaviour
         float nextPeriodSeconds = 0;
 
         //update current period     
-        if (hours < 5)
+        if (hours <= 4)
         {
             coof = 1;
             nextPeriodSeconds = 4 * 3600;

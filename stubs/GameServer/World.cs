@@ -136,7 +136,7 @@ namespace GameServer {
 		int Taxes(User u) {
 			float pastTime = Now - u.last_tax_timestamp;
 			float hours = Math.Min(pastTime / 3600, 240);
-			string band = hours < 5 ? null : hours <= 8 ? "TAX_5_8_HOURS" : hours <= 16 ? "TAX_9_16_HOURS" : hours <= 24 ? "TAX_17_24_HOURS"
+			string band = hours <= 4 ? null : hours <= 8 ? "TAX_5_8_HOURS" : hours <= 16 ? "TAX_9_16_HOURS" : hours <= 24 ? "TAX_17_24_HOURS"
 				: hours <= 48 ? "TAX_25_48_HOURS" : hours <= 96 ? "TAX_49_96_HOURS" : "TAX_97_240_HOURS";
 			float coof = band == null ? 1 : (float)Static["constants"].First(c => (string)c["name"] == band)["value"];
 			float income = StaticCities().Where(c => u.cities.Any(x => x.city_id == (int)c["id"] && x.owned == 1 && x.under_revolt == 0))

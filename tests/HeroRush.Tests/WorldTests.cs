@@ -76,6 +76,28 @@ public class WorldTests {
 	}
 
 	[Fact]
+	public void TaxesAfterFourHoursFollowTheSecondBand() {
+		using (Game game = new Game()) {
+			try {
+				GameServer.Server.Clock += 4 * 3600 + 1800;
+				Own(game, 1);
+				Interface.Instance.OpenTaxesWindow();
+				TaxesWindow window = TaxesWindow.Instance;
+				window.UpdateTaxes();
+				Assert.Equal("+ " + (int)((int)Row("islands", 1)["cities"][0]["gold_income"] * Constant("TAX_5_8_HOURS")), window.GoldPerHour.text);
+				Assert.NotEqual("00:00:00", window.IncomeText.text);
+				int gold = User().gold, shown = int.Parse(window.GoldTotal.text);
+				window.Collect();
+				game.Until(() => User().gold != gold, "taxes collected");
+				Assert.Equal(gold + shown, User().gold);
+			}
+			finally {
+				GameServer.Server.Clock = 0;
+			}
+		}
+	}
+
+	[Fact]
 	public void SecondIslandIsRefusedWhileLockedAndOpensOnceTheFirstIsTaken() {
 		using (Game game = new Game()) {
 			Interface.Instance.OpenTaxesWindow();
