@@ -47,6 +47,12 @@ public class TradingWindow : MonoBehaviour {
         ServerController.OnEventFinish += RefreshValues;
         ServerController.OnEventFinish += CheckFinish;
 	}
+
+	void OnDestroy()
+	{
+		ServerController.OnEventFinish -= RefreshValues;
+		ServerController.OnEventFinish -= CheckFinish;
+	}
 	
 	// Update is called once per frame
 	void Update () 

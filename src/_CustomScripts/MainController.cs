@@ -107,6 +107,17 @@ public class MainController : MonoBehaviour
         SoundController.Instance.ResumeMusic(0f);
     }
 
+    void OnDestroy()
+    {
+        ServerController.OnLoginFinished -= StartTaxesUpdate;
+        ServerController.OnLoginFinished -= OnLogin;
+        MapController.OnMapLoaded -= OnMapLoadedEvent;
+        ServerController.OnStaticLoaded -= this.ActionOnReload;
+        ServerController.OnStaticLoaded -= this.UpdateAllPanels;
+        OnTaxesChanged -= this.UpdateAllPanels;
+        Player.OnResourcesChanged -= this.UpdateAllPanels;
+    }
+
     public void ForceShowConsole()
     {
         DebugCanvas.sortingOrder = 5;

@@ -179,6 +179,17 @@ public class SciencesTests {
 	}
 
 	[Fact]
+	public void BattleScienceWindowDestroyedLeavesTheScienceUpdate() {
+		using (Game game = new Game()) {
+			Interface.Instance.OpenBattleSciece();
+			game.Run(0.1f);
+			UnityEngine.Object.Destroy(BattleScienceWindow.Instance.gameObject);
+			game.Run(0.1f);
+			Assert.DoesNotContain(ServerController.OnScienceUpdate.GetInvocationList(), d => d.Target is BattleScienceWindow);
+		}
+	}
+
+	[Fact]
 	public void StatUnitAndBattleSciencesRaiseHeroesAndSpells() {
 		using (Game game = new Game()) {
 			GameServer.User u = Cheat(game, 17, 5000, 2000, 500);

@@ -98,6 +98,16 @@ public class WorldTests {
 	}
 
 	[Fact]
+	public void MapDestroyedLeavesTheServerEvents() {
+		using (Game game = new Game()) {
+			UnityEngine.Object.Destroy(MapController.Instance.gameObject);
+			game.Run(0.1f);
+			Delegate[] events = { ServerController.OnMapUpdated, ServerController.OnBuildingUpdate, ServerController.OnIslandChange, ServerController.OnEventFinish };
+			Assert.DoesNotContain(events.Where(e => e != null).SelectMany(e => e.GetInvocationList()), d => d.Target is MapController);
+		}
+	}
+
+	[Fact]
 	public void SecondIslandIsRefusedWhileLockedAndOpensOnceTheFirstIsTaken() {
 		using (Game game = new Game()) {
 			Interface.Instance.OpenTaxesWindow();

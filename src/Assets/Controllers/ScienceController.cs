@@ -23,6 +23,11 @@ public class ScienceController : MonoBehaviour {
 		ServerController.OnStaticLoaded += LoadAllScience;
 	}
 
+	void OnDestroy()
+	{
+		ServerController.OnStaticLoaded -= LoadAllScience;
+	}
+
 	void LoadAllScience()
 	{		
 		Debug.Log ("Start Load Science");

@@ -60,6 +60,10 @@ public class ScienceSkillList : MemberList {
 		ServerController.OnScienceUpdate += OnServerUpdate;
 	}
 
+	void OnDestroy () {
+		ServerController.OnScienceUpdate -= OnServerUpdate;
+	}
+
 	public void OnServerUpdate() {
 		if (this != null && this.gameObject.activeInHierarchy) {
 			UpdateAll();

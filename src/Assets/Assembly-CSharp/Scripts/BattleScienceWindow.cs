@@ -47,6 +47,10 @@ public class BattleScienceWindow : MonoBehaviour {
 		UpdateAll ();
 	}
 
+	void OnDestroy(){
+		ServerController.OnScienceUpdate -= OnServerUpdate;
+	}
+
 	void Update () {
 	}
 

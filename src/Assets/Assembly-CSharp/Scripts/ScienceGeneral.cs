@@ -89,6 +89,10 @@ public class ScienceGeneral : MonoBehaviour {
 		ServerController.OnScienceUpdate += OnServerUpgrade;
 	}
 
+	void OnDestroy(){
+		ServerController.OnScienceUpdate -= OnServerUpgrade;
+	}
+
 	public void OnServerUpgrade(){
 		if ((this != null) && (gameObject.activeInHierarchy)) {
 			UpdateList ();		
@@ -436,7 +440,7 @@ public class ScienceGeneral : MonoBehaviour {
 	}
 	
 	public float GetShift(int branch){
-		if (branch >= 0 && branch <= 3) {
+		if (branch >= 1 && branch <= 4) {
 			GameObject scrollObject = BranchList[branch].ScrollObject;
 			return scrollObject.transform.localPosition.y;
 		}

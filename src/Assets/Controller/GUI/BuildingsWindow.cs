@@ -30,6 +30,12 @@ public class BuildingsWindow : MonoBehaviour
 		ServerController.OnBuildingUpdate += UpdateWindow;
 		MainController.OnTaxesChanged += UpdateTaxes;
 	}
+
+	private void OnDestroy()
+	{
+		ServerController.OnBuildingUpdate -= UpdateWindow;
+		MainController.OnTaxesChanged -= UpdateTaxes;
+	}
 	
 	public void UpdateTaxes()
 	{

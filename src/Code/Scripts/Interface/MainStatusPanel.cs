@@ -77,6 +77,14 @@ public class MainStatusPanel : MonoBehaviour
         ShowTaskGlow(false);
     }
 
+    private void OnDestroy()
+    {
+        ServerController.OnLanguageChange -= UpdatePanel;
+        ServerController.OnTaskUpdate -= UpdateTaskPanel;
+        MainController.OnLevelUP -= CheckTaskButton;
+        Interface.OnMainStateOpen -= ShowTaskAnimation;
+    }
+
     public void ShowTaskAnimation()
     {
         if (LightGlow.activeSelf)

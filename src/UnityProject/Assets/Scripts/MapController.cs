@@ -94,6 +94,13 @@ public class MapController : MonoBehaviour {
         InvokeRepeating( "GenerateCloud", 5, 25 );
 	}
 
+	void OnDestroy() {
+		ServerController.OnMapUpdated -= UpdateMap;
+		ServerController.OnBuildingUpdate -= UpdateMap;
+		ServerController.OnIslandChange -= ResetSize;
+		ServerController.OnEventFinish -= RefreshEvents;
+	}
+
 	public void GenerateCloud() {
 		if ( !MainController.InBattle && MapLoaded ) {
 			int i = Random.Range ( 0, Width );
@@ -281,7 +288,7 @@ public class MapController : MonoBehaviour {
 	}
 
 	public void MoveToFirstCity() {
-		Building target = BuildingObjects [0];
+		Building target = BuildingObjects.FirstOrDefault();
 		if ( target != null ) {
 			MoveToBuilding( target );
 		}
@@ -376,7 +383,7 @@ public class MapController : MonoBehaviour {
 			for ( int r = 1; r < 3; r++) {
 				for ( int i = 0; i < 6; i++ ) {
 					Vector2 coord = getNearHex( info.X, info.Y, i, r);
-					if ( coord.x != info.X && coord.x < Width && coord.y < Height) {
+					if ( coord.x != info.X && coord.x >= 0 && coord.y >= 0 && coord.x < Width && coord.y < Height) {
 						HexInfo block = Storage.Instance.GetMapHex( (int)coord.x, (int)coord.y);
 						if ( HexesForEvent.Contains( block.HexType) ) {
 							result = new Vector2( block.X, block.Y );
@@ -499,6 +506,7 @@ public class MapController : MonoBehaviour {
 		if ( mapPosition.y + height <= bottomBorder ) {
 			ScrollObject.transform.localPosition = new Vector3( mapPosition.x, bottomBorder - height );
 		}
+		mapPosition = ScrollObject.transform.localPosition;
 		
 		if ( mapPosition.x - width >= leftBorder ) {
 			ScrollObject.transform.localPosition = new Vector3( leftBorder+width, mapPosition.y );

@@ -51,7 +51,7 @@ public class IslandList : MemberList {
     #endregion
 
     private void OnEnable() {
-        IslandCount = TempMaxIslands;
+        IslandCount = BalanceController.TempMaxIslands;
         UpdateList();
 
         ResetAll();
