@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Stores;
@@ -76,7 +78,11 @@ public class BattleTests {
 			int gold = user.gold;
 
 			TrainTeam(game, user, 1);
-			AttackCity(game, 0);
+			// the game's log, where the achievements go
+			StringWriter log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try { AttackCity(game, 0); } finally { Console.SetOut(console); }
 			City city = WorldController.Instance.GetCity((int)row["id"]);
 			City next = WorldController.Instance.GetCity(nextID);
 			Assert.Equal(0, MainController.BattleResult);
@@ -88,6 +94,7 @@ public class BattleTests {
 			Assert.Equal(0, user.cities[0].owned + user.cities[0].under_attack);
 			Assert.False(city.Owned);
 			Assert.Equal(BuildingStatus.NotAvaliable, next.Status);
+			Assert.DoesNotContain("LIBERATOR", log.ToString());
 
 			TrainTeam(game, user, 100);
 			gold = user.gold;
@@ -105,6 +112,19 @@ public class BattleTests {
 			Assert.True(city.Owned);
 			Assert.Equal(BuildingStatus.Captured, city.Status);
 			Assert.Equal(BuildingStatus.Avaliable, next.Status);
+		}
+	}
+
+	[Fact]
+	public void ReportOfASideThatDealtNoDamageShowsAnEmptyBar() {
+		using (Game game = new Game()) {
+			TrainTeam(game, Game.Server.FindUser(ServerController.UserID), 100);
+			DebugBattle(game, 1, 1);
+			game.Until(() => Interface.Instance.ResultWindow.activeSelf, "the result window", 60);
+			Interface.Instance.ShowReportWindow();
+			ReportWindow report = Interface.Instance.ReportWindow.GetComponent<ReportWindow>();
+			Assert.Equal("0", report.EnemyHeroesList[0].DamageLabel.text);
+			Assert.Equal(0f, report.EnemyHeroesList[0].HealthBar.Fill.fillAmount);
 		}
 	}
 
@@ -144,6 +164,33 @@ public class BattleTests {
 			game.Until(() => dying.CurrentState == HeroState.Disappear, "the dead hero gone");
 			Assert.False(dying.Alive);
 			Assert.False(dying.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void StunnedHeroPausedAndResumedIsNoLongerFrozen() {
+		using (Game game = new Game()) {
+			DebugBattle(game, 2, 10);
+			HeroAI stunned = null;
+			game.Until(() => (stunned = FightController.Instance.AllHeroesPool.Values.FirstOrDefault(h => h.CurrentState == HeroState.Stun)) != null, "a hero stunned", 60);
+			FightController.Instance.PauseHeroes(true);
+			game.Run(0.5f);
+			FightController.Instance.PauseHeroes(false);
+			Assert.Equal(0f, stunned.GetComponent<AnimationContainer>().HeroAnimation.GetComponent<MeshRenderer>().material.GetFloat("_MixValue"));
+		}
+	}
+
+	[Fact]
+	public void BackRowHeroIsPlacedInTheBackRow() {
+		using (Game game = new Game()) {
+			DebugBattle(game, 1, 10);
+			FightController fight = FightController.Instance;
+			Hero archer = Player.Instance.GetBattleHeroes().Single(h => h.BasicClass == 4);
+			// the place is drawn at random: sorted again and again, it never falls in the front row
+			for (int i = 0; i < 40; i++) {
+				fight.SortHeroes(0);
+				Assert.InRange(fight.LeftPositions.IndexOf(fight.GetPosition(0, archer)), 0, 2);
+			}
 		}
 	}
 

@@ -578,6 +578,8 @@ public class HeroAI : MonoBehaviour {
             
             if (PreviousState == HeroState.Pause)
                 PreviousState = HeroState.Wait;
+            if (PreviousState == HeroState.Stun)
+                CurrentAnimation.UnFreeze();
             if (PreviousState != HeroState.Dying && PreviousState != HeroState.Disappear)
             {
                 CurrentState = HeroState.Wait;

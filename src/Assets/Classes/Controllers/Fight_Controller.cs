@@ -1239,7 +1239,7 @@ public class FightController : MonoBehaviour {
 				
 				if (available_placing.Count > 3) 
 				{
-					new_id = UnityEngine.Random.Range (0, 4);
+					new_id = UnityEngine.Random.Range (0, available_placing.Count - 3);
 				} 
 				else 
 				{

@@ -383,6 +383,7 @@ public class BattleInterface:MonoBehaviour {
                 si.targetEnemy = h;
                 si.delay = spawn_delay;
                 si.Cost = magic_stat.ActivationPrice;
+                si.Magic = magic_stat;
                 
                 if (myattack) {
                     si.PlayerAttack = true;
@@ -410,10 +411,7 @@ public class BattleInterface:MonoBehaviour {
         CurrentSpell = (GameObject)GameObject.Instantiate(SpellInfo.SpellPrefab, spell_spawn_point, Quaternion.identity);
 
         MagicSpell magic_spell = CurrentSpell.GetComponent<MagicSpell>();
-        if (SpellInfo.PlayerAttack)
-            magic_spell.SetMagicStat(CurrentMagic);
-        else
-            magic_spell.SetMagicStat(EnemyMagic);
+        magic_spell.SetMagicStat(SpellInfo.Magic);
         
         AudioSource source = CurrentSpell.GetComponent<AudioSource>();
         if (source != null) {
@@ -549,5 +547,6 @@ public class BattleInterface:MonoBehaviour {
         public float delay;
         public bool PlayerAttack = true;
         public int Cost;
+        public MagicSkillStat Magic;
     }
 }

@@ -137,7 +137,10 @@ public class CityResultWindow : MonoBehaviour
 
     private void CheckAchievement()
     {
-        GameServiceController.GetInstance().manager.UpdateAchievement(AchievmentType.LIBERATOR);
+        if (battle_result == 1)
+        {
+            GameServiceController.GetInstance().manager.UpdateAchievement(AchievmentType.LIBERATOR);
+        }
 
         int total_damage = 0;
         for (int i = 0; i < 6; i++)

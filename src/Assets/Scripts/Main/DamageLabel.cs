@@ -23,10 +23,10 @@ public class DamageLabel:MonoBehaviour {
                 t = 0.6f;
             }
             this.transform.localPositionTo(t, newPos);
-            Color c = this.GetComponent<Text>().color;
+            Color c = Text3d ? this.GetComponent<TextMesh>().color : this.GetComponent<Text>().color;
             c.a = 0.5f; 
             GoTweenConfig config = new GoTweenConfig().colorProp("color", c );
-            GoTween tween = Go.to(this.GetComponent<Text>(), 3, config);
+            GoTween tween = Go.to(Text3d ? (object)this.GetComponent<TextMesh>() : this.GetComponent<Text>(), 3, config);
             Invoke("Disable", t);
         }
 	}

@@ -30,7 +30,7 @@ public class ReportWindow : MonoBehaviour
 
 			if (analitic != null)
 			{
-				analitic.Efficiency = analitic.Damage / centerAnalitic.Damage;
+				analitic.Efficiency = centerAnalitic.Damage > 0 ? analitic.Damage / centerAnalitic.Damage : 0;
 				if (analitic.Efficiency < 0.2f)
 				{
 					analitic.Efficiency = 0.2f;
@@ -55,7 +55,7 @@ public class ReportWindow : MonoBehaviour
 
 			if (analitic != null)
 			{
-				analitic.Efficiency = analitic.Damage / centerEnemyAnalitic.Damage;
+				analitic.Efficiency = centerEnemyAnalitic.Damage > 0 ? analitic.Damage / centerEnemyAnalitic.Damage : 0;
 				report.SetInfo(analitic);
 
 				report.gameObject.SetActive(true);
