@@ -123,6 +123,7 @@ public class ClassWindow : MonoBehaviour
                     card.UpdateWindow();
                 }
                 else{
+                    card.SetClass(0, 0);
                     ServerController.Instance.SendLog(2, "Class Not Finded: Out of Class ID");
                 }
             }

@@ -719,9 +719,9 @@ public class Hero
 		TrainingStats ts = BalanceController.Instance.GetTrainingStats(type_id);
 		if (ts != null)
 		{
-			this.Strength += ts.StatList.STR;
-			this.Agility += ts.StatList.AGIL;
-			this.Intellect += ts.StatList.INT;
+			this.Strength = (int)GetParameter((int)HeroParameterTypes.Strength) + ts.StatList.STR;
+			this.Agility = (int)GetParameter((int)HeroParameterTypes.Agility) + ts.StatList.AGIL;
+			this.Intellect = (int)GetParameter((int)HeroParameterTypes.Intelect) + ts.StatList.INT;
 			this.Speed += ts.StatList.SPEED;
 		}
 	}

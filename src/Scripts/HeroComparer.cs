@@ -52,9 +52,10 @@ public class HeroComparer : IComparer<Hero>
 		{
 			return -1;
 		}
-		else
+		else if (h1.ID > h2.ID)
 		{
-			return 1; //equal
+			return 1;
 		}
+		return 0; //equal
 	}
 }

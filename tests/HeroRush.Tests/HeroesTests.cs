@@ -101,6 +101,45 @@ public class HeroesTests {
 		}
 	}
 
+	[Fact]
+	public void TeamWindowOfFiveHeroesHasOnePage() {
+		using (Game game = Play()) {
+			Send(game, "user_set_cheat", () => ServerController.Instance.SetResources(1, 0, 150, 0, 0, 0));
+			for (int i = 0; i < 3; i++) {
+				Send(game, "unit_create_donate", Window<HeroShop>(Interface.Instance.HeroShopWindow).GoldRecruit);
+			}
+			Interface.Instance.OpenTeamWindow();
+			TeamManager.Instance.Next();
+			Assert.Equal(5, TeamManager.Instance.TeamList.Count(c => c.gameObject.activeSelf));
+		}
+	}
+
+	// A hero at a class level with no class after it, shown after a hero who has two to choose from
+	[Fact]
+	public void ClassWindowOffersNoClassToAHeroAtTheLastOne() {
+		using (Game game = Play()) {
+			GameServer.Unit last = User().units[0];
+			Branch branch = BalanceController.Instance.getBranch(last.basic_class);
+			last.class_id = branch.GetNextClass(branch.GetNextClass(0, 0, out bool max).ID, 0, out max).ID;
+			last.level = 20;
+			last.rarity_id = 3;
+			User().units[1].level = 5;
+			game.Start();
+			HeroWindow window = Window<HeroWindow>(Interface.Instance.HeroWindow);
+			ClassWindow classes = Window<ClassWindow>(Interface.Instance.ClassWindow);
+			Interface.Instance.OpenHeroWindow(Player.Instance.getHero(User().units[1].id));
+			window.ToSubclass();
+			Assert.True(classes.AdvanceButton.activeSelf);
+			classes.CloseWindow();
+
+			Interface.Instance.OpenHeroWindow(Player.Instance.getHero(last.id));
+			Assert.True(window.ClassButton.activeSelf);
+			window.ToSubclass();
+			Assert.Null(classes.SelectedClass);
+			Assert.False(classes.AdvanceButton.activeSelf);
+		}
+	}
+
 	// Level up, class up, training and rarity, with the level cap and the class needed on the way
 	[Fact]
 	public void HeroLevelsTakesClassesTrainsAndRisesInRarity() {

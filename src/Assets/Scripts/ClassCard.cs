@@ -270,6 +270,12 @@ public class ClassCard : MonoBehaviour
                 {
                     BonusIcon3.sprite = icon;
                 }
+                BonusIcon3.gameObject.SetActive(true);
+            }
+            else
+            {
+                Bonus3.text = string.Empty;
+                BonusIcon3.gameObject.SetActive(false);
             }
 
 

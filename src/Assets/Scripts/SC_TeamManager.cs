@@ -63,7 +63,7 @@ public class TeamManager : MonoBehaviour
 	{
 		if (this != null && gameObject.activeInHierarchy == true && Player.Instance!= null)
 		{
-			PageCount = 1 + (Player.Instance.getHeroesCount() + 1) / VisibleCount;
+			PageCount = 1 + (Player.Instance.getHeroesCount() - 1) / VisibleCount;
 			Debug.Log("Update Page Number" + PageNumber);
 			
 			int HealthSummary = 0;

@@ -31,7 +31,8 @@ public class HeroProfile : MonoBehaviour {
 		if (type == Enums.ProfileType.Dynamic) {
 			 prefab = Storage.Instance.GetHeroAnimation (BasicClass, HeroSubClass);
 		
-			prefab.GetComponent<AnimationContainer>().SetState(AnimationState.Wait);
+			if (prefab != null)
+				prefab.GetComponent<AnimationContainer>().SetState(AnimationState.Wait);
 		} else if(type==Enums.ProfileType.Hiden){
 			 prefab = Storage.Instance.GetHeroImage (BasicClass, HeroSubClass);
 		}

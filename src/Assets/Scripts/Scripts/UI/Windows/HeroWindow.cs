@@ -32,6 +32,10 @@ public class HeroWindow : MonoBehaviour {
         MainController.OnProfileChanged += UpdateWindow;
     }
 
+    void OnDestroy() {
+        MainController.OnProfileChanged -= UpdateWindow;
+    }
+
     // Update is called once per frame
     void Update() {
 
