@@ -121,9 +121,11 @@ public class ClassWindow : MonoBehaviour
                 {
                     card.SetClass(next_class.BasicClass, next_class.ID);
                     card.UpdateWindow();
+                    card.gameObject.SetActive(true);
                 }
                 else{
                     card.SetClass(0, 0);
+                    card.gameObject.SetActive(false);
                     ServerController.Instance.SendLog(2, "Class Not Finded: Out of Class ID");
                 }
             }

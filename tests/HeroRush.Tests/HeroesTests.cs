@@ -137,6 +137,7 @@ public class HeroesTests {
 			window.ToSubclass();
 			Assert.Null(classes.SelectedClass);
 			Assert.False(classes.AdvanceButton.activeSelf);
+			Assert.False(classes.CardList[0].gameObject.activeSelf);
 		}
 	}
 
