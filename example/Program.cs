@@ -60,9 +60,9 @@ public static class Program {
 				Console.Write(Screen());
 			else if (words[0] == "type" && words.Length > 1)
 				Console.WriteLine(TypeText(words[1], string.Join(" ", words.Skip(2)).Replace('_', ' ')));
-			else if (words[0] == "wait")
-				Run(double.Parse(words[1], CultureInfo.InvariantCulture));
-			else if (words[0] == "point") {
+			else if (words[0] == "wait" && words.Length > 1 && double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double seconds))
+				Run(seconds);
+			else if (words[0] == "point" && words.Length > 1) {
 				Engine.Pointed = Find(words[1])?.gameObject ?? Named(words[1]);
 				Console.WriteLine((Engine.Pointed != null ? "ok point " : "no active ") + words[1]);
 			}
@@ -100,13 +100,16 @@ public static class Program {
 			.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
 		if (m == null)
 			return "no method " + target + " with " + args.Length + " arguments";
-		object[] values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
 		try {
+			object[] values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
 			object result = m.Invoke(target_component, values);
 			return "ok " + target + (result != null ? " -> " + result : "");
 		}
 		catch (TargetInvocationException e) {
 			return "failed " + target + ": " + e.InnerException;
+		}
+		catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException) {
+			return "bad argument for " + target + ": " + e.Message;
 		}
 	}
 
@@ -132,7 +135,9 @@ public static class Program {
 	// "Key#N": the N-th of the active ones whose key is Key (from 1), or null
 	static T Nth<T>(string target, IEnumerable<T> active, Func<T, string> key) {
 		string[] parts = target.Split('#');
-		int index = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+		int index = 1;
+		if (parts.Length > 1 && !int.TryParse(parts[1], out index))
+			return default(T);
 		return active.Where(x => key(x) == parts[0]).ElementAtOrDefault(index - 1);
 	}
 

@@ -47,6 +47,19 @@ public class LoginTests {
 			ServerController.ServerURL = "http://127.0.0.1:9";
 			ServerController.Instance.Ping();
 			game.Until(() => Interface.Instance.MaintanceWindow.activeSelf, "maintenance window");
+			Assert.True(ServerController.Instance.IsCommandReady("ping"));
+			Assert.False(Interface.Instance.LoadingAnimation.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void FailedStaticDownloadKeepsTheSavedStaticData() {
+		using (Game game = new Game()) {
+			string saved = OnlineBuffer.OpenTextFile("StaticData.json");
+			ServerController.ServerURL = "http://127.0.0.1:9";
+			ServerController.Instance.UpdateStaticData();
+			game.Until(() => Interface.Instance.MaintanceWindow.activeSelf, "maintenance window");
+			Assert.Equal(saved, OnlineBuffer.OpenTextFile("StaticData.json"));
 		}
 	}
 }

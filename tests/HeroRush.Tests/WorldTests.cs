@@ -254,6 +254,12 @@ public class WorldTests {
 			// the profile opened again shows the new name without a new start
 			Interface.Instance.OpenMyProfile();
 			Assert.Equal(User().name, window.NameInput.text);
+			// a name holding the word "error" is an answer like any other
+			window.NameInput.text = "Terrorbane";
+			window.OnNameChange("Terrorbane");
+			Answered(game, "user_set_name");
+			Interface.Instance.OpenMyProfile();
+			Assert.Equal(User().name, window.NameInput.text);
 		}
 	}
 

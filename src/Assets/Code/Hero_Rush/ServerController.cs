@@ -623,7 +623,7 @@ public class ServerController : MonoBehaviour {
 
     #region Server error handling
     public bool CheckError(string message) {
-        if (message.Contains("error")) {
+        if (message.Contains("error") && (!message.TrimStart().StartsWith("{") || (string)JSON.Parse(message)["status"] == "error")) {
             DebugOut(3, message);
 
             if (message.Contains("status") && message.Contains("id")) {
@@ -866,7 +866,7 @@ public class ServerController : MonoBehaviour {
             
             string s1 = EasyCrypt(UserID + "");
             PlayerPrefs.SetString("user_id", s1);
-            PlayerPrefs.SetString("facebook_id", Social.localUser.id);
+            PlayerPrefs.SetString("sosial_id", social_id);
             LoginSocial(social_id, "facebook_id", "login_facebook");
         }
     }
@@ -1177,6 +1177,7 @@ public class ServerController : MonoBehaviour {
         
         if (!string.IsNullOrEmpty(request.error)) {
             Debug.Log("Error code:" + request.error);
+            SetCommandFlag(m.cmd_id, false);
             Interface.Instance.ShowMaintanceWindow();
         }
         else {
@@ -1189,7 +1190,13 @@ public class ServerController : MonoBehaviour {
         WWW request = new WWW(ServerURL + StaticPath + "?" + OnlineBuffer.ServerTime);
         yield return request;
         
-        callback(request.text);
+        if (!string.IsNullOrEmpty(request.error)) {
+            Debug.Log("Error code:" + request.error);
+            Interface.Instance.ShowMaintanceWindow();
+        }
+        else {
+            callback(request.text);
+        }
     }
 
     public IEnumerator LoadLanguageFile(Action<string> callback) {
@@ -3964,6 +3971,7 @@ public class ServerController : MonoBehaviour {
         pubD.HeroesHired = user_model["heroes_hired"].AsInt;
         pubD.HeroesUsed = user_model["heroes_consumed"].AsInt;
         pubD.TotalBattles = 0;
+        p.data = pubD;
 
         if (node["units_team"] != null) {
             JSONArray team_units_array = node["units_team"].AsArray;
@@ -3975,7 +3983,6 @@ public class ServerController : MonoBehaviour {
                 Hero h = OnlineBuffer.Instance.ParseHero(temp_node);
                 t_team.Add(h);
             }
-            p.data = pubD;
             p.HeroesList = t_team;
         }
         if (node["clan_model"] != null) {
@@ -3995,6 +4002,7 @@ public class ServerController : MonoBehaviour {
 
     public class Message {
         public string debug_text = string.Empty;
+        public string cmd_id = string.Empty;
         public WWWForm Form;
 
         public Message() {
@@ -4008,6 +4016,8 @@ public class ServerController : MonoBehaviour {
         public void Add(string key, string value) {
             Form.AddField(key, value);
             debug_text += key + ":" + value + ";";
+            if (key == "cmd_id")
+                cmd_id = value;
         }
     }
 
