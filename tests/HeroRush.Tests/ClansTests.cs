@@ -268,6 +268,37 @@ public class ClansTests {
 		}
 	}
 
+	[Fact]
+	public void NoPromotionPastTheCoLeaderLimit() {
+		using (Game game = new Game()) {
+			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			GameServer.Clan clan = Create(game, "Twin Peaks", 1);
+			GameServer.User elder = Filler();
+			Send(Filler(), "clan_join", "clan_id", clan.id);
+			Send(elder, "clan_join", "clan_id", clan.id);
+			foreach (int i in new[] { 1, 1, 2 })
+				Send(user, "clan_member_promote", "clan_member_id", clan.members[i].id);
+			ClanWindow window = OpenMyClan(game);
+			Member(game, elder.id, "Label_Elder").Press();
+			window.Promote();
+			Shown(game, "msg.clan.6");
+		}
+	}
+
+	[Fact]
+	public void ARefusedInviteLeavesNoGapInTheChat() {
+		using (Game game = new Game()) {
+			GameServer.User user = NewPlayer(game);
+			foreach (string name in new[] { "North Gate", "South Gate" })
+				Send(Fill(name, 1, 0).members[0].user, "clan_invite_send", "target_user_id", user.id, "message", "Join " + name);
+			OpenChat(game, false);
+			Card<ChatCard>(game, c => c.CurrentMessage?.message == "Join South Gate", "second invite");
+			Vector3 top = Card<ChatCard>(game, c => c.CurrentMessage?.message == "Join North Gate", "first invite").transform.localPosition;
+			Answer(game, m => m.message == "Join North Gate", "Refuse", "clan_invite_decline");
+			Assert.Equal(top, Card<ChatCard>(game, c => c.CurrentMessage?.message == "Join South Gate", "second invite").transform.localPosition);
+		}
+	}
+
 	// Server side players made through the server's own commands
 	static GameServer.User Filler() {
 		int id = (int)JObject.Parse(Game.Server.Handle(new Dictionary<string, string> { ["cmd_id"] = "register" }))["user_id"];

@@ -85,6 +85,10 @@ public class ChatCard : ListMember
 				time.text = TimeUtil.FromTimeStampToDateTime (currentMessage.sendTime).ToString ("HH:mm");
 			}
 		}
+		if (currentMessage == null) 
+		{
+			return;
+		}
 		leagueIcon.sprite = Storage.Instance.GetLeagueIcon (currentMessage.leadgueID);
 
 		if (!IsInviteMessage() && currentMessage.userID == ServerController.UserID)

@@ -153,7 +153,7 @@ public class ChatController : MonoBehaviour
 					mess.ClanName = clanJson["name"];
 					if (mess.ClanName.Length > MAX_CLAN_NAME_SIMBOL)
 					{
-						mess.ClanName = mess.ClanName.Remove(15) + "...";
+						mess.ClanName = mess.ClanName.Remove(MAX_CLAN_NAME_SIMBOL) + "...";
 					}
 				}
 				if (clanJson["id"] != null)

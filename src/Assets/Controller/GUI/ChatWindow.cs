@@ -22,6 +22,11 @@ public class ChatWindow : MonoBehaviour
 		OnlineBuffer.OnChatUpdate += UpdateLists;
 	}
 
+	private void OnDestroy()
+	{
+		OnlineBuffer.OnChatUpdate -= UpdateLists;
+	}
+
 	public void ChangeChatState(bool state)
 	{
 		isGeneral = state;

@@ -342,7 +342,7 @@ public class ClanController : MonoBehaviour
     {
         result = "0";
        
-        if(CurrentRank == 2)
+        if(member.Rank == 2)
         {
             ClanLevelInfo info = Storage.Instance.GetClanLevel(CurrentClan.Level);
             int max_cols = info.coleader_count;

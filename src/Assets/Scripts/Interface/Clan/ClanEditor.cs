@@ -165,6 +165,10 @@ public class ClanEditor : MonoBehaviour {
                 accept = false;
             }
         }
+        else
+        {
+            accept = false;
+        }
 
 
         if (DescField.text.Length > 0)
