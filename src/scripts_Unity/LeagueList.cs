@@ -30,6 +30,10 @@ public class LeagueList : MemberList {
 
 		LeagueController.OnLeagueUpdate += new System.Action(OnServerUpdate);
 	}
+
+	void OnDestroy(){
+		LeagueController.OnLeagueUpdate -= OnServerUpdate;
+	}
 	
 	void OnServerUpdate(){
 		if (this!=null && gameObject.activeInHierarchy){

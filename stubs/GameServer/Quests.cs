@@ -96,17 +96,17 @@ namespace GameServer {
 			return Static["quest_points_limit"].Where(l => u.level >= (int)l["user_level"]).Select(l => (int)l["quest_points_limit"]).LastOrDefault();
 		}
 
-		// Below the limit a point comes each QUEST_POINTS_GENERATION_PERIOD after last_quest_points_timestamp, as
-		// Player.QuestPoints counts them; at the limit none come, and the period starts anew
+		// Below the limit a point comes each QUEST_POINTS_GENERATION_PERIOD after last_quest_points_timestamp, up to
+		// the limit, as Player.QuestPoints counts them; at the limit none come, and the period starts anew
 		void RegenerateQuestPoints(User u) {
 			if (u.quest_points >= MaxQuestPoints(u)) {
 				u.last_quest_points_timestamp = Now;
 				return;
 			}
 			int period = Constant("QUEST_POINTS_GENERATION_PERIOD");
-			int points = (Now - u.last_quest_points_timestamp) / period;
+			int points = Math.Min((Now - u.last_quest_points_timestamp) / period, MaxQuestPoints(u) - u.quest_points);
 			u.quest_points += points;
-			u.last_quest_points_timestamp += points * period;
+			u.last_quest_points_timestamp = u.quest_points >= MaxQuestPoints(u) ? Now : u.last_quest_points_timestamp + points * period;
 		}
 
 		JObject QuestAnswer(User u) {

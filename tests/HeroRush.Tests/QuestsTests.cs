@@ -81,6 +81,8 @@ public class QuestsTests {
 			TrainTeam(game, user);
 			int points = Player.Instance.QuestPoints, gold = user.gold;
 			Quest quest = EngageQuest(game);
+			Quest last = BalanceController.Instance.GetQuestGroup(quest.QuestGroupID).QuestList.Last();
+			Assert.Same(last, QuestController.Instance.getQuest(quest.QuestGroupID, last.ID));
 			FractionCard card = (FractionCard)QuestWindow.Instance.CardList[0];
 			Assert.Equal(user.quests.Count(q => q.quest_group_id == card.Fraction).ToString(), card.QuestsLabel.text);
 			Assert.Equal(TextController.Instance.getText(quest.Name).ToUpper(), QuestStartWindow.Instance.QuestName.text);
@@ -143,6 +145,21 @@ public class QuestsTests {
 			game.Start();
 			Answered(game, "quest_finish");
 			Assert.Equal(0, user.quests.First(q => q.id == quest.DynamicID).in_progress);
+		}
+	}
+
+	[Fact]
+	public void QuestPointsComeOnlyUpToTheLimitAfterALongAbsence() {
+		using (Game game = new Game()) {
+			GameServer.User user = Game.Server.FindUser(ServerController.UserID);
+			int max = BalanceController.Instance.GetMaxQuestPoints();
+			user.quest_points = max - 1;
+			GameServer.Server.Clock += 3 * Constant("QUEST_POINTS_GENERATION_PERIOD");
+			game.Start();
+			Assert.Equal(max, Player.Instance.QuestPoints);
+			Interface.Instance.openQuestWindow();
+			Answered(game, "quest_update");
+			Assert.Equal(max + "/" + max, QuestWindow.Instance.PointsLabel.text);
 		}
 	}
 

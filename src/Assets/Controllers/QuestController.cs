@@ -80,7 +80,7 @@ public class QuestController : MonoBehaviour
 	{
 		if(BalanceController.Instance.QuestGroupList.ContainsKey(group_id))
 		{
-			Quest result = BalanceController.Instance.QuestGroupList[group_id].GetFirst();
+			Quest result = BalanceController.Instance.QuestGroupList[group_id].getQuest(id);
 			return result;
 		}
 		return null;

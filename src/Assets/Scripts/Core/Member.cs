@@ -93,7 +93,7 @@ public class MemberComparer: IComparer<Member>
 		{
 			return -1;
 		}
-		return 1;
+		return m1.PlayerID > m2.PlayerID ? 1 : 0;
     }
 
 	
@@ -571,7 +571,7 @@ public class Player : MonoBehaviour
 
 			int restTime = OnlineBuffer.ServerTime - QuestPointTime;
 
-			int points = restTime / BalanceController.QuestPointCooldown;
+			int points = Mathf.Min(restTime / BalanceController.QuestPointCooldown, Player.MaxQuestPoints - currentPoints);
 			if (currentPoints >= Player.MaxQuestPoints)
 			{
 				points = 0;

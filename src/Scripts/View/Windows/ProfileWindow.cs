@@ -98,7 +98,7 @@ public class ProfileWindow : MonoBehaviour
                 leagueID = 1;
             }
 
-            Sprite leagueIcon = Storage.Instance.GetLeagueIcon (LeagueController.CurrentLeague);
+            Sprite leagueIcon = Storage.Instance.GetLeagueIcon (leagueID);
 
             if ( leagueIcon != null )
             {
@@ -148,31 +148,31 @@ public class ProfileWindow : MonoBehaviour
             {
                 ClanName.text = ClanController.Instance.PreviewClan.Name;
                 StatusLabel.text = ClanController.Instance.getClanRankName (OnlineBuffer.Instance.OnlineProfile.rank);
-
-                LeagueStat league = BalanceController.Instance.GetLeague (leagueID);
-
-                if ( leagueID <= 0 )
-                {
-                    leagueID = 1;
-                }
-
-                Sprite leagueIcon = Storage.Instance.GetLeagueIcon (league.ID);
-
-                if ( leagueIcon != null )
-                {
-                    LeagueIcon.sprite = leagueIcon;
-                    LeagueIcon.SetNativeSize ();
-                }
-
-                Sprite cultureIcon = Storage.Instance.getProfile (iconID);
-
-                if ( cultureIcon != null )
-                {
-                    FactionIcon.sprite = cultureIcon;
-                    FactionIcon.SetNativeSize ();
-                }
-
             }
+
+            if ( leagueID <= 0 )
+            {
+                leagueID = 1;
+            }
+
+            LeagueStat league = BalanceController.Instance.GetLeague (leagueID);
+
+            Sprite leagueIcon = Storage.Instance.GetLeagueIcon (league.ID);
+
+            if ( leagueIcon != null )
+            {
+                LeagueIcon.sprite = leagueIcon;
+                LeagueIcon.SetNativeSize ();
+            }
+
+            Sprite cultureIcon = Storage.Instance.getProfile (iconID);
+
+            if ( cultureIcon != null )
+            {
+                FactionIcon.sprite = cultureIcon;
+                FactionIcon.SetNativeSize ();
+            }
+
             LoadHeroes ();
 
         }
