@@ -782,7 +782,7 @@ public class Hero
 
 	public void AddMight()
 	{
-		Strength += 1;
+		Strength = (int)GetParameter((int)HeroParameterTypes.Strength) + 1;
 	}
 
 	public string GetHeroObject()

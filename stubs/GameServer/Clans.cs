@@ -117,9 +117,9 @@ namespace GameServer {
 			return (int)Static["clan_level"].First(l => (int)l["level"] == c.level)["max_members"];
 		}
 
-		// A text the client can show: no word the client takes for an error answer
+		// A text that is not blank, unless it may be empty
 		static void CheckText(string text, bool empty) {
-			if ((!empty && text.Trim().Length == 0) || text.Contains("error"))
+			if (!empty && text.Trim().Length == 0)
 				throw new Refusal("240", "text not allowed");
 		}
 

@@ -344,13 +344,11 @@ public class ClansTests {
 			editor.Create();
 			game.Run(0.5f);
 			Assert.True(ServerController.Instance.IsCommandReady("clan_create"));
-			editor.NameField.text = "Terror Squad";
-			editor.Create();
-			Answered(game, "clan_create");
 			Assert.Null(user.clan);
 			Assert.Equal(gold, user.gold);
 
-			Create(game, "Lone Tower", 1);
+			// a name holding the word "error" is an answer like any other
+			Create(game, "Terror Tower", 1);
 			Interface.Instance.OpenClanStats();
 			ClanStatistics stats = Window<ClanStatistics>(Interface.Instance.ClanStatsWindow);
 			PressClan(game, low.id);

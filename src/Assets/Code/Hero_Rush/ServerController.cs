@@ -1211,7 +1211,13 @@ public class ServerController : MonoBehaviour {
         WWW request = new WWW(ServerURL + localization_url);
         yield return request;
 
-        callback(request.text);
+        if (!string.IsNullOrEmpty(request.error)) {
+            Debug.Log("Error code:" + request.error);
+            Interface.Instance.ShowMaintanceWindow();
+        }
+        else {
+            callback(request.text);
+        }
     }
     #endregion
 
