@@ -1,5 +1,3 @@
-using UnityEngine;
-
 // The list of chat messages: a member list whose cards can be removed one by one
 public class ChatMemberList : MemberList {
 
@@ -7,12 +5,8 @@ public class ChatMemberList : MemberList {
 		if (index >= 0 && index < CardList.Count) {
 			ListMember card = CardList[index];
 			CardList.RemoveAt(index);
-			Vector3 pos = card.transform.localPosition;
-			for (int i = index; i < CardList.Count; i++) {
-				Vector3 next = CardList[i].transform.localPosition;
-				CardList[i].transform.localPosition = pos;
-				pos = next;
-			}
+			for (int i = index; i < CardList.Count; i++)
+				CardList[i].transform.localPosition = CardPosition(i);
 			Destroy(card.gameObject);
 			Load(CardList.Count);
 		}

@@ -43,6 +43,11 @@ public class MemberList : MonoBehaviour {
 		RightOffset = offset;
 	}
 
+	// Where the i-th card stands in the slide
+	public Vector3 CardPosition(int i) {
+		return Vertical ? FirstPosition - new Vector3(0f, i * Offset, 0f) : FirstPosition + new Vector3(i * Offset, 0f, 0f);
+	}
+
 	// Shows count cards: makes the missing ones, hides the others, and draws them
 	public void Load(int count) {
 		MemberCount = count;
@@ -50,7 +55,7 @@ public class MemberList : MonoBehaviour {
 			GameObject card = (GameObject)Instantiate(CardPrefab, Vector3.zero, Quaternion.identity);
 			card.transform.SetParent(SlideObject.transform);
 			card.transform.localScale = Vector3.one;
-			card.transform.localPosition = Vertical ? FirstPosition - new Vector3(0f, i * Offset, 0f) : FirstPosition + new Vector3(i * Offset, 0f, 0f);
+			card.transform.localPosition = CardPosition(i);
 			CardList.Add(card.GetComponent<ListMember>());
 		}
 		for (int i = 0; i < CardList.Count; i++) {
