@@ -120,6 +120,8 @@ public class BattleTests {
 		using (Game game = new Game()) {
 			TrainTeam(game, Game.Server.FindUser(ServerController.UserID), 100);
 			DebugBattle(game, 1, 1);
+			// the enemy makes no decision, so it never strikes
+			FightController.Instance.EnemyPool.ForEach(h => h.CancelInvoke("MakeDecision"));
 			game.Until(() => Interface.Instance.ResultWindow.activeSelf, "the result window", 60);
 			Interface.Instance.ShowReportWindow();
 			ReportWindow report = Interface.Instance.ReportWindow.GetComponent<ReportWindow>();
