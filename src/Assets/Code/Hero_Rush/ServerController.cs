@@ -764,8 +764,7 @@ public class ServerController : MonoBehaviour {
         if (PlayerPrefs.HasKey("sosial_id")) {
             string s = PlayerPrefs.GetString("sosial_id");
             string u = PlayerPrefs.GetString("user_id");
-            string s2 = EasyDecrypt(u);
-            UserID = int.Parse(s2);
+            UserID = int.Parse(EasyDecrypt(u));
             LoginSocial(s, "facebook_id", "login_facebook");
         }
         else {
@@ -780,8 +779,7 @@ public class ServerController : MonoBehaviour {
                 string g = PlayerPrefs.GetString("android_id");
                 string u = PlayerPrefs.GetString("user_id");
                 DebugOut(0, "CheckAndLoadGameServiceID " + UserID + " simpleUserID " + u);
-                string s2 = EasyDecrypt(u);
-                UserID = int.Parse(s2);
+                UserID = int.Parse(EasyDecrypt(u));
                 DebugOut(0, "CheckAndLoadGameServiceID " + UserID + " simpleUserID " + u);
 
                 LoginGameService(g, "android_id", "login_android");
@@ -798,8 +796,7 @@ public class ServerController : MonoBehaviour {
     private void BeginLoginSimpleID() {
         if (PlayerPrefs.HasKey("user_id")) {
             string u = PlayerPrefs.GetString("user_id");
-            string s2 = EasyDecrypt(u);
-            UserID = int.Parse(s2);
+            UserID = int.Parse(EasyDecrypt(u));
             LoginSimple(UserID);
         }
         else {
@@ -844,8 +841,7 @@ public class ServerController : MonoBehaviour {
             UserID = o.user_id;
             status = Enums.ServerStatus.Registered;
 
-            string s1 = EasyCrypt(UserID + "");
-            PlayerPrefs.SetString("user_id", s1);
+            PlayerPrefs.SetString("user_id", EasyCrypt(UserID + ""));
             PlayerPrefs.SetString("android_id", Social.localUser.id);
             LoginGameService(Social.localUser.id, "android_id", "login_android");
         }
@@ -864,8 +860,7 @@ public class ServerController : MonoBehaviour {
             UserID = o.user_id;
             status = Enums.ServerStatus.Registered;
             
-            string s1 = EasyCrypt(UserID + "");
-            PlayerPrefs.SetString("user_id", s1);
+            PlayerPrefs.SetString("user_id", EasyCrypt(UserID + ""));
             PlayerPrefs.SetString("sosial_id", social_id);
             LoginSocial(social_id, "facebook_id", "login_facebook");
         }
