@@ -3318,9 +3318,9 @@ public class ServerController : MonoBehaviour {
             OnlineBuffer.Instance.ParseUserModel(user_model);
         }
 
-        JSONNode invites_model = node["clan_requests"];
-        if (invites_model != null) {
-            OnlineBuffer.Instance.ParseClanRequests(invites_model);
+        JSONNode requests_model = node["clan_requests"];
+        if (requests_model != null) {
+            OnlineBuffer.Instance.ParseClanRequests(requests_model);
         }
         OnlineBuffer.Instance.InvokeUpdate();
     }
@@ -3517,9 +3517,9 @@ public class ServerController : MonoBehaviour {
             Debug.Log("Clan Parsed");
         }
 
-        JSONNode invites_model = node["clan_requests"];
-        if (invites_model != null) {
-            OnlineBuffer.Instance.ParseClanRequests(invites_model);
+        JSONNode requests_model = node["clan_requests"];
+        if (requests_model != null) {
+            OnlineBuffer.Instance.ParseClanRequests(requests_model);
         }
         if (OnClanUpdate != null) {
             OnClanUpdate();
@@ -3559,9 +3559,9 @@ public class ServerController : MonoBehaviour {
             OnlineBuffer.Instance.ParseUserModel(user_model);
         }
 
-        JSONNode invites_model = node["clan_requests"];
-        if (invites_model != null) {
-            OnlineBuffer.Instance.ParseClanRequests(invites_model);
+        JSONNode requests_model = node["clan_requests"];
+        if (requests_model != null) {
+            OnlineBuffer.Instance.ParseClanRequests(requests_model);
         }
         if (OnClanUpdate != null) {
             OnClanUpdate();
