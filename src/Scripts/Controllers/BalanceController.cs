@@ -157,7 +157,7 @@ public class BalanceController : MonoBehaviour
 
     public void UpdateAllIndicators()
     {
-        bool flag = false;
+        bool hasQuests = false;
         foreach (KeyValuePair<int, QuestGroup> group_pair in QuestGroupList)
         {
             if (group_pair.Value.Active)
@@ -166,13 +166,13 @@ public class BalanceController : MonoBehaviour
                 int size = group_pair.Value.GetQuestCount();
                 if (size > 0)
                 {
-                    flag = true;
+                    hasQuests = true;
                     break;
                 }
             }
         }
 
-        MainController.QuestAvaliable = flag;
+        MainController.QuestAvaliable = hasQuests;
         if (LeagueController.TournamentState == 2)
             MainController.LeagueAvaliable = true;
         else MainController.LeagueAvaliable = false;
@@ -279,20 +279,20 @@ public class BalanceController : MonoBehaviour
     public int GetMaxQuestPoints()
     {
         int player_level = Player.Instance.Level;
-        int no_limit = 0;
+        int limit = 0;
         for (int i = 0; i < QuestPointLimits.Count; i++)
         {
             PointLimit pl = QuestPointLimits[i];
             if (player_level >= pl.Level)
             {
-                no_limit = pl.Limit;
+                limit = pl.Limit;
             }
             else
             {
                 break;
             }
         }
-        return no_limit;
+        return limit;
     }
     public void LoadTrainingPacks()
     {
@@ -415,10 +415,10 @@ public class BalanceController : MonoBehaviour
 
     public float GetConstant(string n)
     {
-        float empty = 0;
-        ConstantList.TryGetValue(n, out empty);
+        float value = 0;
+        ConstantList.TryGetValue(n, out value);
 
-        return empty;
+        return value;
     }
 
 
@@ -1001,14 +1001,14 @@ public class BalanceController : MonoBehaviour
 
     public void UpdateTaskList()
     {
-        int index = SortedTasks.Count;
-        for (int i = 0; i < index; i++)
+        int count = SortedTasks.Count;
+        for (int i = 0; i < count; i++)
         {
             TaskInfo task = SortedTasks[i];
             if (task.IsRewarded || task.ConditionLevel > Player.Instance.Level)
             {
                 SortedTasks.Remove(task);
-                index--;
+                count--;
                 i--;
             }
         }
