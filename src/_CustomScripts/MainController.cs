@@ -405,8 +405,8 @@ public class MainController : MonoBehaviour
         if (branch.Progress > 0)
         {
             GeneralUpgrade upgrade = branch.GetUpgradeByIndex(branch.Progress - 1);
-            float divider = upgrade.RewardValue;
-            TaxesPerHour *= (1 + divider);
+            float bonus = upgrade.RewardValue;
+            TaxesPerHour *= (1 + bonus);
         }
 
         CurrentTaxesAmount = (int)(hours * TaxesPerHour);
@@ -416,13 +416,13 @@ public class MainController : MonoBehaviour
             pastTime = nextPeriodSeconds;
         }
 
-        float f1 = pastTime - pastPeriods * 3600;   
-        if (f1 < 0)
+        float periodTime = pastTime - pastPeriods * 3600;   
+        if (periodTime < 0)
         {
-            f1 = 0;
+            periodTime = 0;
         }     
 
-        TaxesProgress = f1 / nextPeriodSeconds;
+        TaxesProgress = periodTime / nextPeriodSeconds;
         if (CurrentTaxesAmount < 1)
         {
             TaxesProgress = 0;
