@@ -136,13 +136,13 @@ public class LeagueController : MonoBehaviour
             move = -1;
         }
 
-        int ID1 = ID;
+        int currentID = ID;
         ID += move;
 
         if (ID > BalanceController.Instance.GetLeaguesCount())
-            return ID1;
+            return currentID;
         if (ID < 1)
-            return ID1;
+            return currentID;
 
         return ID;
     }
