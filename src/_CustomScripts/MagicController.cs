@@ -98,9 +98,9 @@ public class MagicController : MonoBehaviour {
                 }
                 else
                 {
-                    BattleScienceInfo branch2 = OnlineBuffer.Instance.GetEnemyBattleBranch(i + 1);
-                    level = branch2.Level;
-                    choice = branch2.Choose;
+                    BattleScienceInfo enemyBranch = OnlineBuffer.Instance.GetEnemyBattleBranch(i + 1);
+                    level = enemyBranch.Level;
+                    choice = enemyBranch.Choose;
                 }
 
                 BattleScienceSkill skill = branch.GetSkillByIndex(level - 1);
