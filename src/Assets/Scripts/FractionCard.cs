@@ -53,14 +53,12 @@ public class FractionCard : ListMember
                 Icon.material = Interface.Instance.DisabledMaterial;
             }
 
-            string format = TextController.Instance.getText(currentFraction.Name).ToUpper();
-            NameLabel.text = format;
+            NameLabel.text = TextController.Instance.getText(currentFraction.Name).ToUpper();
 
             int CurReputation = currentFraction.Reputation;
             int MaxReputation = currentFraction.MaxReputation;
 
-            string format2 = string.Empty + CurReputation + "/" + MaxReputation;
-            ReputationLabel.text = format2;
+            ReputationLabel.text = string.Empty + CurReputation + "/" + MaxReputation;
 
 
             Enums.Reputation ReputationStatu = QuestController.Instance.getReputation(CurReputation, currentFraction.ID);
