@@ -195,28 +195,28 @@ public class HeroPanel : MonoBehaviour
 
 	public void UpdatePanel()
 	{
-		int num = 0;
-		int num2 = 0;
+		int cardIndex = 0;
+		int heroIndex = 0;
 		if (Interface.InterfaceMode != 0 || !(Player.Instance != null))
 		{
 			return;
 		}
 		foreach (HeroCard card in CardList)
 		{
-			TempHero = Player.Instance.getHeroAtIndex(num2);
+			TempHero = Player.Instance.getHeroAtIndex(heroIndex);
 			if (TempHero != null)
 			{
 				if (TempHero.isChoosen)
 				{
 					card.SetHero(TempHero);
 					card.SetState(HeroCard.CardState.Choosen);
-					num2++;
+					heroIndex++;
 				}
 				else if (card.Index + 1 > Player.Instance.FirstSlotsCount)
 				{
 					card.SetHero(TempHero);
 					card.SetState(HeroCard.CardState.Unlocked);
-					num2++;
+					heroIndex++;
 				}
 				else
 				{
@@ -227,8 +227,8 @@ public class HeroPanel : MonoBehaviour
 			{
 				card.SetState(HeroCard.CardState.Locked);
 			}
-			card.Index = num;
-			num++;
+			card.Index = cardIndex;
+			cardIndex++;
 		}
 		MainController.TrainingAvaliable = TrainingController.Instance.IsTrainingsAvaliable();
 	}
@@ -237,7 +237,7 @@ public class HeroPanel : MonoBehaviour
 	{
 		dir = ScrollArea.velocity;
 		int activeCardCount = Player.Instance.GetActiveCardCount();
-		float num = CardWidth * (float)activeCardCount;
+		float cardsWidth = CardWidth * (float)activeCardCount;
 		if (dir.magnitude > MainController.ScrollSencity)
 		{
 			AllowPress = false;
@@ -253,10 +253,10 @@ public class HeroPanel : MonoBehaviour
 					ScrollGroup.transform.localPosition = InitPosition;
 				}
 			}
-			else if (dir.x < 0f && ScrollGroup.transform.localPosition.x + num <= (float)Interface.Instance.UIWidth)
+			else if (dir.x < 0f && ScrollGroup.transform.localPosition.x + cardsWidth <= (float)Interface.Instance.UIWidth)
 			{
 				ScrollArea.StopMovement();
-				Vector3 localPosition = new Vector3((float)Interface.Instance.UIWidth - num, InitPosition.y, InitPosition.z);
+				Vector3 localPosition = new Vector3((float)Interface.Instance.UIWidth - cardsWidth, InitPosition.y, InitPosition.z);
 				ScrollGroup.transform.localPosition = localPosition;
 			}
 		}
