@@ -104,7 +104,7 @@ public class HeroPanel : MonoBehaviour
 		EventSystem.current.RaycastAll(pointerEventData, list);
 		foreach (RaycastResult item in list)
 		{
-			if ((bool)item.gameObject.GetComponent<PressPanel>())
+			if (item.gameObject.GetComponent<PressPanel>())
 			{
 				return item.gameObject;
 			}
@@ -177,7 +177,7 @@ public class HeroPanel : MonoBehaviour
 		{
 			if (i + 1 > CardList.Count)
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(CardPrefab, vector, Quaternion.identity);
+				GameObject gameObject = UnityEngine.Object.Instantiate(CardPrefab, vector, Quaternion.identity);
 				gameObject.transform.SetParent(ScrollGroup.transform);
 				gameObject.transform.localPosition = vector;
 				gameObject.transform.localScale = Vector3.one;
@@ -237,7 +237,7 @@ public class HeroPanel : MonoBehaviour
 	{
 		dir = ScrollArea.velocity;
 		int activeCardCount = Player.Instance.GetActiveCardCount();
-		float cardsWidth = CardWidth * (float)activeCardCount;
+		float cardsWidth = CardWidth * activeCardCount;
 		if (dir.magnitude > MainController.ScrollSencity)
 		{
 			AllowPress = false;
@@ -253,10 +253,10 @@ public class HeroPanel : MonoBehaviour
 					ScrollGroup.transform.localPosition = InitPosition;
 				}
 			}
-			else if (dir.x < 0f && ScrollGroup.transform.localPosition.x + cardsWidth <= (float)Interface.Instance.UIWidth)
+			else if (dir.x < 0f && ScrollGroup.transform.localPosition.x + cardsWidth <= Interface.Instance.UIWidth)
 			{
 				ScrollArea.StopMovement();
-				Vector3 localPosition = new Vector3((float)Interface.Instance.UIWidth - cardsWidth, InitPosition.y, InitPosition.z);
+				Vector3 localPosition = new Vector3(Interface.Instance.UIWidth - cardsWidth, InitPosition.y, InitPosition.z);
 				ScrollGroup.transform.localPosition = localPosition;
 			}
 		}
