@@ -100,9 +100,9 @@ public class HeroPanel : MonoBehaviour
 	{
 		PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
 		pointerEventData.position = Input.mousePosition;
-		List<RaycastResult> list = new List<RaycastResult>();
-		EventSystem.current.RaycastAll(pointerEventData, list);
-		foreach (RaycastResult item in list)
+		List<RaycastResult> results = new List<RaycastResult>();
+		EventSystem.current.RaycastAll(pointerEventData, results);
+		foreach (RaycastResult item in results)
 		{
 			if (item.gameObject.GetComponent<PressPanel>())
 			{
@@ -172,19 +172,19 @@ public class HeroPanel : MonoBehaviour
 		}
 		Debug.Log("Card count" + CardHeroCount);
 		Debug.Log("Card list count" + CardList.Count);
-		Vector3 vector = new Vector3(LeftPosition.x, LeftPosition.y, 0f);
+		Vector3 cardPosition = new Vector3(LeftPosition.x, LeftPosition.y, 0f);
 		for (int i = 0; i < CardHeroCount; i++)
 		{
 			if (i + 1 > CardList.Count)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(CardPrefab, vector, Quaternion.identity);
-				gameObject.transform.SetParent(ScrollGroup.transform);
-				gameObject.transform.localPosition = vector;
-				gameObject.transform.localScale = Vector3.one;
-				CardList.Add(gameObject.GetComponent<HeroCard>());
+				GameObject cardObject = UnityEngine.Object.Instantiate(CardPrefab, cardPosition, Quaternion.identity);
+				cardObject.transform.SetParent(ScrollGroup.transform);
+				cardObject.transform.localPosition = cardPosition;
+				cardObject.transform.localScale = Vector3.one;
+				CardList.Add(cardObject.GetComponent<HeroCard>());
 			}
 			CardList[i].gameObject.SetActive(true);
-			vector.x += CardWidth;
+			cardPosition.x += CardWidth;
 		}
 		CardHeroCount = Player.Instance.GetActiveCardCount();
 		if (CardHeroCount < MinVisibleCards)
