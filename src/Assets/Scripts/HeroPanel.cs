@@ -52,7 +52,7 @@ public class HeroPanel : MonoBehaviour
 		if (Instance == null)
 		{
 			Instance = this;
-			ServerController.OnLanguageChange = (Action)Delegate.Combine(ServerController.OnLanguageChange, new Action(UpdatePanel));
+			ServerController.OnLanguageChange += UpdatePanel;
 		}
 	}
 
@@ -142,7 +142,7 @@ public class HeroPanel : MonoBehaviour
 	private void Start()
 	{
 		InitPosition = ScrollGroup.transform.localPosition;
-		ServerController.OnTeamChange = (Action)Delegate.Combine(ServerController.OnTeamChange, new Action(UpdateAll));
+		ServerController.OnTeamChange += UpdateAll;
 	}
 
 	public void UpdateAll()
