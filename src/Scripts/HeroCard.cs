@@ -93,7 +93,7 @@ public class HeroCard : MonoBehaviour
 
 	public void SetState(int state)
 	{
-		if(state == 1)
+		if(state == CardState.Choosen)
 		{
 	 		ActiveState.SetActive(true);
             DisabledState.SetActive(false);
@@ -109,7 +109,7 @@ public class HeroCard : MonoBehaviour
             StatusFlag.GetComponent<Image>().material = ShineMaterial;
             StatusFlag.GetComponent<GradientRunner>().enabled = true;
         }
-        else if(state == 2)
+        else if(state == CardState.Unlocked)
         {
             EmptyState.SetActive(false);
             ActiveState.SetActive(true);
