@@ -628,10 +628,10 @@ public class Hero
 
 	int CalculateHealth()
 	{
-        int f2 = Strength * HealthKooficient;
-        float f = 1 + HealthBonus;
-        f2 = (int)(f2 * f);
-        return f2;
+        int health = Strength * HealthKooficient;
+        float bonus = 1 + HealthBonus;
+        health = (int)(health * bonus);
+        return health;
 	}
 	
 	public void UpdateName()
