@@ -615,7 +615,7 @@ public class Hero
 
 	int CalculateAttackPower()
 	{
-		int str = (int)GetParameter((int)PrimaryStatID);
+		int str = (int)GetParameter(PrimaryStatID);
 		float f = str;
 
 		if (BasicClass == 4 || BasicClass == 5)
