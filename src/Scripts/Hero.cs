@@ -615,8 +615,8 @@ public class Hero
 
 	int CalculateAttackPower()
 	{
-		int str = (int)GetParameter(PrimaryStatID);
-		float f = str;
+		int primaryStat = (int)GetParameter(PrimaryStatID);
+		float f = primaryStat;
 
 		if (BasicClass == 4 || BasicClass == 5)
 		{
