@@ -277,7 +277,7 @@ public class BattleInterface:MonoBehaviour {
         foreach (MagicSkill s in SkillList) {
             if (s.GetSkillStat() != null) {
                 FightCounter counter = FightController.Instance.getCounter(4);
-                float value = (float)counter.Amount / s.GetSkillStat().ActivationPrice;
+                float value = counter.Amount / s.GetSkillStat().ActivationPrice;
                 s.SetFill(value);
                 if (value >= 1f)
                     HasFilledSkill = true;
@@ -293,7 +293,7 @@ public class BattleInterface:MonoBehaviour {
             foreach (KeyValuePair<int, SpellStatus> pair in EnemySkills) {
 
                 FightCounter counter = FightController.Instance.getCounter(1);
-                float value = (float)counter.Amount / pair.Value.SpellPrice;
+                float value = counter.Amount / pair.Value.SpellPrice;
 
                 pair.Value.fill = value;
                 if (value >= MinCastFill && NextEnemySkillID == pair.Value.ID) {
