@@ -592,7 +592,7 @@ public class FightController : MonoBehaviour {
 
 		newhero.GetComponent<AnimationContainer>().SetAnimLayer(coef, layer);
 
-		newhero.transform.localPosition = (Vector2)init_position;
+		newhero.transform.localPosition = init_position;
 
 		newhero.GetComponent<AnimationContainer>().SetState (AnimationState.Wait);
 
