@@ -615,8 +615,8 @@ public class Hero
 
 	int CalculateAttackPower()
 	{
-		int str = (int)GetParameter((int)PrimaryStatID);
-		float f = str;
+		int primaryStat = (int)GetParameter(PrimaryStatID);
+		float f = primaryStat;
 
 		if (BasicClass == 4 || BasicClass == 5)
 		{
@@ -628,10 +628,10 @@ public class Hero
 
 	int CalculateHealth()
 	{
-        int f2 = Strength * HealthKooficient;
-        float f = 1 + HealthBonus;
-        f2 = (int)(f2 * f);
-        return f2;
+        int health = Strength * HealthKooficient;
+        float bonus = 1 + HealthBonus;
+        health = (int)(health * bonus);
+        return health;
 	}
 	
 	public void UpdateName()

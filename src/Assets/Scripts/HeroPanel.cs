@@ -52,7 +52,7 @@ public class HeroPanel : MonoBehaviour
 		if (Instance == null)
 		{
 			Instance = this;
-			ServerController.OnLanguageChange = (Action)Delegate.Combine(ServerController.OnLanguageChange, new Action(UpdatePanel));
+			ServerController.OnLanguageChange += UpdatePanel;
 		}
 	}
 
@@ -100,11 +100,11 @@ public class HeroPanel : MonoBehaviour
 	{
 		PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
 		pointerEventData.position = Input.mousePosition;
-		List<RaycastResult> list = new List<RaycastResult>();
-		EventSystem.current.RaycastAll(pointerEventData, list);
-		foreach (RaycastResult item in list)
+		List<RaycastResult> results = new List<RaycastResult>();
+		EventSystem.current.RaycastAll(pointerEventData, results);
+		foreach (RaycastResult item in results)
 		{
-			if ((bool)item.gameObject.GetComponent<PressPanel>())
+			if (item.gameObject.GetComponent<PressPanel>())
 			{
 				return item.gameObject;
 			}
@@ -142,7 +142,7 @@ public class HeroPanel : MonoBehaviour
 	private void Start()
 	{
 		InitPosition = ScrollGroup.transform.localPosition;
-		ServerController.OnTeamChange = (Action)Delegate.Combine(ServerController.OnTeamChange, new Action(UpdateAll));
+		ServerController.OnTeamChange += UpdateAll;
 	}
 
 	public void UpdateAll()
@@ -172,19 +172,19 @@ public class HeroPanel : MonoBehaviour
 		}
 		Debug.Log("Card count" + CardHeroCount);
 		Debug.Log("Card list count" + CardList.Count);
-		Vector3 vector = new Vector3(LeftPosition.x, LeftPosition.y, 0f);
+		Vector3 cardPosition = new Vector3(LeftPosition.x, LeftPosition.y, 0f);
 		for (int i = 0; i < CardHeroCount; i++)
 		{
 			if (i + 1 > CardList.Count)
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(CardPrefab, vector, Quaternion.identity);
-				gameObject.transform.SetParent(ScrollGroup.transform);
-				gameObject.transform.localPosition = vector;
-				gameObject.transform.localScale = Vector3.one;
-				CardList.Add(gameObject.GetComponent<HeroCard>());
+				GameObject cardObject = UnityEngine.Object.Instantiate(CardPrefab, cardPosition, Quaternion.identity);
+				cardObject.transform.SetParent(ScrollGroup.transform);
+				cardObject.transform.localPosition = cardPosition;
+				cardObject.transform.localScale = Vector3.one;
+				CardList.Add(cardObject.GetComponent<HeroCard>());
 			}
 			CardList[i].gameObject.SetActive(true);
-			vector.x += CardWidth;
+			cardPosition.x += CardWidth;
 		}
 		CardHeroCount = Player.Instance.GetActiveCardCount();
 		if (CardHeroCount < MinVisibleCards)
@@ -195,28 +195,28 @@ public class HeroPanel : MonoBehaviour
 
 	public void UpdatePanel()
 	{
-		int num = 0;
-		int num2 = 0;
+		int cardIndex = 0;
+		int heroIndex = 0;
 		if (Interface.InterfaceMode != 0 || !(Player.Instance != null))
 		{
 			return;
 		}
 		foreach (HeroCard card in CardList)
 		{
-			TempHero = Player.Instance.getHeroAtIndex(num2);
+			TempHero = Player.Instance.getHeroAtIndex(heroIndex);
 			if (TempHero != null)
 			{
 				if (TempHero.isChoosen)
 				{
 					card.SetHero(TempHero);
 					card.SetState(HeroCard.CardState.Choosen);
-					num2++;
+					heroIndex++;
 				}
 				else if (card.Index + 1 > Player.Instance.FirstSlotsCount)
 				{
 					card.SetHero(TempHero);
 					card.SetState(HeroCard.CardState.Unlocked);
-					num2++;
+					heroIndex++;
 				}
 				else
 				{
@@ -227,8 +227,8 @@ public class HeroPanel : MonoBehaviour
 			{
 				card.SetState(HeroCard.CardState.Locked);
 			}
-			card.Index = num;
-			num++;
+			card.Index = cardIndex;
+			cardIndex++;
 		}
 		MainController.TrainingAvaliable = TrainingController.Instance.IsTrainingsAvaliable();
 	}
@@ -237,7 +237,7 @@ public class HeroPanel : MonoBehaviour
 	{
 		dir = ScrollArea.velocity;
 		int activeCardCount = Player.Instance.GetActiveCardCount();
-		float num = CardWidth * (float)activeCardCount;
+		float cardsWidth = CardWidth * activeCardCount;
 		if (dir.magnitude > MainController.ScrollSencity)
 		{
 			AllowPress = false;
@@ -253,10 +253,10 @@ public class HeroPanel : MonoBehaviour
 					ScrollGroup.transform.localPosition = InitPosition;
 				}
 			}
-			else if (dir.x < 0f && ScrollGroup.transform.localPosition.x + num <= (float)Interface.Instance.UIWidth)
+			else if (dir.x < 0f && ScrollGroup.transform.localPosition.x + cardsWidth <= Interface.Instance.UIWidth)
 			{
 				ScrollArea.StopMovement();
-				Vector3 localPosition = new Vector3((float)Interface.Instance.UIWidth - num, InitPosition.y, InitPosition.z);
+				Vector3 localPosition = new Vector3(Interface.Instance.UIWidth - cardsWidth, InitPosition.y, InitPosition.z);
 				ScrollGroup.transform.localPosition = localPosition;
 			}
 		}
