@@ -87,7 +87,7 @@ public class ChatController : MonoBehaviour
 			}
 			if (newRequest) 
 			{
-				request = (ChatMessage)list[i];
+				request = list[i];
 				request.type = 1;
 				_clanChatList.Add(request);
 			}
@@ -117,7 +117,7 @@ public class ChatController : MonoBehaviour
 			}
 			if (newInvite) 
 			{
-				invite = (ChatMessage)list[i];
+				invite = list[i];
 				invite.type = 2;
 				_clanChatList.Add(invite);
 			}
