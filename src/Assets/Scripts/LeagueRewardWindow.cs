@@ -54,8 +54,7 @@ public class LeagueRewardWindow : MonoBehaviour {
 		LeagueStat next_league_stat = BalanceController.Instance.GetLeague (next_league);
 
 		string league_name = TextController.Instance.getText (next_league_stat.Description);
-		string l_name = league_name;
-		NextLeagueLabel.text = l_name.ToUpper ();
+		NextLeagueLabel.text = league_name.ToUpper ();
 
 		if (next_league>league_stat.ID){
 			ButtonGrade.sprite=ButtonGrade.GetComponent<ButtonState>().normalSprite;

@@ -52,8 +52,7 @@ public class ClanMemberCard : ListMember {
             LeagueStat stat = BalanceController.Instance.GetLeague(CurrentMember.PublicData.LeagueID);
             if (stat != null)
             {
-                Sprite tmp_sprt = Storage.Instance.GetLeagueIcon(stat.ID);
-                LeagueIcon.sprite = tmp_sprt;
+                LeagueIcon.sprite = Storage.Instance.GetLeagueIcon(stat.ID);
                 LeagueIcon.SetNativeSize();
             }
         }
