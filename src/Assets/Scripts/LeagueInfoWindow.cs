@@ -53,9 +53,9 @@ public class LeagueInfoWindow : MemberList {
 		for (int i=0; i<CardList.Count; i++){
 			LeagueReward reward = LeagueController.Instance.getRewardInfo(curr_league, i+1);
 			if (reward!=null){
-				LeagueRewardInfo card1 = (LeagueRewardInfo)CardList[i];
-				card1.SetParameters(i+1, reward.Gold, reward.Crystal);
-				card1.UpdateInfo();
+				LeagueRewardInfo card = (LeagueRewardInfo)CardList[i];
+				card.SetParameters(i+1, reward.Gold, reward.Crystal);
+				card.UpdateInfo();
 			}
 		}
 	}

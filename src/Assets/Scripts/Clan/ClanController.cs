@@ -85,13 +85,13 @@ public class ClanController : MonoBehaviour
     }
     private void UpdateSearchResult()
     {
-        Dictionary<int, ClanInfo> temp = OnlineBuffer.Instance.ClanSearchList;
+        Dictionary<int, ClanInfo> list = OnlineBuffer.Instance.ClanSearchList;
 
         SearchResult = new List<ClanInfo>();
         SearchResultHash = new Dictionary<int, ClanInfo>();
 
 
-        foreach (KeyValuePair<int, ClanInfo> pair in temp)
+        foreach (KeyValuePair<int, ClanInfo> pair in list)
         {
             SearchResult.Add(pair.Value);
             SearchResultHash.Add(pair.Key, pair.Value);

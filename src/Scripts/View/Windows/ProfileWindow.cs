@@ -367,16 +367,16 @@ public class ProfileWindow : MonoBehaviour
         DefaultBottom = InitPos.y;
         MaxBottom = DefaultBottom + (visRows * offsetY) + BottomOffset;
 
-        int tmp = 0;
+        int index = 0;
 
         foreach ( AchievementCard card in CardList )
         {
-            if ( tmp < AchievementCount )
+            if ( index < AchievementCount )
             {
-                card.SetData(tmp);
+                card.SetData(index);
             }
 
-            tmp++;
+            index++;
         }
     }
 }
