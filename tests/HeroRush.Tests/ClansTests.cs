@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// Clans and chat (J18, J19): two players take turns on the shared server, each restart of a Game logs
+// Clans and chat: two players take turns on the shared server, each restart of a Game logs
 // its own player in again
 public class ClansTests {
 	static string Text(string key) { return TextController.Instance.getText(key); }
