@@ -220,8 +220,7 @@ public class ScienceController : MonoBehaviour {
 	{
 		if(ScienceTypeLimits.ContainsKey(type))
 		{
-			int ln = (int)ScienceTypeLimits[type];
-			return (int)ln;
+			return ScienceTypeLimits[type];
 		}
 		return 0;
 	}

@@ -465,7 +465,7 @@ public class MapController : MonoBehaviour {
 	
 	public void CleanMap() {
 		for ( int i = 0; i < BuildingObjects.Count; i++) {
-			Building build = BuildingObjects[i] as Building;
+			Building build = BuildingObjects[i];
 			Storage.DestroyThis( build.gameObject );
 		}
 		BuildingObjects = new List<Building> ();

@@ -249,7 +249,7 @@ public class ScienceSkillList : MemberList {
 		if (SelectedButton != null) {
 			if (CurrentSkills.Opened) {
 				if (SelectedButton.GetComponent<SkillButton>()) {
-					SkillButton button = (SkillButton)SelectedButton.GetComponent<SkillButton>();
+					SkillButton button = SelectedButton.GetComponent<SkillButton>();
 					if (!button.CurrentSkill.Upgraded) {
 						ServerController.Instance.ChoiceUnitScience(button.CurrentSkill.DynamicID);
 					}
