@@ -91,11 +91,11 @@ public class ScienceSkillList : MemberList {
 	}
 
 	public void OnScroll (Vector2 dir) {
-		OnScroll(dir, 6);
+		OnScroll(dir, ScienceController.TreeLength);
 	}
 
 	private void UpdateList () {
-		int membersCount = 6;
+		int membersCount = ScienceController.TreeLength;
 		Load(membersCount);
 	}
 	
