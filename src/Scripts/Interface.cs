@@ -162,7 +162,7 @@ public class Interface : MonoBehaviour  {
 
 	public void ShowNotHeroesMessage()
 	{
-		ShowMessageWindow(1, TextController.Instance.getText("msg.team.4"));
+		ShowMessageWindow(MessageType.Information, TextController.Instance.getText("msg.team.4"));
 	}
 
 	public void ShowMessageWindow(int code, string message)
@@ -272,7 +272,7 @@ public class Interface : MonoBehaviour  {
 			else
 			{
 				string result_text = TextController.Instance.getText(msg);
-				ShowMessageWindow(1, result_text);
+				ShowMessageWindow(MessageType.Information, result_text);
 			}
 
 		}
