@@ -221,9 +221,9 @@ public class ScienceGeneral : MonoBehaviour {
 		float time = 0.2f;
 		if ((Time.time - LastSlide > 0.2f) && (SelectedBranch != null)) { /* 0.2f is minimum needed for one slide move. */
 			LastSlide = Time.time;
-			GameObject pos = SelectedBranch.ScrollObject;
+			GameObject scrollObject = SelectedBranch.ScrollObject;
 			
-			Go.killAllTweensWithTarget (pos);
+			Go.killAllTweensWithTarget (scrollObject);
 			
 			int dimension = Dimension[SelectedBranch.BranchID];
 			if ( SelectedBranch.ScrollArea.velocity.x < 0) {
@@ -233,11 +233,11 @@ public class ScienceGeneral : MonoBehaviour {
 					if(SelectedBranch.CardNumber <= (VisibleCount - dimension) ){
 						SelectedBranch.CardNumber = VisibleCount - dimension;
 					}
-					Vector3 position = pos.transform.localPosition;
+					Vector3 position = scrollObject.transform.localPosition;
 					float posX =  SelectedBranch.CardNumber * OffsetX;
 
 					position.x = posX;
-					pos.transform.localPositionTo(time,position);
+					scrollObject.transform.localPositionTo(time,position);
 				}
 				
 			}
@@ -247,10 +247,10 @@ public class ScienceGeneral : MonoBehaviour {
 					if(SelectedBranch.CardNumber >= 0){
 						SelectedBranch.CardNumber = 0;
 					}
-					Vector3 position = pos.transform.localPosition;
+					Vector3 position = scrollObject.transform.localPosition;
 					float posX =  SelectedBranch.CardNumber * OffsetX;
 					position.x = posX;
-					pos.transform.localPositionTo(time,position);
+					scrollObject.transform.localPositionTo(time,position);
 				}
 			}
 		}
