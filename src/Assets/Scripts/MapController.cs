@@ -151,9 +151,9 @@ public class MapController : MonoBehaviour {
 		ScrollObject.transform.localPosition = Vector3.zero;
 		
 		bool even = true;
-		int eof = 2;
+		int extraRows = 2;
 		
-		HexMatrix = new GameObject[Width, Height+eof];
+		HexMatrix = new GameObject[Width, Height+extraRows];
 		float r = HexagonR;
 		float d = r * 2;
 		float h = Sqrt3 * r;
@@ -170,7 +170,7 @@ public class MapController : MonoBehaviour {
 
         Vector3 scale = new Vector3( 100, 100, 1 );
 
-        for ( int i = 0; i < Height+eof; i++ ) {
+        for ( int i = 0; i < Height+extraRows; i++ ) {
 			GameObject GreenRow = new GameObject();
 			GreenRow.transform.SetParent( IslandParent.transform );
 			GreenRow.transform.localScale = Vector3.one;
