@@ -21,12 +21,12 @@ public class TrainingPointShop : MonoBehaviour
     void UpdateWindow()
     {
         int index = 1;
-        foreach (TrainingPointCard my in CardList)
+        foreach (TrainingPointCard card in CardList)
         {
             TrainingPointPack pack = BalanceController.Instance.getTrainingPack(index);
             if (pack != null)
             {
-                my.SetInfo(pack.Points, pack.Price);
+                card.SetInfo(pack.Points, pack.Price);
                 index++;
             }
         }
