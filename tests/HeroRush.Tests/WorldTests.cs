@@ -17,7 +17,7 @@ public class WorldTests {
 
 	static List<T> Active<T>() where T : Component { return Engine.FindAll<T>().Where(c => c.gameObject.activeInHierarchy).ToList(); }
 
-	// The player has captured these cities (a capture is the battle's job): the server's state, seen at a new login
+	// The player has captured these cities (in play a battle captures them): the server's state, seen at a new login
 	static void Own(Game game, params int[] cities) {
 		foreach (int city in cities)
 			User().cities.First(c => c.city_id == city).owned = 1;
