@@ -91,11 +91,11 @@ public class ScienceSkillList : MemberList {
 	}
 
 	public void OnScroll (Vector2 dir) {
-		OnScroll(dir, 6);
+		OnScroll(dir, ScienceController.TreeLength);
 	}
 
 	private void UpdateList () {
-		int membersCount = 6;
+		int membersCount = ScienceController.TreeLength;
 		Load(membersCount);
 	}
 	
@@ -249,7 +249,7 @@ public class ScienceSkillList : MemberList {
 		if (SelectedButton != null) {
 			if (CurrentSkills.Opened) {
 				if (SelectedButton.GetComponent<SkillButton>()) {
-					SkillButton button = (SkillButton)SelectedButton.GetComponent<SkillButton>();
+					SkillButton button = SelectedButton.GetComponent<SkillButton>();
 					if (!button.CurrentSkill.Upgraded) {
 						ServerController.Instance.ChoiceUnitScience(button.CurrentSkill.DynamicID);
 					}
