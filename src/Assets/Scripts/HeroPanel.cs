@@ -73,7 +73,7 @@ public class HeroPanel : MonoBehaviour
 			return;
 		}
 		GameObject selectedObject = GetSelectedObject();
-		if (!(selectedObject != null))
+		if (selectedObject == null)
 		{
 			return;
 		}
@@ -197,7 +197,7 @@ public class HeroPanel : MonoBehaviour
 	{
 		int cardIndex = 0;
 		int heroIndex = 0;
-		if (Interface.InterfaceMode != 0 || !(Player.Instance != null))
+		if (Interface.InterfaceMode != 0 || Player.Instance == null)
 		{
 			return;
 		}
