@@ -183,7 +183,7 @@ public class ClanStatistics : MemberList
             else
             {
                 Debug.Log("Can't join this clan. Issue code: " + issuecode);
-                Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(issuecode));
+                Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText(issuecode));
                 HideButtons();
             }
         }
@@ -215,7 +215,7 @@ public class ClanStatistics : MemberList
             else
             {
                 Debug.Log("Can't join this clan. Issue code: " + issuecode);
-                Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(issuecode));
+                Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText(issuecode));
                 HideButtons();
             }
         }

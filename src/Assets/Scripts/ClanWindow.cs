@@ -166,7 +166,7 @@ public class ClanWindow : MemberList
         }
         else
         {
-            Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(issuecode));
+            Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText(issuecode));
         }
         HideButtons();
     }
@@ -183,7 +183,7 @@ public class ClanWindow : MemberList
         }
         else
         {
-            Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(issuecode));
+            Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText(issuecode));
         }
         HideButtons();
     }
@@ -200,7 +200,7 @@ public class ClanWindow : MemberList
         }
         else
         {
-            Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(issuecode));
+            Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText(issuecode));
         }
         HideButtons();
     }
@@ -378,7 +378,7 @@ public class ClanWindow : MemberList
             }
             else
             {
-                Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(issuecode));
+                Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText(issuecode));
             }
         }
     }
@@ -399,7 +399,7 @@ public class ClanWindow : MemberList
             else
             {
                 Debug.Log("Can't join this clan. Issue code: " + issuecode);
-                Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(issuecode));
+                Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText(issuecode));
             }
         }
     }

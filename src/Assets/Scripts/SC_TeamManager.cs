@@ -277,7 +277,7 @@ public class TeamManager : MonoBehaviour
 			else
 			{
 				Debug.Log("You can't sell last hero");
-				Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("msg.team.2"));
+				Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText("msg.team.2"));
 				CloseButtons();
 			}
 		}
@@ -287,7 +287,7 @@ public class TeamManager : MonoBehaviour
 	{
 		if (Player.Instance.getHeroesCount() <= 1)
 		{
-			Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("msg.team.3"));
+			Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText("msg.team.3"));
 			CloseButtons();
 		}
 		else

@@ -2745,7 +2745,7 @@ public class ServerController : MonoBehaviour {
         }
         else {
             SendLog(2, "ENEMY HAVE NO TEAM!!! CANNOT START BATTLE");
-            Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("msg.league.1"));
+            Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText("msg.league.1"));
         }
     }
 

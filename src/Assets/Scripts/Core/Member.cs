@@ -457,7 +457,7 @@ public class Player : MonoBehaviour
 		else
 		{
 			Debug.Log("You cannot remove last hero from team");
-			Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("msg.team.1"));
+			Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText("msg.team.1"));
 		}
 		
 	}

@@ -121,13 +121,13 @@ public class ClanEditor : MonoBehaviour {
             else
             {
                 Interface.Instance.DebugOutToConsole(0, "Not correct clan info");
-                Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("msg.clan.10"));
+                Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText("msg.clan.10"));
             }
         }
         else
         {
             Interface.Instance.DebugOutToConsole(0, "You have no right to edit clan");
-            Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText("msg.clan.9"));
+            Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText("msg.clan.9"));
         }
 
     }

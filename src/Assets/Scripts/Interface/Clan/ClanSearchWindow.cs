@@ -449,7 +449,7 @@ public class ClanSearchWindow : MemberList {
             else
             {
                 Debug.Log("Can't join this clan. Issue code: " + message); 
-                Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(message));
+                Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText(message));
                 HideButtons();
             }
         }
@@ -470,7 +470,7 @@ public class ClanSearchWindow : MemberList {
             else
             {
                 Debug.Log("Can't join this clan. Issue code: " + message); 
-                Interface.Instance.ShowMessageWindow(1, TextController.Instance.getText(message));
+                Interface.Instance.ShowMessageWindow(MessageType.Information, TextController.Instance.getText(message));
                 HideButtons();
             }
         }
